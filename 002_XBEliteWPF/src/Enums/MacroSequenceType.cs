@@ -1,0 +1,13 @@
+using System.ComponentModel;
+
+namespace XBEliteWPF.Enums
+{
+/// <summary>
+/// Onetime is 1, HoldUntilRelease the default 0.
+/// </summary>
+public enum MacroSequenceType
+{
+  [Description ("Hold until release")] HoldUntilRelease,
+  [Description ("Execute at once")] Onetime,
+}
+}

@@ -1,0 +1,11 @@
+namespace XBEliteWPF.Enums
+{
+public enum SystemButton
+{
+  InvalidButton,
+  Power,
+  Sleep,
+  DismissNotification,
+  Wake,
+}
+}

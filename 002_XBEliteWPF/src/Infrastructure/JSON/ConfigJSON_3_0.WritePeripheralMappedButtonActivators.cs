@@ -1,0 +1,769 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using XBEliteWPF.Enums;
+using XBEliteWPF.Infrastructure.DataModelValidation.VirtualMapping;
+using XBEliteWPF.Infrastructure.JSON.reWASDConfigJSON_3_0;
+using XBEliteWPF.Infrastructure.KeyBindings;
+using XBEliteWPF.Infrastructure.KeyBindings.ActivatorXB;
+using XBEliteWPF.Infrastructure.KeyBindings.ControllerBindings;
+using XBEliteWPF.Infrastructure.KeyBindings.MacroBinding;
+using XBEliteWPF.Infrastructure.KeyBindings.ProfileBinding;
+using XBEliteWPF.Infrastructure.reWASDMapping;
+using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
+using XBEliteWPF.Infrastructure.reWASDMapping.Mice;
+using XBEliteWPF.Infrastructure.reWASDMapping.RewasduserCommands;
+using XBEliteWPF.localization;
+using XBEliteWPF.Utils.Extensions;
+using ActivatorType = XBEliteWPF.Enums.ActivatorType;
+using XBUtil = XBEliteWPF.Utils.XBUtil;
+
+namespace XBEliteWPF.Infrastructure.JSON {
+	public partial class ConfigJSON_3_0 {
+		#region WriteMappedButtonActivators
+
+        /// <summary>
+        /// Writes one mapping per configured press type of a single peripheral button into the
+        /// profile JSON, all sharing one single-button mask; when isShift is set, each mapping is
+        /// tied to the shift layer shiftNum and the layer's inheritance blocking is updated.
+        /// </summary>
+        private void WritePeripheralMappedButtonActivators(
+            ControllerFamily controllerFamily,
+            byte deviceIndex,
+            ControllerBinding binding, bool isShift,
+            ShiftModificatorNum shiftNum=ShiftModificatorNum.Shift1) {
+
+            // Every early return below leaves the profile as it was for this button, so nothing is
+            // written unless the JSON, the shift layer and the mask are all present.
+            var rewasdJson = JsonGet(false);
+            if (rewasdJson == null)
+                return;
+
+            ShiftShift shiftShift = null;
+            if (isShift) {
+                List<Shift> shiftList = JsonGetShiftList(ref rewasdJson, true);
+                if (shiftList == null)
+                    return;
+
+                // Shift ids in the JSON are one-based while ShiftModificatorNum is zero-based, so
+                // Shift1 maps to id 1 when the enum starts at zero. Find returns null when no
+                // layer has that id, and reading ShiftShift from it then throws before the null
+                // check below.
+                shiftShift = shiftList.Find((Shift x) => x.ShiftShift.Id == ((int)shiftNum + 1)).ShiftShift;
+                if (shiftShift==null)
+                    return;
+            }
+
+
+			var mappingList = JsonGetMappingList(ref rewasdJson, true);
+
+            var userCommandList = JsonGetUserCommandsList(ref rewasdJson,true);
+
+            // A zero result means this device and scan code have no mask yet; any nonzero id is
+            // reused so that every press type of the button shares one mask.
+            UInt32 maskId = GetSingleButtonMaskCounter(deviceIndex, binding.XBBinding.KeyScanCode);
+			if (maskId == 0U) {
+				// A new id is the count of known masks plus one, so with three masks already
+				// recorded the new one gets id 4; this stays unique only while ids are handed out
+				// in sequence without gaps.
+				maskId = (uint)(
+                    _maskItemConditionDictionary.Count + 1);
+				var maskList = JsonGetMaskList(ref rewasdJson, true);
+                if (!JsonAddPeripheralSingleButtonMask(controllerFamily,deviceIndex,ref maskList, maskId, binding.XBBinding.KeyScanCode))
+					return;
+			}
+
+			// Each entry is one press type of the same physical button, and each that survives the
+			// filters below adds its own mapping to mappingList.
+			foreach (var keyValuePair in binding.XBBinding.ActivatorXBBindingDictionary) {
+
+				// An entry with no macro steps, no direct mapping and no description has nothing
+				// to save.
+				if (keyValuePair.Value.MacroSequence.Count == 0 && !keyValuePair.Value.IsVirtualMappingPresent && !keyValuePair.Value.IsDescriptionPresent) {
+					continue;
+				}
+                // Single-activator sequences are not written by this method.
+                if (keyValuePair.Value.MacroSequence.IsSingleActivator)
+                    continue;
+
+
+                var mapping = new Mapping {
+                    Condition = new Condition {
+                        Mask = new ConditionMask {
+                            Id = maskId
+                        }
+                    }
+                };
+
+                if (isShift) {
+                    mapping.Condition.ShiftId = ((int)shiftNum+1);
+                }
+
+                if (keyValuePair.Value.MacroSequence.Count > 0) {
+					// Keys are fixed before the sequence type is read or any step is converted, so
+					// every later step sees the corrected sequence.
+					keyValuePair.Value.MacroSequence.FixMacroSequenceKeys();
+				}
+				// Without macro steps, a direct key mapping on long, double or triple is held
+				// until release, while every other case, user commands included, fires once. A
+				// macro sequence keeps its own type.
+				MacroSequenceType macroSequenceType = MacroSequenceType.Onetime;
+				if (keyValuePair.Value.MacroSequence.Count > 0) {
+					macroSequenceType = keyValuePair.Value.MacroSequence.MacroSequenceType;
+				}
+				else {
+					var keyScanCodeV2 = keyValuePair.Value.MappedKey as KeyScanCodeV2;
+                    if (keyScanCodeV2 != null && keyScanCodeV2!= KeyScanCodeV2.NoMap) {
+						if (keyValuePair.Value.MacroSequence.ActivatorType == ActivatorType.Long ||
+                            keyValuePair.Value.MacroSequence.ActivatorType == ActivatorType.Double ||
+                            keyValuePair.Value.MacroSequence.ActivatorType == ActivatorType.Triple) {
+							macroSequenceType = MacroSequenceType.HoldUntilRelease;
+						}
+						else {
+							macroSequenceType = MacroSequenceType.Onetime;
+						}
+					}
+
+					// User commands always fire once, even on long, double or triple, because this
+					// check comes after the scan-code branch and overrides it.
+					if (keyValuePair.Value.MappedKey is BaseRewasdUserCommand) {
+						macroSequenceType = MacroSequenceType.Onetime;
+					}
+
+				}
+				// Only long, double, triple, start and release produce a mapping; any other
+				// activator type is skipped.
+				switch (keyValuePair.Value.MacroSequence.ActivatorType) {
+					case ActivatorType.Long:
+						mapping.Condition.Mask.Activator = new reWASDConfigJSON_3_0.Activator() {
+                            Type = reWASDConfigJSON_3_0.ActivatorType.Long
+                        };
+						break;
+
+					case ActivatorType.Double:
+						mapping.Condition.Mask.Activator = new reWASDConfigJSON_3_0.Activator() {
+							Type = reWASDConfigJSON_3_0.ActivatorType.Double
+						};
+						break;
+
+					case ActivatorType.Triple:
+						mapping.Condition.Mask.Activator = new reWASDConfigJSON_3_0.Activator() {
+							Type = reWASDConfigJSON_3_0.ActivatorType.Triple
+						};
+						break;
+
+					// Start and release are skipped when they run a one-time macro or carry the
+					// turbo flag.
+					case ActivatorType.Start:
+						if ((keyValuePair.Value.MacroSequence.Count > 0 && keyValuePair.Value.MacroSequence.MacroSequenceType ==
+						     MacroSequenceType.Onetime) || keyValuePair.Value.turboFlagForCompiler) {
+							continue;
+						}
+						mapping.Condition.Mask.Activator = new reWASDConfigJSON_3_0.Activator() {
+							Type = reWASDConfigJSON_3_0.ActivatorType.Start
+						};
+						break;
+
+					case ActivatorType.Release:
+						if ((keyValuePair.Value.MacroSequence.Count > 0 && keyValuePair.Value.MacroSequence.MacroSequenceType ==
+						     MacroSequenceType.Onetime) || keyValuePair.Value.turboFlagForCompiler) {
+							continue;
+						}
+						mapping.Condition.Mask.Activator = new reWASDConfigJSON_3_0.Activator {
+							Type = reWASDConfigJSON_3_0.ActivatorType.Release
+						};
+						break;
+
+					default:
+						continue;
+				}
+
+				if (mapping.Condition.Mask.Activator != null) {
+					if (!string.IsNullOrEmpty(keyValuePair.Value.Description)) {
+						mapping.Description = keyValuePair.Value.Description;
+					}
+
+					// Long, double and triple go through ConvertMacroSequenceType, which can
+					// reject the combination and drop the entry. Start and release use
+					// ConvertMacroSequenceTypeActivator, which always yields a mode.
+					if (keyValuePair.Value.MacroSequence.ActivatorType == ActivatorType.Long || keyValuePair.Value.MacroSequence.ActivatorType == ActivatorType.Double || keyValuePair.Value.MacroSequence.ActivatorType == ActivatorType.Triple) {
+
+						Mode writeMode;
+
+						if (!ConvertMacroSequenceType(keyValuePair.Value.MacroSequence.ActivatorType, macroSequenceType, out writeMode, keyValuePair.Value.turboFlagForCompiler, keyValuePair.Value.toggleFlagForCompiler, keyValuePair.Value.MacroSequence.RepeatCount)) {
+							continue;
+						}
+
+						mapping.Condition.Mask.Activator.Mode = writeMode;
+
+						// A one-time mode also sets the expert flag in the activator params.
+						if (mapping.Condition.Mask.Activator.Mode ==
+						    Mode.Onetime) {
+							if (mapping.Condition.Mask.Activator.Params == null) {
+								mapping.Condition.Mask.Activator.Params = new ActivatorParams();
+							}
+
+							mapping.Condition.Mask.Activator.Params.expert = true;
+						}
+					}
+					else {
+
+						var writeMode = ConvertMacroSequenceTypeActivator(keyValuePair.Value.MacroSequence.ActivatorType, macroSequenceType, keyValuePair.Value.turboFlagForCompiler, keyValuePair.Value.toggleFlagForCompiler, keyValuePair.Value.MacroSequence.RepeatCount);
+
+						switch (keyValuePair.Value.MacroSequence.ActivatorType) {
+							case ActivatorType.Start:
+							case ActivatorType.Release:
+								mapping.Condition.Mask.Activator.Mode = writeMode;
+								if (writeMode == Mode.Onetime) {
+									if (mapping.Condition.Mask.Activator.Params == null) {
+										mapping.Condition.Mask.Activator.Params = new ActivatorParams();
+									}
+
+									mapping.Condition.Mask.Activator.Params.expert = true;
+								}
+
+								break;
+
+							default:
+								continue;
+						}
+					}
+
+					// Repeat count and interval apply only to plain one-time sequences; turbo
+					// keeps its own delay, and toggle writes neither.
+					if (!keyValuePair.Value.turboFlagForCompiler && !keyValuePair.Value.toggleFlagForCompiler) {
+
+						if (keyValuePair.Value.MacroSequence.IsOnetime && keyValuePair.Value.MacroSequence.RepeatCount > 1) {
+							if (mapping.Condition.Mask.Activator.Params == null) {
+								mapping.Condition.Mask.Activator.Params = new ActivatorParams();
+							}
+
+							// Times is capped at 9999 and only written when the count is above
+							// one, so a single run leaves the field unset.
+							mapping.Condition.Mask.Activator.Params.times = keyValuePair.Value.MacroSequence.RepeatCount <= 9999 ? keyValuePair.Value.MacroSequence.RepeatCount : 9999;
+						}
+
+						if (keyValuePair.Value.MacroSequence.IsOnetime && keyValuePair.Value.MacroSequence.RepeatInterval > 0) {
+							if (mapping.Condition.Mask.Activator.Params == null) {
+								mapping.Condition.Mask.Activator.Params = new ActivatorParams();
+							}
+
+							if (keyValuePair.Value.MacroSequence.RepeatInterval <= 2550) {
+								// Pauses are stored in tens of milliseconds, so 1500 ms becomes
+								// 150. Anything above 2550 ms is clamped to 255, the largest value
+								// the step can hold.
+								var pause = keyValuePair.Value.MacroSequence.RepeatInterval / 10;
+								mapping.Condition.Mask.Activator.Params.pause = pause;
+							}
+							else {
+								mapping.Condition.Mask.Activator.Params.pause = 255;
+							}
+						}
+					}
+					else if (keyValuePair.Value.turboFlagForCompiler && (keyValuePair.Value.TurboDelay >0 && keyValuePair.Value.TurboDelay <=2550)) {
+
+						if (mapping.Condition.Mask.Activator.Params == null) {
+							mapping.Condition.Mask.Activator.Params = new ActivatorParams();
+						}
+
+						// The turbo delay uses the same tens-of-milliseconds unit and is written
+						// only for 1 to 2550 ms; values outside that range leave pause unset.
+						var pause = keyValuePair.Value.TurboDelay / 10;
+						mapping.Condition.Mask.Activator.Params.pause = pause;
+					}
+					
+					if (keyValuePair.Value.MacroSequence.Count != 0 || !keyValuePair.Value.IsVirtualMappingPresent ||
+					    keyValuePair.Value.MappedKey == KeyScanCodeV2.NoInheritance) {
+						if (keyValuePair.Value.MacroSequence.Count <= 0 || !keyValuePair.Value.MacroSequence.IsHoldUntilRelease) {
+							// A key delay of exactly 10 ms is never written, which appears to be
+							// the default. Values from 0 to 500 ms are stored in tens of
+							// milliseconds, so 250 becomes 25. Hold-until-release macros skip the
+							// delay entirely.
+							if (keyValuePair.Value.MacroSequence.KeyDelay >= 0 && keyValuePair.Value.MacroSequence.KeyDelay <= 500 && keyValuePair.Value.MacroSequence.KeyDelay != 10) {
+								if (mapping.Condition.Mask.Activator.Params == null) {
+									mapping.Condition.Mask.Activator.Params = new ActivatorParams();
+								}
+
+								var num3 = keyValuePair.Value.MacroSequence.KeyDelay / 10;
+								mapping.Condition.Mask.Activator.Params.delay = num3;
+							}
+						}
+					}
+
+					// The list is created up front so the direct-mapping and step code below can
+					// Add without null checks. An empty list is reset to null before saving.
+					if (keyValuePair.Value.MacroSequence.Count > 0 || (keyValuePair.Value.MacroSequence.Count == 0 && keyValuePair.Value.IsVirtualMappingPresent)) {
+						if (mapping.Macros == null) {
+							mapping.Macros = new List<RewasdJso>();
+						}
+					}
+
+					if (keyValuePair.Value.MacroSequence.Count == 0 && keyValuePair.Value.IsVirtualMappingPresent) {
+						// NoInheritance adds no macro; it records the mask on the shift layer as
+						// one the layer does not inherit. Outside a shift layer, shiftShift is
+						// null, and the method returns, so no further press types of this button
+						// are written.
+						if (keyValuePair.Value.MappedKey == KeyScanCodeV2.NoInheritance) {
+							if (shiftShift == null)
+								return;
+
+							shiftShift.UnheritableMasks ??= new List<long>();
+							shiftShift.UnheritableMasks.Add(maskId);
+						}
+						else if (keyValuePair.Value.MappedKey is KeyScanCodeV2 && KeyScanCodeV2.IsValid((KeyScanCodeV2)keyValuePair.Value.MappedKey)) {
+							var nr2 = KeyScanCodeV2.GetIndex((KeyScanCodeV2)keyValuePair.Value.MappedKey);
+							if (keyValuePair.Value.MappedKey.IsGamepad) {
+								var gamepadButtonByKeyScanCode = KeyScanCodeV2.FindGamepadButtonByKeyScanCode((KeyScanCodeV2)keyValuePair.Value.MappedKey);
+								if (gamepadButtonByKeyScanCode != GamepadButton.BTN_EMPTY && GamepadButtonDescription.FindGamepadButtonDescriptionByGamepadButton(gamepadButtonByKeyScanCode) != null) {
+									var rewasdJso12 = new RewasdJso();
+									rewasdJso12.Gamepad ??= new Gamepad();
+									// A one-time press leaves Action unset, while a held mapping
+									// writes an explicit down now and an up after it.
+									if (macroSequenceType != MacroSequenceType.Onetime) {
+										rewasdJso12.Gamepad.Action = reWASDConfigJSON_3_0.Action.Down;
+									}
+
+									rewasdJso12.Gamepad.Id = 1L;
+									rewasdJso12.Gamepad.ButtonId = (int)gamepadButtonByKeyScanCode;
+                                    if (gamepadButtonByKeyScanCode.IsAnyStickDirection()) {
+                                        // Stick directions are written at full deflection, 32767,
+                                        // as an absolute value.
+                                        rewasdJso12.Gamepad.Value = 32767;
+                                        rewasdJso12.Gamepad.Absolute = true;
+                                    }
+
+                                    if (gamepadButtonByKeyScanCode.IsTouchpadSwipeOrZoom()) {
+                                        // Touchpad swipes and zooms are not written for start or
+                                        // release, and the whole entry is dropped.
+                                        if (keyValuePair.Value.MacroSequence.ActivatorType == ActivatorType.Start || keyValuePair.Value.MacroSequence.ActivatorType == ActivatorType.Release) {
+                                            continue;
+                                        }
+
+                                        rewasdJso12.Gamepad.Value = 25;
+                                    }
+
+                                    var gamepadButtonDescription11 = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButtonByKeyScanCode);
+									if (!string.IsNullOrEmpty(gamepadButtonDescription11)) {
+										rewasdJso12.Gamepad.Description = gamepadButtonDescription11;
+									}
+
+									mapping.Macros.Add(rewasdJso12);
+									if (macroSequenceType != MacroSequenceType.Onetime) {
+										var rewasdJso13 = new RewasdJso();
+										rewasdJso13.Gamepad ??= new Gamepad();
+										rewasdJso13.Gamepad.Id = 1L;
+										rewasdJso13.Gamepad.ButtonId = (int)gamepadButtonByKeyScanCode;
+										rewasdJso13.Gamepad.Action = reWASDConfigJSON_3_0.Action.Up;
+										if (!string.IsNullOrEmpty(gamepadButtonDescription11)) {
+											rewasdJso13.Gamepad.Description = gamepadButtonDescription11;
+										}
+
+										mapping.Macros.Add(rewasdJso13);
+									}
+								}
+							}
+
+							if (keyValuePair.Value.MappedKey.IsKeyboard || keyValuePair.Value.MappedKey.IsMouse) {
+								var rewasdJso14 = new RewasdJso();
+								if (keyValuePair.Value.MappedKey.IsKeyboard) {
+									rewasdJso14.Keyboard ??= new MacroKeyboard();
+									if (macroSequenceType != MacroSequenceType.Onetime) {
+										rewasdJso14.Keyboard.Action = reWASDConfigJSON_3_0.Action.Down;
+									}
+
+									rewasdJso14.Keyboard.ButtonId = nr2;
+									rewasdJso14.Keyboard.Description = KeyScanCodeV2.SCAN_CODE_TABLE[nr2].Description;
+								}
+
+								if (keyValuePair.Value.MappedKey.IsMouse) {
+									rewasdJso14.Mouse ??= new MacroMouse();
+									if (keyValuePair.Value.MappedKey.IsMouseDigital) {
+										if (macroSequenceType != MacroSequenceType.Onetime) {
+											rewasdJso14.Mouse.Action = reWASDConfigJSON_3_0.Action.Down;
+										}
+
+										// Mouse buttons are numbered from one, counting from
+										// scan-code index 248, so index 248 becomes button 1.
+										rewasdJso14.Mouse.ButtonId = nr2 - 248 + 1;
+									}
+
+									if (keyValuePair.Value.MappedKey.IsMouseDirection && GetMouseDirection(keyValuePair.Value.MappedKey.Description, out var direction)) {
+										rewasdJso14.Mouse.Direction = direction;
+									}
+
+									if (keyValuePair.Value.MappedKey.IsMouseWheel && GetMouseWheelDirection(keyValuePair.Value.MappedKey.Description, out var direction2)) {
+										rewasdJso14.Mouse.Wheel = direction2;
+									}
+								}
+
+								mapping.Macros.Add(rewasdJso14);
+								if (macroSequenceType != MacroSequenceType.Onetime) {
+									var rewasdJso15 = new RewasdJso();
+									if (keyValuePair.Value.MappedKey.IsKeyboard) {
+										rewasdJso15.Keyboard ??= new MacroKeyboard();
+										rewasdJso15.Keyboard.Action = reWASDConfigJSON_3_0.Action.Up;
+										rewasdJso15.Keyboard.ButtonId = nr2;
+										rewasdJso15.Keyboard.Description = KeyScanCodeV2.SCAN_CODE_TABLE[nr2].Description;
+									}
+
+									if (keyValuePair.Value.MappedKey.IsMouse) {
+										rewasdJso15.Mouse ??= new MacroMouse();
+										if (keyValuePair.Value.MappedKey.IsMouseDigital) {
+											rewasdJso15.Mouse.Action = reWASDConfigJSON_3_0.Action.Up;
+											rewasdJso15.Mouse.ButtonId = nr2 - 248 + 1;
+										}
+
+										if (keyValuePair.Value.MappedKey.IsMouseDirection && GetMouseDirection(keyValuePair.Value.MappedKey.Description, out var direction3)) {
+											rewasdJso15.Mouse.Direction = direction3;
+										}
+
+										if (keyValuePair.Value.MappedKey.IsMouseWheel && GetMouseWheelDirection(keyValuePair.Value.MappedKey.Description, out var direction4)) {
+											rewasdJso15.Mouse.Wheel = direction4;
+										}
+									}
+
+									mapping.Macros.Add(rewasdJso15);
+								}
+							}
+						}
+						else if (keyValuePair.Value.MappedKey is BaseRewasdUserCommand && userCommandList != null) {
+							// A zero id means the command could not be resolved, and no step is
+							// added.
+							var userCommandId = GetUserCommandId(ref rewasdJson, (BaseRewasdUserCommand)keyValuePair.Value.MappedKey, true);
+							if (userCommandId != 0L) {
+								var rewasdJso16 = new RewasdJso();
+								rewasdJso16.UserCommand ??= new UserCommand();
+								rewasdJso16.UserCommand.Id = userCommandId;
+								mapping.Macros.Add(rewasdJso16);
+							}
+						}
+					}
+
+					var flag18 = false;
+					for (var index = 0; index < keyValuePair.Value.MacroSequence.Count; index++) {
+						if (keyValuePair.Value.MacroSequence[index].IsTouchSwipe) {
+							var macroTouchSwipe = (MacroTouchSwipe)keyValuePair.Value.MacroSequence[index];
+							if (macroTouchSwipe.GamepadButton.IsTouchpadSwipe() && macroTouchSwipe.Duration > 0U) {
+								var rewasdJso17 = new RewasdJso();
+								rewasdJso17.Gamepad ??= new Gamepad();
+								var gamepadButton2 = macroTouchSwipe.GamepadButton;
+								// Gamepad ids in macro steps are one-based, while the step's
+								// GamepadIndex is zero-based.
+								rewasdJso17.Gamepad.Id = macroTouchSwipe.GamepadIndex + 1;
+								rewasdJso17.Gamepad.ButtonId = (int)gamepadButton2;
+								// Swipe and zoom durations are stored in tens of milliseconds, and
+								// steps with zero duration are dropped.
+								var num5 = macroTouchSwipe.Duration / 10U;
+								rewasdJso17.Gamepad.Value = num5;
+								var gamepadButtonDescription12 = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButton2);
+								if (gamepadButtonDescription12 != "") {
+									rewasdJso17.Gamepad.Description = gamepadButtonDescription12;
+								}
+
+								mapping.Macros.Add(rewasdJso17);
+							}
+						}
+
+						if (keyValuePair.Value.MacroSequence[index].IsTouchZoom) {
+							var macroTouchZoom = (MacroTouchZoom)keyValuePair.Value.MacroSequence[index];
+							if (macroTouchZoom.GamepadButton.IsTouchpadZoom() && macroTouchZoom.Duration > 0U) {
+								var rewasdJso18 = new RewasdJso();
+								rewasdJso18.Gamepad ??= new Gamepad();
+								var gamepadButton3 = macroTouchZoom.GamepadButton;
+								rewasdJso18.Gamepad.Id = macroTouchZoom.GamepadIndex + 1;
+								rewasdJso18.Gamepad.ButtonId = (int)gamepadButton3;
+								var num7 = macroTouchZoom.Duration / 10U;
+								rewasdJso18.Gamepad.Value = num7;
+								var gamepadButtonDescription13 = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButton3);
+								if (gamepadButtonDescription13 != "") {
+									rewasdJso18.Gamepad.Description = gamepadButtonDescription13;
+								}
+
+								mapping.Macros.Add(rewasdJso18);
+							}
+						}
+
+						if (keyValuePair.Value.MacroSequence[index].IsGamepadStick) {
+							var macroGamepadStick = (MacroGamepadStick)keyValuePair.Value.MacroSequence[index];
+                            if (macroGamepadStick.GamepadButtonDescription.Button.IsAnyStickDirection()) {
+                                var rewasdJso21 = new RewasdJso();
+                                rewasdJso21.Gamepad ??= new Gamepad();
+                                var deflectionPercentage = macroGamepadStick.DeflectionPercentage;
+                                var gamepadButton4 = macroGamepadStick.GamepadButtonDescription.Button;
+                                // A negative deflection flips to the opposite stick direction at
+                                // the same magnitude, so -50 % right becomes 50 % left. 50 % then
+                                // scales to 32767 * 50 / 100 = 16383.
+                                if (deflectionPercentage < 0) {
+                                    deflectionPercentage = Math.Abs(deflectionPercentage);
+                                    gamepadButton4 = gamepadButton4.RevertStickAxis();
+                                }
+
+                                rewasdJso21.Gamepad.Id = macroGamepadStick.GamepadIndex + 1;
+                                rewasdJso21.Gamepad.ButtonId = (int)gamepadButton4;
+                                rewasdJso21.Gamepad.Value = 32767 * deflectionPercentage / 100;
+                                rewasdJso21.Gamepad.Absolute = true;
+                                if (macroGamepadStick.Relative) {
+                                    rewasdJso21.Gamepad.Absolute = false;
+                                }
+
+                                var gamepadButtonDescription14 = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButton4);
+                                if (gamepadButtonDescription14 != "") {
+                                    rewasdJso21.Gamepad.Description = gamepadButtonDescription14;
+                                }
+
+                                mapping.Macros.Add(rewasdJso21);
+                            }
+						}
+
+						// flag18 allows only the first stick-compensation step, and only in
+						// one-time sequences, so any later compensation steps are ignored.
+						if (keyValuePair.Value.MacroSequence[index].IsGamepadStickCompensation &&
+                            keyValuePair.Value.MacroSequence.MacroSequenceType == MacroSequenceType.Onetime &&
+                            !flag18) {
+							var macroGamepadStickCompensation = (MacroGamepadStickCompensation)keyValuePair.Value.MacroSequence[index];
+							if (macroGamepadStickCompensation.LeftStickX != 0) {
+								mapping.Macros.Add(CreateVirtualStickCompensation(macroGamepadStickCompensation.GamepadIndex, GamepadButton.BTN_LEFT_THUMBSTICK_RIGHT, macroGamepadStickCompensation.LeftStickX));
+							}
+
+							if (macroGamepadStickCompensation.LeftStickY != 0) {
+								mapping.Macros.Add(CreateVirtualStickCompensation(macroGamepadStickCompensation.GamepadIndex, GamepadButton.BTN_LEFT_THUMBSTICK_UP, macroGamepadStickCompensation.LeftStickY));
+							}
+
+							if (macroGamepadStickCompensation.RightStickX != 0) {
+								mapping.Macros.Add(CreateVirtualStickCompensation(macroGamepadStickCompensation.GamepadIndex, GamepadButton.BTN_RIGHT_THUMBSTICK_RIGHT, macroGamepadStickCompensation.RightStickX));
+							}
+
+							if (macroGamepadStickCompensation.RightStickY != 0) {
+								mapping.Macros.Add(CreateVirtualStickCompensation(macroGamepadStickCompensation.GamepadIndex, GamepadButton.BTN_RIGHT_THUMBSTICK_UP, macroGamepadStickCompensation.RightStickY));
+							}
+
+							flag18 = true;
+						}
+
+						if (keyValuePair.Value.MacroSequence[index].IsGamepadBinding) {
+							var macroGamepadBinding = (MacroGamepadBinding)keyValuePair.Value.MacroSequence[index];
+							var rewasdJso22 = new RewasdJso();
+							rewasdJso22.Gamepad ??= new Gamepad();
+							rewasdJso22.Gamepad.Id = macroGamepadBinding.GamepadIndex + 1;
+							rewasdJso22.Gamepad.ButtonId = (int)macroGamepadBinding.GamepadButtonDescription.Button;
+							var gamepadButtonDescription15 = XBUtil.XBUtils.GetGamepadButtonDescription(macroGamepadBinding.GamepadButtonDescription.Button);
+							if (gamepadButtonDescription15 != "") {
+								rewasdJso22.Gamepad.Description = gamepadButtonDescription15;
+							}
+
+							// Down, single-down and up are written only for non-one-time
+							// sequences; one-time steps leave Action unset.
+							if (macroSequenceType != MacroSequenceType.Onetime) {
+								if (macroGamepadBinding.MacroKeyType == MacroKeyType.AllDown) {
+									rewasdJso22.Gamepad.Action = reWASDConfigJSON_3_0.Action.Down;
+								}
+								else if (macroGamepadBinding.MacroKeyType == MacroKeyType.SingleDown) {
+									rewasdJso22.Gamepad.Action = reWASDConfigJSON_3_0.Action.SingleDown;
+								}
+								else if (macroGamepadBinding.MacroKeyType == MacroKeyType.Up) {
+									rewasdJso22.Gamepad.Action = reWASDConfigJSON_3_0.Action.Up;
+								}
+							}
+
+							mapping.Macros.Add(rewasdJso22);
+						}
+
+						if (keyValuePair.Value.MacroSequence[index].IsKeyBinding) {
+							var macroKeyBinding = (MacroKeyBinding)keyValuePair.Value.MacroSequence[index];
+							if (KeyScanCodeV2.IsValid(macroKeyBinding.KeyScanCode)) {
+								var nr3 = KeyScanCodeV2.GetIndex(macroKeyBinding.KeyScanCode);
+								if (macroKeyBinding.KeyScanCode != KeyScanCodeV2.NoInheritance) {
+									if (macroKeyBinding.KeyScanCode.IsGamepad) {
+										var gamepadButtonByKeyScanCode2 = KeyScanCodeV2.FindGamepadButtonByKeyScanCode(macroKeyBinding.KeyScanCode);
+										if (gamepadButtonByKeyScanCode2 != GamepadButton.BTN_EMPTY && GamepadButtonDescription.FindGamepadButtonDescriptionByGamepadButton(gamepadButtonByKeyScanCode2) != null) {
+											var rewasdJso24 = new RewasdJso();
+											rewasdJso24.Gamepad ??= new Gamepad();
+											rewasdJso24.Gamepad.Id = 1L;
+											rewasdJso24.Gamepad.ButtonId = (int)gamepadButtonByKeyScanCode2;
+                                            if (gamepadButtonByKeyScanCode2.IsAnyStickDirection()) {
+                                                rewasdJso24.Gamepad.Value = 32767;
+                                                rewasdJso24.Gamepad.Absolute = true;
+                                            }
+
+                                            if (gamepadButtonByKeyScanCode2.IsTouchpadSwipeOrZoom()) {
+                                                rewasdJso24.Gamepad.Value = 25;
+                                            }
+
+                                            var gamepadButtonDescription16 = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButtonByKeyScanCode2);
+											if (!string.IsNullOrEmpty(gamepadButtonDescription16)) {
+												rewasdJso24.Gamepad.Description = gamepadButtonDescription16;
+											}
+
+											if (macroSequenceType != MacroSequenceType.Onetime) {
+												if (macroKeyBinding.MacroKeyType == MacroKeyType.AllDown) {
+													rewasdJso24.Gamepad.Action = reWASDConfigJSON_3_0.Action.Down;
+												}
+												else if (macroKeyBinding.MacroKeyType == MacroKeyType.SingleDown) {
+													rewasdJso24.Gamepad.Action = reWASDConfigJSON_3_0.Action.SingleDown;
+												}
+												else if (macroKeyBinding.MacroKeyType == MacroKeyType.Up) {
+													rewasdJso24.Gamepad.Action = reWASDConfigJSON_3_0.Action.Up;
+												}
+											}
+
+											mapping.Macros.Add(rewasdJso24);
+										}
+									}
+
+									if (macroKeyBinding.KeyScanCode.IsKeyboard || macroKeyBinding.KeyScanCode.IsMouse) {
+										var rewasdJso25 = new RewasdJso();
+										if (macroKeyBinding.KeyScanCode.IsKeyboard) {
+											rewasdJso25.Keyboard ??= new MacroKeyboard();
+											rewasdJso25.Keyboard.ButtonId = nr3;
+											rewasdJso25.Keyboard.Description = KeyScanCodeV2.SCAN_CODE_TABLE[nr3].Description;
+											if (macroSequenceType != MacroSequenceType.Onetime) {
+												if (macroKeyBinding.MacroKeyType == MacroKeyType.AllDown) {
+													rewasdJso25.Keyboard.Action = reWASDConfigJSON_3_0.Action.Down;
+												}
+												else if (macroKeyBinding.MacroKeyType == MacroKeyType.SingleDown) {
+													rewasdJso25.Keyboard.Action = reWASDConfigJSON_3_0.Action.SingleDown;
+												}
+												else if (macroKeyBinding.MacroKeyType == MacroKeyType.Up) {
+													rewasdJso25.Keyboard.Action = reWASDConfigJSON_3_0.Action.Up;
+												}
+											}
+										}
+
+										if (macroKeyBinding.KeyScanCode.IsMouse) {
+											rewasdJso25.Mouse ??= new MacroMouse();
+											if (macroKeyBinding.KeyScanCode.IsMouseDigital) {
+												rewasdJso25.Mouse.ButtonId = nr3 - 248 + 1;
+												if (macroSequenceType != MacroSequenceType.Onetime) {
+													if (macroKeyBinding.MacroKeyType == MacroKeyType.AllDown) {
+														rewasdJso25.Mouse.Action = reWASDConfigJSON_3_0.Action.Down;
+													}
+													else if (macroKeyBinding.MacroKeyType == MacroKeyType.SingleDown) {
+														rewasdJso25.Mouse.Action = reWASDConfigJSON_3_0.Action.SingleDown;
+													}
+													else if (macroKeyBinding.MacroKeyType == MacroKeyType.Up) {
+														rewasdJso25.Mouse.Action = reWASDConfigJSON_3_0.Action.Up;
+													}
+												}
+											}
+
+											if (macroKeyBinding.KeyScanCode.IsMouseDirection && GetMouseDirection(macroKeyBinding.KeyScanCode.Description, out var direction5)) {
+												rewasdJso25.Mouse.Direction = direction5;
+											}
+
+											if (macroKeyBinding.KeyScanCode.IsMouseWheel && GetMouseWheelDirection(macroKeyBinding.KeyScanCode.Description, out var direction6)) {
+												rewasdJso25.Mouse.Wheel = direction6;
+											}
+										}
+
+										mapping.Macros.Add(rewasdJso25);
+									}
+								}
+							}
+						}
+
+						if (keyValuePair.Value.MacroSequence[index].IsPause) {
+							var rewasdJso26 = new RewasdJso();
+							rewasdJso26.Pause ??= new Pause();
+							var macroPause = (MacroPause)keyValuePair.Value.MacroSequence[index];
+							if (macroPause.Duration > 0U) {
+								var num12 = macroPause.Duration / 10U;
+								rewasdJso26.Pause.Value = num12;
+								// Back-to-back pauses merge into the last step, so 100 ms then 200
+								// ms become one pause of 30. If the earlier pause was skipped for
+								// zero duration, the last step may not be a pause, and the
+								// duration is then lost.
+								if (index > 0 && keyValuePair.Value.MacroSequence[index - 1].IsPause) {
+									var pause = mapping.Macros[mapping.Macros.Count - 1].Pause;
+									if (pause != null) {
+										var num13 = Convert.ToUInt32(pause.Value);
+										num13 += num12;
+										pause.Value = num13;
+									}
+								}
+								else {
+									mapping.Macros.Add(rewasdJso26);
+								}
+							}
+						}
+
+						if (keyValuePair.Value.MacroSequence[index].IsBreak) {
+							// In sequences that are neither one-time nor repeat, a break step ends
+							// the conversion, and no later steps are written.
+							if (keyValuePair.Value.MacroSequence.MacroSequenceType != MacroSequenceType.Onetime && keyValuePair.Value.MacroSequence.MacroSequenceType != MacroSequenceType.Repeat) {
+								break;
+							}
+
+							var rewasdJso27 = new RewasdJso();
+							rewasdJso27.Break ??= new Break();
+
+							mapping.Macros.Add(rewasdJso27);
+						}
+
+						// A rumble in the first step is skipped when the entry itself is flagged
+						// as a rumble, while rumbles in later steps are always written.
+						if ((index == 0 && !keyValuePair.Value.IsRumble && keyValuePair.Value.MacroSequence[0].IsRumble) || (index > 0 && keyValuePair.Value.MacroSequence[index].IsRumble)) {
+							var rewasdJso28 = new RewasdJso();
+							var rewasdJso29 = new Rumble();
+							// Dynamic is used here so one path can read Duration and the amplitude
+							// fields whatever the concrete rumble type.
+							dynamic rumble = keyValuePair.Value.MacroSequence[index];
+							if (rumble.Duration > 0U) {
+								var num14 = rumble.Duration / 10U;
+								// Duration is stored in tens of milliseconds and capped at 255, so
+								// 4000 ms is stored as 255. Amplitudes are written only in the
+								// range 1 to 100.
+								if (num14 > 255U) {
+									num14 = 255U;
+								}
+
+								if (num14 > 0U) {
+									rewasdJso29.Duration = num14;
+								}
+
+								if (rumble.TriggerLeft > 0 && rumble.TriggerLeft <= 100) {
+									rewasdJso29.Amplitude ??= new Amplitude();
+									rewasdJso29.Amplitude.Trigger ??= new Trigger();
+									rewasdJso29.Amplitude.Trigger.Left = rumble.TriggerLeft;
+								}
+
+								if (rumble.TriggerRight > 0 && rumble.TriggerRight <= 100) {
+									rewasdJso29.Amplitude ??= new Amplitude();
+									rewasdJso29.Amplitude.Trigger ??= new Trigger();
+									rewasdJso29.Amplitude.Trigger.Right = rumble.TriggerRight;
+								}
+
+								if (rumble.MotorLeft > 0 && rumble.MotorLeft <= 100) {
+									rewasdJso29.Amplitude ??= new Amplitude();
+									rewasdJso29.Amplitude.Motor ??= new Motor();
+									rewasdJso29.Amplitude.Motor.Left = rumble.MotorLeft;
+								}
+
+								if (rumble.MotorRight > 0 && rumble.MotorRight <= 100) {
+									rewasdJso29.Amplitude ??= new Amplitude();
+									rewasdJso29.Amplitude.Motor ??= new Motor();
+									rewasdJso29.Amplitude.Motor.Right = rumble.MotorRight;
+								}
+
+								rewasdJso28.Rumble = rewasdJso29;
+								mapping.Macros.Add(rewasdJso28);
+							}
+						}
+					}
+
+					// An empty macro list is reset to null so the saved mapping carries no empty
+					// macros array.
+					if (mapping.Macros != null && mapping.Macros.Count == 0) {
+						mapping.Macros = null;
+					}
+
+					mappingList.Add(mapping);
+				}
+			}
+
+		
+		}
+
+ 
+		#endregion
+	}
+}
