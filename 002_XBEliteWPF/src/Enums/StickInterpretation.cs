@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using DiscSoft.NET.Common.Utils.Attributes;
+using JalraLia.NET.Common.Utils.Attributes;
 
 namespace XBEliteWPF.Enums
 {

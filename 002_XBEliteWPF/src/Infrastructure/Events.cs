@@ -1,4 +1,4 @@
-using DiscSoft.NET.Common.Utils.Clases;
+using JalraLia.NET.Common.Utils.Clases;
 using Prism.Events;
 
 namespace XBEliteWPF.Infrastructure

@@ -1,6 +1,6 @@
 using System.ComponentModel;
-using DiscSoft.NET.Common.Utils.Attributes;
-using DiscSoft.NET.Common.Utils.ExtensionMethods;
+using JalraLia.NET.Common.Utils.Attributes;
+using JalraLia.NET.Common.Utils.ExtensionMethods;
 
 namespace XBEliteWPF.Infrastructure
 {

@@ -1,4 +1,4 @@
-using DiscSoft.NET.Common.Localization;
+using JalraLia.NET.Common.Localization;
 using XBEliteWPF.Enums;
 using XBEliteWPF.ViewModels.Base;
 
@@ -18,6 +18,7 @@ namespace XBEliteWPF.Infrastructure
         private uint _initialDeflection;
         private uint _initialDeflectionY;
         private uint _maxDeflection;
+        private uint _maxDeflectionY;
         private uint _initialSpeed;
         private uint _initialSpeedY;
         private uint _acceleration;
@@ -101,10 +102,10 @@ namespace XBEliteWPF.Infrastructure
 
         public uint MaxDeflectionY
         {
-            get => this._maxDeflection;
+            get => this._maxDeflectionY;
             set
             {
-                SetProperty(ref _maxDeflection, value);
+                SetProperty(ref _maxDeflectionY, value);
             }
         }
 
@@ -197,6 +198,7 @@ namespace XBEliteWPF.Infrastructure
             _initialDeflection = 7000;
             _initialDeflectionY = 7000;
             _maxDeflection = 32768;
+            _maxDeflectionY = 32768;
             _initialSpeed = 8;
             _initialSpeedY = 8;
             _acceleration = 1;
@@ -211,7 +213,7 @@ namespace XBEliteWPF.Infrastructure
         /// </summary>
         public bool IsVirtualStickSettingsNonDefault()
         {
-            if(_initialDeflection != 7000 || _initialDeflectionY != 7000 || _maxDeflection != 32768 || _initialSpeed != 8 || _initialSpeedY != 8 || _acceleration != 1 || _accelerationY != 1 || _multiplierX != 1 || _multiplierY != 1)
+            if(_initialDeflection != 7000 || _initialDeflectionY != 7000 || _maxDeflection != 32768 || _maxDeflectionY != 32768 || _initialSpeed != 8 || _initialSpeedY != 8 || _acceleration != 1 || _accelerationY != 1 || _multiplierX != 1 || _multiplierY != 1)
             {
                 return true;
             }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using DiscSoft.NET.Common.Utils;
+using JalraLia.NET.Common.Utils;
 using XBEliteWPF.DataModels.ControllerProfileInfo;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Features;

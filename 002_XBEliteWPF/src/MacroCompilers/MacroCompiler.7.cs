@@ -1,4 +1,4 @@
-using DiscSoft.NET.Common.Utils;
+using JalraLia.NET.Common.Utils;
 using BelsaZo;
 using DiscSoftWASDAPIClientDotNet;
 using System;

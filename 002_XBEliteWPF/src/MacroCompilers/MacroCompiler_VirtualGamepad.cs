@@ -1,5 +1,5 @@
 using System;
-using DiscSoft.NET.Common.Utils;
+using JalraLia.NET.Common.Utils;
 using System.Collections.Generic;
 using System.Linq;
 using XBEliteWPF.Enums;
@@ -511,7 +511,7 @@ namespace XBEliteWPF.MacroCompilers
                 if (!AddCustomMacrosToList(ref controllerProfile, ref macroCounter, 0, ref macroArray, ref filler_ar, ref slotMacroList,
                     ref currentMacroIndex, ref totalMacroSizeError, 0, 0, 0, 0, 0, 0, 0, 0, 161, 0, 0, 0, true, "skip"))
                 {
-                    DiscSoft.NET.Common.Utils.Tracer.TraceWrite("CompileMouseStickVirtualGlobalButtonManager: TotalMacroSizeError!");
+                    JalraLia.NET.Common.Utils.Tracer.TraceWrite("CompileMouseStickVirtualGlobalButtonManager: TotalMacroSizeError!");
                     return false;
                 }
             }
@@ -670,7 +670,7 @@ namespace XBEliteWPF.MacroCompilers
                 left_vgb == null || !left_vgb.IsValid() ||
                 right_vgb == null || !right_vgb.IsValid())
             {
-                DiscSoft.NET.Common.Utils.Tracer.TraceWrite("CompileMouseStickZonesVirtualGlobalButtonManager: GetVirtualGlobalButton failed");
+                JalraLia.NET.Common.Utils.Tracer.TraceWrite("CompileMouseStickZonesVirtualGlobalButtonManager: GetVirtualGlobalButton failed");
                 return false;
             }
 
@@ -823,7 +823,7 @@ namespace XBEliteWPF.MacroCompilers
                 if (!AddCustomMacrosToList(ref controllerProfile, ref macroCounter, 0, ref macroArray, ref filler_ar, ref slotMacroList,
                     ref currentMacroIndex, ref totalMacroSizeError, 0, 0, 0, 0, 0, 0, 0, 0, 161, 0, 0, 0, true, "skip"))
                 {
-                    DiscSoft.NET.Common.Utils.Tracer.TraceWrite("CompileMouseStickZonesVirtualGlobalButtonManager: TotalMacroSizeError!");
+                    JalraLia.NET.Common.Utils.Tracer.TraceWrite("CompileMouseStickZonesVirtualGlobalButtonManager: TotalMacroSizeError!");
                     return false;
                 }
             }

@@ -1,7 +1,7 @@
 #region Using Directives
 
-using DiscSoft.NET.Common.Interfaces;
-using DiscSoft.NET.Common.WCF;
+using JalraLia.NET.Common.Interfaces;
+using JalraLia.NET.Common.WCF;
 
 using reWASDUACHelper;
 

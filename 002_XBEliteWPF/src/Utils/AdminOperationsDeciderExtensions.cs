@@ -1,11 +1,11 @@
 using System;
 using System.Text;
 
-using DiscSoft.NET.Common.Localization;
-using DiscSoft.NET.Common.View.SecondaryWindows.DTMessageBox;
+using JalraLia.NET.Common.Localization;
+using JalraLia.NET.Common.View.SecondaryWindows.DTMessageBox;
 using System.Windows;
 using XBEliteWPF.Infrastructure;
-using DiscSoft.NET.Common.DSBaseApp;
+using JalraLia.NET.Common.DSBaseApp;
 
 namespace XBEliteWPF.Utils
 {

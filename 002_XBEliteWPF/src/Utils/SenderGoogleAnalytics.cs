@@ -1,4 +1,4 @@
-using DiscSoft.NET.Common.Utils;
+using JalraLia.NET.Common.Utils;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure.Controller;
 using XBEliteWPF.Services.GamepadService;

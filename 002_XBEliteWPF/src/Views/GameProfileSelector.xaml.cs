@@ -2,7 +2,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using DiscSoft.NET.Common.Utils;
+using JalraLia.NET.Common.Utils;
 
 namespace XBEliteWPF.Views
 {

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using XBEliteWPF.ViewModels.Base;
 using System.Reflection;
 using System.Collections.Generic;
-using DiscSoft.NET.Common.Utils.ExtensionMethods;
+using JalraLia.NET.Common.Utils.ExtensionMethods;
 
 namespace XBEliteWPF.DataModels.GamepadActiveProfiles
 {

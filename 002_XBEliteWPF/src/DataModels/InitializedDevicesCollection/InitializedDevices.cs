@@ -1,5 +1,5 @@
-using DiscSoft.NET.Common.Utils;
-using DiscSoft.NET.Common.Utils.Clases;
+using JalraLia.NET.Common.Utils;
+using JalraLia.NET.Common.Utils.Clases;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using DiscSoft.NET.Common.Utils;
+using JalraLia.NET.Common.Utils;
 using Manatee.Json;
 using Manatee.Json.Schema;
 using XBEliteWPF.Enums;

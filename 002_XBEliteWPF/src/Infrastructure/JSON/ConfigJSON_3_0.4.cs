@@ -9,7 +9,7 @@ using reWASDConfigJSON_3_0;
 using XBEliteWPF.Infrastructure.KeyBindings.ShiftModificators;
 using XBEliteWPF.Infrastructure.KeyBindings.Mask;
 using XBEliteWPF.Utils;
-using DiscSoft.NET.Common.Utils;
+using JalraLia.NET.Common.Utils;
 using XBEliteWPF.Infrastructure.Macro;
 using System.Windows.Input;
 using XBEliteWPF.Infrastructure.Macro.MacroItems;

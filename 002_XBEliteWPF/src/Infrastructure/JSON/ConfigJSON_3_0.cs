@@ -6,7 +6,7 @@ using XBEliteWPF.Infrastructure.KeyBindings.MacroBinding;
 using XBEliteWPF.Infrastructure.KeyBindings.Mask;
 using XBEliteWPF.Infrastructure.reWASDMapping;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
-using DiscSoft.NET.Common.Utils;
+using JalraLia.NET.Common.Utils;
 using XBEliteWPF.Infrastructure.KeyBindings.ShiftModificators;
 using XBEliteWPF.Enums;
 using Manatee.Json.Schema;

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Media;
-using DiscSoft.NET.Common.Utils;
+using JalraLia.NET.Common.Utils;
 using Newtonsoft.Json;
 using Prism.Commands;
 using reWASDCommon.Enums;

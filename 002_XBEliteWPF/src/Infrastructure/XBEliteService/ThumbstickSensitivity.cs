@@ -1,8 +1,8 @@
 using System.Linq;
 using BelsaZo;
-using DiscSoft.NET.Common.Localization;
+using JalraLia.NET.Common.Localization;
 using XBEliteWPF.Utils.Wrappers;
-using ZBindableBase = DiscSoft.NET.Common.ViewModel.BindableBase.ZBindableBase;
+using ZBindableBase = JalraLia.NET.Common.ViewModel.BindableBase.ZBindableBase;
 
 namespace XBEliteWPF.Infrastructure.XBEliteService
 {

@@ -1,5 +1,5 @@
-using DiscSoft.NET.Common.Localization;
-using DiscSoft.NET.Common.Utils.Clases;
+using JalraLia.NET.Common.Localization;
+using JalraLia.NET.Common.Utils.Clases;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
@@ -156,7 +156,7 @@ namespace XBEliteWPF.Infrastructure.reWASDMapping
                 // A string id of -1 means no localized name, so the stored name is used. Any other
                 // id always takes the localized string.
                 if(_displayNameStrId == -1) { return _friendlyName; }
-                return DiscSoft.NET.Common.Localization.DTLocalization.GetString(_displayNameStrId);
+                return JalraLia.NET.Common.Localization.DTLocalization.GetString(_displayNameStrId);
             }
             set
             {

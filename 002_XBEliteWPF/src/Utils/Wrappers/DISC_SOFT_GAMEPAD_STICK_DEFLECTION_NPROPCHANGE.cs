@@ -1,4 +1,4 @@
-using DiscSoft.NET.Common.ViewModel.BindableBase;
+using JalraLia.NET.Common.ViewModel.BindableBase;
 using BelsaZo;
 using XBEliteWPF.Utils.XBUtil;
 

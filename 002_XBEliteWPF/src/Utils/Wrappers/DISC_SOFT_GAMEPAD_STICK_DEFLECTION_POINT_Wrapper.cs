@@ -1,5 +1,5 @@
 using System;
-using DiscSoft.NET.Common.ViewModel.BindableBase;
+using JalraLia.NET.Common.ViewModel.BindableBase;
 using BelsaZo;
 
 namespace XBEliteWPF.Utils.Wrappers

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using DiscSoft.NET.Common.Utils;
+using JalraLia.NET.Common.Utils;
 using XBEliteWPF.ViewModels;
 
 namespace XBEliteWPF.Views.ContentZoneGamepad

@@ -1,4 +1,4 @@
-using DiscSoft.NET.Common.Localization;
+using JalraLia.NET.Common.Localization;
 using System;
 using System.Runtime.Serialization;
 using XBEliteWPF.Enums;
