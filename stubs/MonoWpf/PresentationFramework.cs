@@ -1,0 +1,53 @@
+// Test-run stand-in for WPF's PresentationFramework, which Mono does not have. It holds only the
+// types and members that the code under test names, so that Mono can load that code; no window is
+// ever shown, and there is no current application.
+using System;
+
+namespace System.Windows
+{
+    public enum MessageBoxButton
+    {
+        OK = 0,
+        OKCancel = 1,
+        YesNoCancel = 3,
+        YesNo = 4
+    }
+
+    public enum MessageBoxImage
+    {
+        None = 0,
+        Error = 16,
+        Question = 32,
+        Exclamation = 48,
+        Information = 64
+    }
+
+    public enum MessageBoxResult
+    {
+        None = 0,
+        OK = 1,
+        Cancel = 2,
+        Yes = 6,
+        No = 7
+    }
+
+    public class Window
+    {
+        public event EventHandler ContentRendered;
+    }
+
+    public class Application
+    {
+        public static Application Current => null;
+
+        public Window MainWindow { get; set; }
+
+        protected virtual void OnActivated(EventArgs e)
+        {
+        }
+
+        public void Shutdown()
+        {
+        }
+    }
+}
