@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using JalraLia.NET.Common.DSBaseApp;
+using JalraLia.NET.Common.Utils.Clases;
+using Prism.Events;
+using XBEliteWPF.Infrastructure;
 
 namespace XBEliteWPF
 {
@@ -14,5 +17,37 @@ namespace XBEliteWPF
         /// Where the program keeps its saved data (devices, slot hotkeys, profile info).
         /// </summary>
         public static string PROGRAMM_DATA_DIRECTORY_PATH = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "XBEliteWPF");
+
+        /// <summary>
+        /// The program's event aggregator: the saved-data messages below are published through it,
+        /// and whoever needs them subscribes to their event types (Infrastructure/Events.cs).
+        /// </summary>
+        public static readonly IEventAggregator EventAggregator = new Prism.Events.EventAggregator();
+
+        /// <summary>
+        /// The composite (initialized) devices changed: the devices shown change with them.
+        /// </summary>
+        public static void SendCompositeDevicesChanged()
+        {
+            EventAggregator.GetEvent<GamepadChanged>().Publish(new WindowMessageEvent());
+        }
+
+        public static void SendInitializedPeripheralDevicesChanged()
+        {
+            EventAggregator.GetEvent<InitializedPeripheralDevicesChanged>().Publish(new WindowMessageEvent());
+        }
+
+        public static void SendSlotHotkeysChanged()
+        {
+            EventAggregator.GetEvent<SlotHotkeysChanged>().Publish(new WindowMessageEvent());
+        }
+
+        /// <summary>
+        /// A profile file was renamed or deleted: the profile lists are read again.
+        /// </summary>
+        public static void SendUpdateProfilesMessage()
+        {
+            EventAggregator.GetEvent<ServiceProfilesCollectionChanged>().Publish(null);
+        }
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using XBEliteWPF.DataModels.GamepadActiveProfiles;
 
-namespace XBEliteWPF.DataModels.InitializedDevicesCollection
+namespace XBEliteWPF.Infrastructure.Controller
 {
     [Serializable]
     public class InitializedDevice : BaseSerializable

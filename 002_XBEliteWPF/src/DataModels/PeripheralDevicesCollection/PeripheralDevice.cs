@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using XBEliteWPF.DataModels.GamepadActiveProfiles;
 
-namespace XBEliteWPF.DataModels.PeripheralDevicesCollection
+namespace XBEliteWPF.Infrastructure.Controller
 {
     [Serializable]
     public class PeripheralDevice : BaseSerializable

@@ -1,0 +1,21 @@
+using JalraLia.NET.Common.ViewModel.BindableBase;
+using XBEliteWPF.Enums;
+
+namespace XBEliteWPF.Infrastructure.Controller
+{
+    /// <summary>
+    /// A device as the program shows it: one controller, or several joined into one composite
+    /// device. Ids holds the service id of each controller it consists of.
+    /// </summary>
+    public abstract class BaseControllerVM : ZBindableBase
+    {
+        public ulong[] Ids { get; protected set; }
+
+        public ControllerFamily ControllerFamily { get; protected set; }
+
+        public int ConsistsOfControllersNumber
+        {
+            get { return Ids.Length; }
+        }
+    }
+}
