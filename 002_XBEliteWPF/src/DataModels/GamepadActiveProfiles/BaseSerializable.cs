@@ -23,7 +23,7 @@ namespace XBEliteWPF.DataModels.GamepadActiveProfiles
                 SerializationEntry entry = enumerator.Current;
 
                 var prop = GetType().GetProperty(entry.Name);
-                if (prop == null) { return; }
+                if (prop == null) { continue; }
 
                 prop.SetValue(this, info.GetValue(prop.Name, prop.PropertyType));
             }
