@@ -12,5 +12,9 @@ public enum KeyboardRepeatType
   [LocalizedDescription (11649)] [Description ("Keyboard native")] Native,
   [LocalizedDescription (11650)] [Description ("Slow")] Slow,
   [LocalizedDescription (11651)] [Description ("Do not repeat")] Disabled,
+  /// <summary>
+  /// An older name of Disabled.
+  /// </summary>
+  None = Disabled,
 }
 }

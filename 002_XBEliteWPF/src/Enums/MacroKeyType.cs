@@ -9,5 +9,9 @@ public enum MacroKeyType
   Up,
   SingleDown,
   InvalidType,
+  /// <summary>
+  /// An older name of Down.
+  /// </summary>
+  AllDown = Down,
 }
 }

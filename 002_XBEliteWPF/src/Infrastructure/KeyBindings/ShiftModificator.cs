@@ -2,9 +2,10 @@ using System;
 using System.ComponentModel;
 using System.Windows.Media;
 using JalraLia.NET.Common.Utils;
+using JalraLia.NET.Common.Utils.Clases;
 using Newtonsoft.Json;
 using Prism.Commands;
-using reWASDCommon.Enums;
+using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 
 namespace XBEliteWPF.Infrastructure.KeyBindings

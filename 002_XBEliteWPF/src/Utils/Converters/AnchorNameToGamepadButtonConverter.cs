@@ -3,6 +3,7 @@ using System.Windows.Data;
 using System.Windows.Markup;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure.KeyBindings;
+using XBEliteWPF.Infrastructure.KeyBindings.XB;
 
 namespace XBEliteWPF.Utils.Converters
 {
@@ -191,7 +192,7 @@ namespace XBEliteWPF.Utils.Converters
             GamepadButton gb;
             if (value is XBBinding xbBinding)
             {
-                gb = xbBinding.GamepadButton.Button;
+                gb = xbBinding.GamepadButton;
             }
             else if (value is GamepadButton button)
             {

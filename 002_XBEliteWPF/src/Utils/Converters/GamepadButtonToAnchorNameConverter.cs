@@ -26,9 +26,9 @@ namespace XBEliteWPF.Utils.Converters
             GamepadButton gb;
             // A binding is reduced to the button it holds, so a binding and its bare button give
             // the same anchor name.
-            if (value is XBEliteWPF.Infrastructure.KeyBindings.XBBinding binding)
+            if (value is XBEliteWPF.Infrastructure.KeyBindings.XB.XBBinding binding)
             {
-                gb = binding.GamepadButton.Button;
+                gb = binding.GamepadButton;
             }
             else if(value is GamepadButton button)
             {

@@ -1,7 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using BelsaZo;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure;
+using XBEliteWPF.Infrastructure.KeyBindings;
+using XBEliteWPF.Infrastructure.KeyBindings.ActivatorXB;
+using XBEliteWPF.Infrastructure.KeyBindings.MacroBinding;
+using XBEliteWPF.Infrastructure.KeyBindings.Mask;
+using XBEliteWPF.Infrastructure.KeyBindings.ShiftModificators;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.Utils.Extensions;
 
@@ -221,6 +228,114 @@ namespace XBEliteWPF.Utils.XBUtil
                 return byte.MaxValue;
             }
             return (byte)GetGamepadButtonIndex(gamepadButton, GetVirtualControllerType(virtualGamepadType));
+        }
+
+        public static bool IsPaddle(GamepadButtonDescription gamepadButtonDescription)
+        {
+            return gamepadButtonDescription != null && gamepadButtonDescription.Button.IsAnyPaddle();
+        }
+
+        /// <summary>
+        /// A paddle counts as remapped when it sends anything but itself, unmapped included.
+        /// </summary>
+        public static bool IsPaddleRemaped(GamepadButton paddle, GamepadButton remapedTo)
+        {
+            return paddle.IsAnyPaddle() && paddle != remapedTo;
+        }
+
+        public static bool IsPaddleRemaped(GamepadButtonDescription paddle, GamepadButtonDescription remapedTo)
+        {
+            return paddle != null && remapedTo != null && IsPaddleRemaped(paddle.Button, remapedTo.Button);
+        }
+
+        /// <summary>
+        /// Both dictionaries have the same activators, each with the same mapped key and a macro of
+        /// the same items.
+        /// </summary>
+        public static bool IsActivatorDictionaryMappingsEqual(ActivatorXBBindingDictionary first, ActivatorXBBindingDictionary second)
+        {
+            if (first == null || second == null)
+            {
+                return first == second;
+            }
+            if (first.Count != second.Count)
+            {
+                return false;
+            }
+            foreach (var pair in first)
+            {
+                if (!second.TryGetValue(pair.Key, out ActivatorXBBinding other) ||
+                    !ReferenceEquals(pair.Value.MappedKey, other.MappedKey) ||
+                    !pair.Value.MacroSequence.SequenceEqual(other.MacroSequence, MacroItemComparer.Instance))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        private class MacroItemComparer : IEqualityComparer<BaseMacro>
+        {
+            public static readonly MacroItemComparer Instance = new MacroItemComparer();
+
+            public bool Equals(BaseMacro x, BaseMacro y)
+            {
+                if (x is MacroKeyBinding xKey && y is MacroKeyBinding yKey)
+                {
+                    return ReferenceEquals(xKey.KeyScanCode, yKey.KeyScanCode) && xKey.MacroKeyType == yKey.MacroKeyType;
+                }
+                if (x is MacroPause xPause && y is MacroPause yPause)
+                {
+                    return xPause.Duration == yPause.Duration;
+                }
+                if (x is MacroGamepadBinding xPad && y is MacroGamepadBinding yPad)
+                {
+                    return xPad.GamepadButtonDescription?.Button == yPad.GamepadButtonDescription?.Button && xPad.MacroKeyType == yPad.MacroKeyType;
+                }
+                return ReferenceEquals(x, y);
+            }
+
+            public int GetHashCode(BaseMacro obj)
+            {
+                return obj.GetType().GetHashCode();
+            }
+        }
+
+        /// <summary>
+        /// The conditions can all be read: each has its controller's type and bit at the same place
+        /// in the lists, and names a button that controller has, or a key or mouse button.
+        /// </summary>
+        public static bool IsMaskItemConditionsValid(List<MaskItemCondition> maskItemConditions, List<ControllerTypeEnum> controllerTypeList, List<int> controllerBitmaskList)
+        {
+            if (maskItemConditions == null || controllerTypeList == null || controllerBitmaskList == null ||
+                controllerTypeList.Count < maskItemConditions.Count || controllerBitmaskList.Count < maskItemConditions.Count)
+            {
+                return false;
+            }
+            for (int i = 0; i < maskItemConditions.Count; i++)
+            {
+                MaskItemCondition condition = maskItemConditions[i];
+                bool isGamepadValid = condition.ControllerFamily.IsGamepad() && IsGamepadButtonIndexValid(condition.GamepadButton, controllerTypeList[i], condition.IsTiltMode);
+                bool isPeripheralValid = condition.ControllerFamily.IsKeyboardOrMouse() && KeyScanCodeV2.IsPeripheralValid(condition.KeyScanCode);
+                if (!isGamepadValid && !isPeripheralValid)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The four shift modifiers, none set yet.
+        /// </summary>
+        public static ShiftModificatorDictionary CreateDefaultShiftModificatorsCollection()
+        {
+            ShiftModificatorDictionary shiftModificators = new ShiftModificatorDictionary();
+            foreach (ShiftModificatorNum shiftModificatorNum in Enum.GetValues(typeof(ShiftModificatorNum)))
+            {
+                shiftModificators.Add(shiftModificatorNum, new ShiftModificator(shiftModificators, shiftModificatorNum));
+            }
+            return shiftModificators;
         }
     }
 }

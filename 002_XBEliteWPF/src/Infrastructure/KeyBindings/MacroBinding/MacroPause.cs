@@ -8,11 +8,11 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.MacroBinding
     [Serializable]
     public class MacroPause : BaseMacro
     {
-        public ulong PauseDuration { get; set; }
+        public long Duration { get; set; }
 
-        public MacroPause(MacroSequence hostMacroSequence, ulong pauseDuration) : base(hostMacroSequence)
+        public MacroPause(MacroSequence hostMacroSequence, long duration) : base(hostMacroSequence)
         {
-            PauseDuration = pauseDuration;
+            Duration = duration;
         }
     }
 }
