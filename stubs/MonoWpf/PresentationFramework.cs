@@ -1,6 +1,6 @@
 // Test-run stand-in for WPF's PresentationFramework, which Mono does not have. It holds only the
 // types and members that the code under test names, so that Mono can load that code; no window is
-// ever shown, and there is no current application.
+// ever shown, and there is no current application until a test makes one.
 using System;
 
 namespace System.Windows
@@ -38,7 +38,23 @@ namespace System.Windows
 
     public class Application
     {
-        public static Application Current => null;
+        /// <summary>
+        /// As in WPF, the application made last; null until one is made.
+        /// </summary>
+        public static Application Current { get; private set; }
+
+        public Application()
+        {
+            Current = this;
+        }
+
+        /// <summary>
+        /// The stand-in holds no resources.
+        /// </summary>
+        public object TryFindResource(object resourceKey)
+        {
+            return null;
+        }
 
         public Window MainWindow { get; set; }
 
