@@ -1,6 +1,6 @@
 // Test-run stand-in for WPF's PresentationFramework, which Mono does not have. It holds only the
 // types and members that the code under test names, so that Mono can load that code; no window is
-// ever shown, and there is no current application until a test makes one.
+// ever shown, and the current application is a plain one unless a test makes its own.
 using System;
 
 namespace System.Windows
@@ -38,14 +38,20 @@ namespace System.Windows
 
     public class Application
     {
+        private static Application _current;
+
         /// <summary>
-        /// As in WPF, the application made last; null until one is made.
+        /// As in WPF, the application made last. A test run has no start of its own, so a plain
+        /// application stands in until one is made.
         /// </summary>
-        public static Application Current { get; private set; }
+        public static Application Current
+        {
+            get { return _current ?? (_current = new Application()); }
+        }
 
         public Application()
         {
-            Current = this;
+            _current = this;
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Windows;
 using System.Windows.Input;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure.KeyBindings.MacroBinding;
@@ -36,10 +35,6 @@ namespace XBEliteWPF.Tests
         [Fact]
         public void AntiBossCommandPressesItsKeysInOrderAndReleasesThemInReverse()
         {
-            if (Application.Current == null)
-            {
-                new Application();
-            }
 
             MacroUserCommand command = BaseRewasdUserCommand.REWASD_USER_COMMAND_TABLE.OfType<MacroUserCommand>().Single();
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Windows;
 using System.Windows.Input;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure.KeyBindings;
@@ -12,19 +11,10 @@ namespace XBEliteWPF.Tests
 {
     public class ShiftModificatorTests
     {
-        private static ShiftModificatorDictionary CreateShifts()
-        {
-            if (Application.Current == null)
-            {
-                new Application();
-            }
-            return XBUtils.CreateDefaultShiftModificatorsCollection();
-        }
-
         [Fact]
         public void DefaultShiftsAreFourAndNoneIsSet()
         {
-            ShiftModificatorDictionary shifts = CreateShifts();
+            ShiftModificatorDictionary shifts = XBUtils.CreateDefaultShiftModificatorsCollection();
 
             Assert.Equal(new[] { ShiftModificatorNum.Shift1, ShiftModificatorNum.Shift2, ShiftModificatorNum.Shift3, ShiftModificatorNum.Shift4 }, shifts.Keys.ToArray());
             Assert.All(shifts, pair => Assert.Equal(pair.Key, pair.Value.ShiftModificatorNum));
@@ -35,7 +25,7 @@ namespace XBEliteWPF.Tests
         [Fact]
         public void AShiftIsSetByAButtonOrAKeyAndStoresItsId()
         {
-            ShiftModificatorDictionary shifts = CreateShifts();
+            ShiftModificatorDictionary shifts = XBUtils.CreateDefaultShiftModificatorsCollection();
             ShiftModificator gamepadShift = shifts[ShiftModificatorNum.Shift1];
             ShiftModificator keyShift = shifts[ShiftModificatorNum.Shift2];
             ShiftModificator mouseShift = shifts[ShiftModificatorNum.Shift3];
@@ -55,7 +45,7 @@ namespace XBEliteWPF.Tests
         [Fact]
         public void RemovingTheEditedShiftClearsItAndEndsTheEdit()
         {
-            ShiftModificatorDictionary shifts = CreateShifts();
+            ShiftModificatorDictionary shifts = XBUtils.CreateDefaultShiftModificatorsCollection();
             ShiftModificator shift = shifts[ShiftModificatorNum.Shift4];
             shift.GamepadButton = GamepadButton.BTN_DPAD_UP;
             shift.IsToggle = true;

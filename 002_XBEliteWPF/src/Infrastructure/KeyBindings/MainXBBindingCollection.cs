@@ -13,6 +13,11 @@ namespace XBEliteWPF.Infrastructure.KeyBindings
     [Serializable]
     public class MainXBBindingCollection : BaseXBBindingCollection
     {
+        /// <summary>
+        /// The wrapper that holds this collection in a config's set of devices, if any.
+        /// </summary>
+        public MainXBBindingCollectionWrapper HostWrapper { get; set; }
+
         public string AppName { get; set; }
 
         public string Comment { get; set; }

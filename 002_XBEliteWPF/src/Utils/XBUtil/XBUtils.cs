@@ -337,5 +337,15 @@ namespace XBEliteWPF.Utils.XBUtil
             }
             return shiftModificators;
         }
+
+        /// <summary>
+        /// A config's device set holding its first gamepad.
+        /// </summary>
+        public static MainXBBindingCollectionWrapperCollection CreateDefaultCollectionXBBindingWrappers()
+        {
+            MainXBBindingCollectionWrapperCollection wrappers = new MainXBBindingCollectionWrapperCollection();
+            wrappers.FindGamepadCollection(0, true);
+            return wrappers;
+        }
     }
 }
