@@ -1,4 +1,5 @@
 using JalraLia.NET.Common.Utils;
+using JalraLia.NET.Common.Utils.Clases;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

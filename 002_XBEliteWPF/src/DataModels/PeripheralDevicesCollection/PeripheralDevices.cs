@@ -58,7 +58,7 @@ namespace XBEliteWPF.DataModels.PeripheralDevicesCollection
 
             }
             catch (Exception ex) { Tracer.TraceException(ex, "Save"); return false; }
-            App.SendCompositeDevicesChanged();
+            App.SendInitializedPeripheralDevicesChanged();
             return true;
         }
 

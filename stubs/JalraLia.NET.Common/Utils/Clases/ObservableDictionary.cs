@@ -1,5 +1,6 @@
 // Stand-in for the maker's shared library (JalraLia.NET.Common): a dictionary that tells its
-// listeners when its entries change, and that serializes its entries.
+// listeners when its entries change, and that serializes its entries. The entries are added back
+// once the whole graph is read, when they are complete.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,9 +12,12 @@ using System.Runtime.Serialization;
 namespace JalraLia.NET.Common.Utils.Clases
 {
     [Serializable]
-    public class ObservableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, INotifyCollectionChanged, INotifyPropertyChanged, ISerializable
+    public class ObservableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, INotifyCollectionChanged, INotifyPropertyChanged, ISerializable, IDeserializationCallback
     {
         private readonly Dictionary<TKey, TValue> _dictionary = new Dictionary<TKey, TValue>();
+
+        [NonSerialized]
+        private KeyValuePair<TKey, TValue>[] _deserializedEntries;
 
         [field: NonSerialized]
         public event NotifyCollectionChangedEventHandler CollectionChanged;
@@ -27,10 +31,20 @@ namespace JalraLia.NET.Common.Utils.Clases
 
         protected ObservableDictionary(SerializationInfo info, StreamingContext context)
         {
-            foreach (KeyValuePair<TKey, TValue> pair in (KeyValuePair<TKey, TValue>[])info.GetValue("Entries", typeof(KeyValuePair<TKey, TValue>[])))
+            _deserializedEntries = (KeyValuePair<TKey, TValue>[])info.GetValue("Entries", typeof(KeyValuePair<TKey, TValue>[]));
+        }
+
+        public virtual void OnDeserialization(object sender)
+        {
+            if (_deserializedEntries == null)
+            {
+                return;
+            }
+            foreach (KeyValuePair<TKey, TValue> pair in _deserializedEntries)
             {
                 _dictionary.Add(pair.Key, pair.Value);
             }
+            _deserializedEntries = null;
         }
 
         public virtual void GetObjectData(SerializationInfo info, StreamingContext context)

@@ -1,5 +1,6 @@
 // Stand-in for the maker's shared library (JalraLia.NET.Common): an ObservableCollection that can be
-// sorted and that serializes its items.
+// sorted and that serializes its items. The items are added back once the whole graph is read,
+// when they are complete.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -9,8 +10,11 @@ using System.Runtime.Serialization;
 namespace JalraLia.NET.Common.Utils.Clases
 {
     [Serializable]
-    public class SortableObservableCollection<T> : ObservableCollection<T>, ISerializable
+    public class SortableObservableCollection<T> : ObservableCollection<T>, ISerializable, IDeserializationCallback
     {
+        [NonSerialized]
+        private T[] _deserializedItems;
+
         public SortableObservableCollection()
         {
         }
@@ -21,10 +25,20 @@ namespace JalraLia.NET.Common.Utils.Clases
 
         protected SortableObservableCollection(SerializationInfo info, StreamingContext context)
         {
-            foreach (T item in (T[])info.GetValue("Items", typeof(T[])))
+            _deserializedItems = (T[])info.GetValue("Items", typeof(T[]));
+        }
+
+        public virtual void OnDeserialization(object sender)
+        {
+            if (_deserializedItems == null)
+            {
+                return;
+            }
+            foreach (T item in _deserializedItems)
             {
                 Add(item);
             }
+            _deserializedItems = null;
         }
 
         public virtual void GetObjectData(SerializationInfo info, StreamingContext context)
