@@ -35,7 +35,7 @@ namespace XBEliteWPF.Utils.Extensions
         /// All three views read the same bytes from offset zero, because the bytes carry no type of
         /// their own.
         /// </summary>
-        public static void FillWithBytes(this REWASD_CONTROLLER_STATE instance, byte[] bytes)
+        public static void FillWithBytes(this ref REWASD_CONTROLLER_STATE instance, byte[] bytes)
         {
             instance.Gamepad = XBUtils.ByteArrayToStructure<REWASD_CONTROLLER_STATE_Gamepad>(bytes);
             instance.KeyboardOrMouse = XBUtils.ByteArrayToStructure<REWASD_CONTROLLER_STATE_KeyboardOrMouse>(bytes);
