@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Xunit;
+
+namespace XBEliteWPF.Tests
+{
+    /// <summary>
+    /// Starts the service stand-in under Mono with its sample controllers file for the tests of
+    /// the service clients, and stops it after them. Its output lines (one per command handled)
+    /// are kept.
+    /// </summary>
+    public class ServiceStandInFixture : IDisposable
+    {
+        private readonly Process _process;
+        private readonly List<string> _lines = new List<string>();
+
+        public ServiceStandInFixture()
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "XBElite.slnx")))
+            {
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            }
+            string folder = Path.Combine(root, "stubs", "ServiceStandIn");
+            string exe = Path.Combine(folder, "bin", "Debug", "net48", "ServiceStandIn.exe");
+            _process = new Process
+            {
+                StartInfo = new ProcessStartInfo("mono", $"\"{exe}\" \"{Path.Combine(folder, "controllers.sample.json")}\"")
+                {
+                    UseShellExecute = false,
+                    RedirectStandardOutput = true
+                }
+            };
+            _process.OutputDataReceived += (s, e) =>
+            {
+                if (e.Data != null)
+                {
+                    lock (_lines)
+                    {
+                        _lines.Add(e.Data);
+                    }
+                }
+            };
+            _process.Start();
+            _process.BeginOutputReadLine();
+            WaitForLine(l => l.StartsWith("ServiceStandIn: listening"));
+        }
+
+        public string[] Lines
+        {
+            get
+            {
+                lock (_lines)
+                {
+                    return _lines.ToArray();
+                }
+            }
+        }
+
+        public string WaitForLine(Func<string, bool> match)
+        {
+            for (int i = 0; i < 200; i++)
+            {
+                string line = Lines.FirstOrDefault(match);
+                if (line != null)
+                {
+                    return line;
+                }
+                Thread.Sleep(50);
+            }
+            throw new TimeoutException("The service stand-in wrote no such line");
+        }
+
+        public void Dispose()
+        {
+            if (!_process.HasExited)
+            {
+                _process.Kill();
+                _process.WaitForExit(5000);
+            }
+            _process.Dispose();
+        }
+    }
+
+    [CollectionDefinition("ServiceStandIn")]
+    public class ServiceStandInCollection : ICollectionFixture<ServiceStandInFixture>
+    {
+    }
+}
