@@ -11,6 +11,10 @@ namespace XBEliteWPF.Tests
     {
         private readonly ServiceStandInFixture _standIn;
 
+        // The communicator's pipe is static and its finalizer closes it, so the tests share one
+        // communicator, as the program does.
+        private static readonly LicensingCommunicator Communicator = new LicensingCommunicator(new AdminOperationsDecider());
+
         public LicensingTests(ServiceStandInFixture standIn)
         {
             _standIn = standIn;
@@ -19,7 +23,7 @@ namespace XBEliteWPF.Tests
         [Fact]
         public async Task TheStandInsRefusalLeavesNoValidLicence()
         {
-            var communicator = new LicensingCommunicator(new AdminOperationsDecider());
+            var communicator = Communicator;
             var licensing = new LicensingService(communicator);
 
             await communicator.ReinitService(false);
@@ -35,7 +39,7 @@ namespace XBEliteWPF.Tests
         [Fact]
         public async Task AnOversizedLicenceRequestIsNotSent()
         {
-            var communicator = new LicensingCommunicator(new AdminOperationsDecider());
+            var communicator = Communicator;
             await communicator.ReinitService(false);
             int before = _standIn.Lines.Length;
 
