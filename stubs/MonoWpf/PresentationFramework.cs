@@ -1,6 +1,6 @@
 // Test-run stand-in for WPF's PresentationFramework, which Mono does not have. It holds only the
 // types and members that the code under test names, so that Mono can load that code; no window is
-// ever shown, and there is no current application.
+// ever shown, and the current application is a plain one unless a test makes its own.
 using System;
 
 namespace System.Windows
@@ -38,7 +38,29 @@ namespace System.Windows
 
     public class Application
     {
-        public static Application Current => null;
+        private static Application _current;
+
+        /// <summary>
+        /// As in WPF, the application made last. A test run has no start of its own, so a plain
+        /// application stands in until one is made.
+        /// </summary>
+        public static Application Current
+        {
+            get { return _current ?? (_current = new Application()); }
+        }
+
+        public Application()
+        {
+            _current = this;
+        }
+
+        /// <summary>
+        /// The stand-in holds no resources.
+        /// </summary>
+        public object TryFindResource(object resourceKey)
+        {
+            return null;
+        }
 
         public Window MainWindow { get; set; }
 
