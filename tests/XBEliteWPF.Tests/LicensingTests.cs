@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
 using XBEliteWPF.Services;
-using XBEliteWPF.Utils;
 using Xunit;
 
 namespace XBEliteWPF.Tests
@@ -19,7 +18,7 @@ namespace XBEliteWPF.Tests
         [Fact]
         public async Task TheStandInsRefusalLeavesNoValidLicence()
         {
-            var communicator = new LicensingCommunicator(new AdminOperationsDecider());
+            var communicator = _standIn.LicensingCommunicator;
             var licensing = new LicensingService(communicator);
 
             await communicator.ReinitService(false);
@@ -35,8 +34,7 @@ namespace XBEliteWPF.Tests
         [Fact]
         public async Task AnOversizedLicenceRequestIsNotSent()
         {
-            var communicator = new LicensingCommunicator(new AdminOperationsDecider());
-            await communicator.ReinitService(false);
+            var communicator = _standIn.LicensingCommunicator;
             int before = _standIn.Lines.Length;
 
             var response = await communicator.LicenseControl(new byte[1], 65529, 0);

@@ -4,6 +4,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
+using XBEliteWPF.Services;
+using XBEliteWPF.Utils;
 using Xunit;
 
 namespace XBEliteWPF.Tests
@@ -48,7 +51,14 @@ namespace XBEliteWPF.Tests
             _process.Start();
             _process.BeginOutputReadLine();
             WaitForLine(l => l.StartsWith("ServiceStandIn: listening"));
+
+            // One licensing client for all tests: its pipe is static, and a client's finalizer
+            // closes it.
+            LicensingCommunicator = new LicensingCommunicator(new AdminOperationsDecider());
+            Task.Run(() => LicensingCommunicator.ReinitService(false)).Wait();
         }
+
+        public LicensingCommunicator LicensingCommunicator { get; }
 
         public string[] Lines
         {
