@@ -631,6 +631,27 @@ namespace BelsaZo
         /// m_nop is last, so any member added before it changes its code.
         /// </summary>
         m_nop,
+
+        // Names the macro compilers use for codes above; the values are the ones that the same
+        // byte code has where it is written with numbers.
+        m_jmp = 11,
+        REWASD_MACRO_IC_FIRST = 23,
+        REWASD_MACRO_IC_LAST_NUMBER = 24,
+        REWASD_MACRO_HW_PRESS_BUTTON_INDEX = 25,
+        REWASD_COMMAND_MODIFY_VIRTUAL_LY_REL = 23,
+        REWASD_COMMAND_MODIFY_VIRTUAL_LZ_REL = 24,
+        REWASD_COMMAND_MODIFY_VIRTUAL_LX_REL = 25,
+        REWASD_COMMAND_MODIFY_VIRTUAL_RY_REL = 26,
+        REWASD_COMMAND_MODIFY_VIRTUAL_RZ_REL = 27,
+        REWASD_COMMAND_MODIFY_VIRTUAL_RX_REL = 28,
+        REWASD_COMMAND_VIRTUAL_GAMEPAD_LEFT_STICK_RIGHT = 99,
+        REWASD_COMMAND_VIRTUAL_GAMEPAD_LEFT_STICK_DOWN = 100,
+        REWASD_COMMAND_VIRTUAL_GAMEPAD_RIGHT_STICK_RIGHT = 101,
+        REWASD_COMMAND_VIRTUAL_GAMEPAD_RIGHT_STICK_DOWN = 102,
+        REWASD_MACRO_VIRT_LEFT_STICK_X = 99,
+        REWASD_MACRO_VIRT_LEFT_STICK_Y = 100,
+        REWASD_MACRO_VIRT_RIGHT_STICK_X = 101,
+        REWASD_MACRO_VIRT_RIGHT_STICK_Y = 102,
     }
 
     /// <summary>
