@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
 using XBEliteWPF.Services;
-using XBEliteWPF.Utils;
 using Xunit;
 
 namespace XBEliteWPF.Tests
@@ -11,10 +10,6 @@ namespace XBEliteWPF.Tests
     {
         private readonly ServiceStandInFixture _standIn;
 
-        // The communicator's pipe is static and its finalizer closes it, so the tests share one
-        // communicator, as the program does.
-        private static readonly LicensingCommunicator Communicator = new LicensingCommunicator(new AdminOperationsDecider());
-
         public LicensingTests(ServiceStandInFixture standIn)
         {
             _standIn = standIn;
@@ -23,7 +18,7 @@ namespace XBEliteWPF.Tests
         [Fact]
         public async Task TheStandInsRefusalLeavesNoValidLicence()
         {
-            var communicator = Communicator;
+            var communicator = _standIn.LicensingCommunicator;
             var licensing = new LicensingService(communicator);
 
             await communicator.ReinitService(false);
@@ -39,8 +34,7 @@ namespace XBEliteWPF.Tests
         [Fact]
         public async Task AnOversizedLicenceRequestIsNotSent()
         {
-            var communicator = Communicator;
-            await communicator.ReinitService(false);
+            var communicator = _standIn.LicensingCommunicator;
             int before = _standIn.Lines.Length;
 
             var response = await communicator.LicenseControl(new byte[1], 65529, 0);
