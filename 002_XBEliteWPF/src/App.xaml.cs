@@ -25,6 +25,11 @@ namespace XBEliteWPF
         public static ILicensingService LicensingService { get; set; }
 
         /// <summary>
+        /// The client of the background service's pipe.
+        /// </summary>
+        public static IXBServiceCommunicator XBServiceCommunicator { get; set; }
+
+        /// <summary>
         /// Closes the program's agent before the background service is started. The agent program
         /// is not part of this source, so there is none to close.
         /// </summary>

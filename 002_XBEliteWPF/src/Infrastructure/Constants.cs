@@ -813,15 +813,13 @@ namespace XBEliteWPF.Infrastructure
     }
 
     /// <summary>
-    /// After this call both properties return null, so a second call throws NullReferenceException.
-    /// The lambdas attached in the constructor are not detached.
+    /// After this call both properties return null. The lambdas attached in the constructor are
+    /// not detached.
     /// </summary>
     public void Dispose()
     {
-      _virtualLeftStick.Dispose();
       _virtualLeftStick = null;
 
-      _virtualRightStick.Dispose();
       _virtualRightStick = null;
     }
   }

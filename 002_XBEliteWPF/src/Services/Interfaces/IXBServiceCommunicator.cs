@@ -57,9 +57,9 @@ namespace XBEliteWPF.Services.Interfaces
         Task<Slot> GetProfileSlot(ushort serviceProfileId);
 
         /// <summary>
-        /// claim defaults to false.
+        /// setProfileVariables defaults to false.
         /// </summary>
-        Task<ServiceResponseWrapper<REWASD_SET_PROFILE_STATE_RESPONSE>> SetProfileState(REWASD_SET_PROFILE_STATE_REQUEST newRequest, uint[] types, bool claim=false);
+        Task<ServiceResponseWrapper<REWASD_SET_PROFILE_STATE_RESPONSE>> SetProfileState(REWASD_SET_PROFILE_STATE_REQUEST newRequest, uint[] types, bool setProfileVariables = false);
         Task<ServiceResponseWrapper<REWASD_SET_CONTROLLER_OPTIONS_RESPONSE>> SetControllerOptions(REWASD_SET_CONTROLLER_OPTIONS_REQUEST newRequest);
         Task<bool> DisableControllerBluetoothPowerManagement(ulong id, uint type);
         Task<bool> ControllerPowerDown(ulong id, uint type);

@@ -347,5 +347,19 @@ namespace XBEliteWPF.Utils.XBUtil
             wrappers.FindGamepadCollection(0, true);
             return wrappers;
         }
+
+        /// <summary>
+        /// The total length of count byte blocks of the list from index on: a macro's size in bytes
+        /// up to a point, for its jump offsets.
+        /// </summary>
+        public static int GetListRangeElementsTotalSize(ref List<byte[]> list, int index, int count)
+        {
+            int totalSize = 0;
+            for (int i = index; i < index + count; i++)
+            {
+                totalSize += list[i].Length;
+            }
+            return totalSize;
+        }
     }
 }
