@@ -1,15 +1,61 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using JalraLia.NET.Common.Utils;
+using JalraLia.NET.Common.Utils.Clases;
+using Microsoft.Win32;
 using XBEliteWPF.DataModels.ControllerProfileInfo;
+using XBEliteWPF.DataModels.GamepadSlotHotkeyCollection;
+using XBEliteWPF.DataModels.InitializedDevicesCollection;
+using XBEliteWPF.DataModels.PeripheralDevicesCollection;
 using XBEliteWPF.Enums;
+using XBEliteWPF.Infrastructure;
+using XBEliteWPF.Infrastructure.Controller;
+using XBEliteWPF.Infrastructure.KeyBindings;
+using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
+using XBEliteWPF.Services;
+using XBEliteWPF.Services.Interfaces;
+using XBEliteWPF.Utils;
 using Xunit;
 
 namespace XBEliteWPF.Tests
 {
-    public class SavedDataTests
+    public class SavedDataTests : IDisposable
     {
+        /// <summary>
+        /// Save hands each file to the service client to open it to all users. This client is never
+        /// connected, so that request waits on unanswered, as it does before the program has
+        /// connected. It lives as long as the test run: a client's finalizer closes the shared pipes.
+        /// </summary>
+        private static readonly XBServiceCommunicator UnconnectedCommunicator = new XBServiceCommunicator(new AdminOperationsDecider(), null);
+
+        private readonly IXBServiceCommunicator _communicator = App.XBServiceCommunicator;
+        private readonly string _savedDataFolder = App.PROGRAMM_DATA_DIRECTORY_PATH;
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "SavedDataTests-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>
+        /// Each test saves into a folder of its own, which Save creates.
+        /// </summary>
+        public SavedDataTests()
+        {
+            App.PROGRAMM_DATA_DIRECTORY_PATH = _folder;
+            App.XBServiceCommunicator = UnconnectedCommunicator;
+        }
+
+        public void Dispose()
+        {
+            App.PROGRAMM_DATA_DIRECTORY_PATH = _savedDataFolder;
+            App.XBServiceCommunicator = _communicator;
+            if (Directory.Exists(_folder))
+            {
+                Directory.Delete(_folder, true);
+            }
+        }
+
         /// <summary>
         /// Writes each ControllerProfileInfo with an entry that this version has no property for,
         /// ahead of its own entries, as a file from another version would hold it.
@@ -76,6 +122,177 @@ namespace XBEliteWPF.Tests
             Assert.Equal(15, read.ControllerProfileInfos.Length);
             Assert.All(read.ControllerProfileInfos, info => Assert.NotNull(info));
             Assert.True(read.ShouldRefreshControllerProfileInfos());
+        }
+
+        [Fact]
+        public void InitializedDevicesSaveAndLoadFindTheCompositeOfASimpleController()
+        {
+            var elite2 = new ControllerVM(1234567, ControllerTypeEnum.XboxElite2, 0x045E, 0x0B00);
+            var service = new GamepadService { CurrentGamepad = elite2 };
+            int messages = 0;
+            App.EventAggregator.GetEvent<GamepadChanged>().Subscribe(e => messages++);
+
+            service.InitializedDevices.Add(new InitializedDevice(elite2.ID));
+            Assert.True(service.SaveInitializedDevicesCollection());
+
+            InitializedDevices read = new GamepadService().InitializedDevices;
+            Assert.True(read.IsLoadSucess);
+            Assert.Equal(elite2.ID, read.FindCompositeForSimple(elite2).ID);
+            Assert.Null(read.FindCompositeForSimple(7654321));
+            Assert.Equal(1, messages);
+        }
+
+        [Fact]
+        public void PeripheralDevicesSaveAndLoadAndSendThePeripheralMessage()
+        {
+            int peripheralMessages = 0;
+            int compositeMessages = 0;
+            App.EventAggregator.GetEvent<InitializedPeripheralDevicesChanged>().Subscribe(e => peripheralMessages++);
+            App.EventAggregator.GetEvent<GamepadChanged>().Subscribe(e => compositeMessages++);
+            var devices = new PeripheralDevices { new PeripheralDevice("42", PeripheralPhysicalType.Mouse) };
+
+            Assert.True(devices.Save());
+
+            PeripheralDevices read = PeripheralDevices.Load();
+            Assert.True(read.IsLoadSucess);
+            Assert.Equal(PeripheralPhysicalType.Mouse, read.FindCompositeForSimple(42).PeripheralPhysicalType);
+            Assert.Equal(1, peripheralMessages);
+            Assert.Equal(0, compositeMessages);
+        }
+
+        [Fact]
+        public void AMissingOrDamagedFileLoadsEmpty()
+        {
+            Directory.CreateDirectory(_folder);
+            File.WriteAllText(GamepadService.USER_IMPERSONATED_PERIPHERAL_DEVICES_COLLECTION_FULL_SAVE_FILE_PATH, "not saved data");
+
+            PeripheralDevices damaged = PeripheralDevices.Load();
+
+            Assert.False(damaged.IsLoadSucess);
+            Assert.Empty(damaged);
+            Assert.Empty(InitializedDevices.Load());
+            Assert.False(GamepadsSlotHotkeyDictionary.Load(Path.Combine(_folder, "none.bin")).IsLoadSucess);
+        }
+
+        private static GamepadButton[] Buttons(ObservableCollection<AssociatedControllerButton> collection)
+        {
+            return collection.Select(b => b.GamepadButton).ToArray();
+        }
+
+        [Fact]
+        public void DefaultSlotHotkeysFollowTheController()
+        {
+            var hotkeys = new GamepadsSlotHotkeyDictionary();
+
+            hotkeys.AddDefaultEntryIfNotPresent("pad", new List<ControllerTypeEnum> { ControllerTypeEnum.XboxOne }, ControllerFamily.Gamepad, "Pad");
+            hotkeys.AddDefaultEntryIfNotPresent("keys", new List<ControllerTypeEnum> { ControllerTypeEnum.Keyboard }, ControllerFamily.Keyboard, "Keys");
+            hotkeys.AddDefaultEntryIfNotPresent("joycons", new List<ControllerTypeEnum> { ControllerTypeEnum.NintendoSwitchJoyConL, ControllerTypeEnum.NintendoSwitchJoyConR }, ControllerFamily.Composite, "JoyCons");
+            hotkeys.AddDefaultEntryIfNotPresent("pad", new List<ControllerTypeEnum> { ControllerTypeEnum.XboxOne }, ControllerFamily.Gamepad, "Renamed");
+
+            Assert.True(hotkeys["pad"].IsSlot4Enabled);
+            Assert.Equal(new[] { GamepadButton.BUTTON_5, GamepadButton.BUTTON_7, GamepadButton.BUTTON_2 }, Buttons(hotkeys["pad"].Slot2AssociatedButtonCollection));
+            Assert.Equal("Renamed", hotkeys["pad"].DisplayName);
+            // Left Ctrl, left Shift and F3 by their scan codes.
+            Assert.Equal(new[] { 0x1D, 0x2A, 0x3D }, hotkeys["keys"].Slot3AssociatedButtonCollection.Select(b => KeyScanCodeV2.GetIndex(b.KeyScanCode)));
+            Assert.True(hotkeys["joycons"].IsSlot1Enabled);
+            Assert.Equal(new[] { GamepadButton.BUTTON_5, GamepadButton.BUTTON_7, GamepadButton.BUTTON_4 }, Buttons(hotkeys["joycons"].Slot4AssociatedButtonCollection));
+        }
+
+        [Fact]
+        public void SlotHotkeysTurnedOffInTheSettingsTakeTheSettingsButtons()
+        {
+            RegistryHelper.SetString("Config", "UseHotkeyToSwitchSlots", "0");
+            RegistryHelper.SetString("Config", "Slot1Hotkey", "BUTTON_6;BUTTON_3");
+            var hotkeys = new GamepadsSlotHotkeyDictionary();
+            try
+            {
+                hotkeys.AddDefaultEntryIfNotPresent("pad", new List<ControllerTypeEnum> { ControllerTypeEnum.XboxOne }, ControllerFamily.Gamepad, "Pad");
+            }
+            finally
+            {
+                using (RegistryKey config = Registry.CurrentUser.OpenSubKey(RegistryHelper.RootKeyPath + "\\Config", true))
+                {
+                    config.DeleteValue("UseHotkeyToSwitchSlots");
+                    config.DeleteValue("Slot1Hotkey");
+                }
+            }
+
+            Assert.False(hotkeys["pad"].IsSlot1Enabled);
+            Assert.Equal(new[] { GamepadButton.BUTTON_6, GamepadButton.BUTTON_3 }, Buttons(hotkeys["pad"].Slot1AssociatedButtonCollection));
+            Assert.Empty(hotkeys["pad"].Slot2AssociatedButtonCollection);
+        }
+
+        [Fact]
+        public void SlotHotkeysOfAComposite()
+        {
+            var hotkeys = new GamepadsSlotHotkeyDictionary();
+
+            hotkeys.AddDefaultEntryIfNotPresent("left", new List<ControllerTypeEnum> { ControllerTypeEnum.NintendoSwitchJoyConL }, ControllerFamily.Gamepad, "Left");
+            hotkeys.AddDefaultEntryIfNotPresent("mixed", new List<ControllerTypeEnum> { ControllerTypeEnum.XboxOne, ControllerTypeEnum.Keyboard }, ControllerFamily.Composite, "Mixed");
+
+            Assert.Equal(new[] { GamepadButton.BTN_LEFT_TRIGGER, GamepadButton.BUTTON_5, GamepadButton.BTN_DPAD_DOWN }, Buttons(hotkeys["left"].Slot1AssociatedButtonCollection));
+            Assert.False(hotkeys["mixed"].IsSlot1Enabled);
+            Assert.All(hotkeys["mixed"].Slot1AssociatedButtonCollection, b => Assert.False(b.IsSet));
+        }
+
+        [Fact]
+        public void SlotHotkeysCloneIsIndependent()
+        {
+            var hotkeys = new GamepadsSlotHotkeyDictionary();
+            hotkeys.AddDefaultEntryIfNotPresent("pad", new List<ControllerTypeEnum> { ControllerTypeEnum.XboxOne }, ControllerFamily.Gamepad, "Pad");
+
+            GamepadsSlotHotkeyDictionary clone = hotkeys.Clone();
+            clone["pad"].Slot1AssociatedButtonCollection[2].GamepadButton = GamepadButton.BUTTON_8;
+            clone["pad"].Slot2AssociatedButtonCollection.Clear();
+            clone["pad"].IsSlot3Enabled = false;
+            clone["pad"].ControllerTypes.Add(ControllerTypeEnum.Keyboard);
+
+            Assert.Equal(GamepadButton.BUTTON_1, hotkeys["pad"].Slot1AssociatedButtonCollection[2].GamepadButton);
+            Assert.Equal(3, hotkeys["pad"].Slot2AssociatedButtonCollection.Count);
+            Assert.True(hotkeys["pad"].IsSlot3Enabled);
+            Assert.Single(hotkeys["pad"].ControllerTypes);
+            Assert.True(clone["pad"].IsChanged);
+        }
+
+        [Fact]
+        public void SlotHotkeyButtonChangesAreReportedWhileSubscribed()
+        {
+            var hotkeys = new GamepadsSlotHotkeyDictionary();
+            hotkeys.AddDefaultEntryIfNotPresent("pad", new List<ControllerTypeEnum> { ControllerTypeEnum.XboxOne }, ControllerFamily.Gamepad, "Pad");
+            var changes = new List<PropertyChangedExtendedEventArgs>();
+            hotkeys.ControllerButtonChanged += (s, e) => changes.Add(e);
+
+            hotkeys.SubscribeChangeElementEvents();
+            hotkeys["pad"].Slot4AssociatedButtonCollection[0].GamepadButton = GamepadButton.BUTTON_6;
+            hotkeys.UnsubscribeChangeElementEvents();
+            hotkeys["pad"].Slot4AssociatedButtonCollection[0].GamepadButton = GamepadButton.BUTTON_8;
+
+            PropertyChangedExtendedEventArgs change = Assert.Single(changes);
+            Assert.Equal(GamepadButton.BUTTON_5, change.OldValue);
+            Assert.Equal(GamepadButton.BUTTON_6, change.NewValue);
+        }
+
+        [Fact]
+        public void SlotHotkeysSaveAndLoad()
+        {
+            string path = Path.Combine(_folder, "slots.bin");
+            var hotkeys = new GamepadsSlotHotkeyDictionary();
+            hotkeys.AddDefaultEntryIfNotPresent("pad", new List<ControllerTypeEnum> { ControllerTypeEnum.XboxOne }, ControllerFamily.Gamepad, "Pad");
+            hotkeys["pad"].IsSlot2Enabled = false;
+            hotkeys["pad"].Slot3AssociatedButtonCollection[2].GamepadButton = GamepadButton.BUTTON_8;
+            int messages = 0;
+            App.EventAggregator.GetEvent<SlotHotkeysChanged>().Subscribe(e => messages++);
+
+            Assert.True(hotkeys.Save(path));
+
+            GamepadsSlotHotkeyDictionary read = GamepadsSlotHotkeyDictionary.Load(path);
+            Assert.True(read.IsLoadSucess);
+            Assert.Equal("Pad", read["pad"].DisplayName);
+            Assert.False(read["pad"].IsSlot2Enabled);
+            Assert.True(read["pad"].IsSlot3Enabled);
+            Assert.Equal(new[] { GamepadButton.BUTTON_5, GamepadButton.BUTTON_7, GamepadButton.BUTTON_8 }, Buttons(read["pad"].Slot3AssociatedButtonCollection));
+            Assert.False(read["pad"].IsChanged);
+            Assert.Equal(1, messages);
         }
     }
 }
