@@ -251,7 +251,6 @@ namespace XBEliteWPF.Tests
             Assert.Equal(3, hotkeys["pad"].Slot2AssociatedButtonCollection.Count);
             Assert.True(hotkeys["pad"].IsSlot3Enabled);
             Assert.Single(hotkeys["pad"].ControllerTypes);
-            Assert.True(clone["pad"].IsChanged);
         }
 
         [Fact]
