@@ -279,6 +279,7 @@ namespace XBEliteWPF.Tests
             hotkeys.AddDefaultEntryIfNotPresent("pad", new List<ControllerTypeEnum> { ControllerTypeEnum.XboxOne }, ControllerFamily.Gamepad, "Pad");
             hotkeys["pad"].IsSlot2Enabled = false;
             hotkeys["pad"].Slot3AssociatedButtonCollection[2].GamepadButton = GamepadButton.BUTTON_8;
+            hotkeys.AddDefaultEntryIfNotPresent("keys", new List<ControllerTypeEnum> { ControllerTypeEnum.Keyboard }, ControllerFamily.Keyboard, "Keys");
             int messages = 0;
             App.EventAggregator.GetEvent<SlotHotkeysChanged>().Subscribe(e => messages++);
 
@@ -291,6 +292,7 @@ namespace XBEliteWPF.Tests
             Assert.True(read["pad"].IsSlot3Enabled);
             Assert.Equal(new[] { GamepadButton.BUTTON_5, GamepadButton.BUTTON_7, GamepadButton.BUTTON_8 }, Buttons(read["pad"].Slot3AssociatedButtonCollection));
             Assert.False(read["pad"].IsChanged);
+            Assert.Equal(new[] { 0x1D, 0x2A, 0x3D }, read["keys"].Slot3AssociatedButtonCollection.Select(b => KeyScanCodeV2.GetIndex(b.KeyScanCode)));
             Assert.Equal(1, messages);
         }
     }

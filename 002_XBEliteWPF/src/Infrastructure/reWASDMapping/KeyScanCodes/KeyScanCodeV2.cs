@@ -13,7 +13,7 @@ namespace XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes
     /// buttons. Index 0 is NoMap and the last entry is NoInheritance.
     /// </summary>
     [Serializable]
-    public class KeyScanCodeV2 : BaseRewasdMapping
+    public class KeyScanCodeV2 : BaseRewasdMapping, IObjectReference
     {
         public const int MOUSE_ANALOG_FIRST = 0xF0;
         public const int MOUSE_ANALOG_LAST = 0xF7;
@@ -35,8 +35,26 @@ namespace XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes
             GamepadButton = gamepadButton;
         }
 
+        [NonSerialized]
+        private readonly int _readIndex = -1;
+
         protected KeyScanCodeV2(SerializationInfo info, StreamingContext context) : base(info, context)
         {
+            _readIndex = info.GetInt32("Index");
+        }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("Index", GetIndex(this));
+        }
+
+        /// <summary>
+        /// A code read back stands for its entry of the table, since lookups go by identity.
+        /// </summary>
+        public object GetRealObject(StreamingContext context)
+        {
+            return GetKeyScanCodeByIndex(_readIndex) ?? this;
         }
 
         public static readonly KeyScanCodeV2[] SCAN_CODE_TABLE = new KeyScanCodeV2[]
