@@ -5,6 +5,13 @@ using XBEliteWPF.Services.Interfaces;
 using JalraLia.NET.Common.Utils.Clases;
 using Prism.Events;
 using XBEliteWPF.Infrastructure;
+using System.Windows;
+using reWASDUACHelper;
+using Unity;
+using XBEliteWPF.Services;
+using XBEliteWPF.Utils;
+using XBEliteWPF.ViewModels;
+using XBEliteWPF.Views;
 
 namespace XBEliteWPF
 {
@@ -23,6 +30,24 @@ namespace XBEliteWPF
         /// The licence check that every service call waits behind.
         /// </summary>
         public static ILicensingService LicensingService { get; set; }
+
+        /// <summary>
+        /// The start: the services are registered in the Unity container and created, and the main
+        /// window shows the program's main content.
+        /// </summary>
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+
+            IUnityContainer container = new UnityContainer();
+            container.RegisterSingleton<IAdminOperations, AdminOperationsDecider>();
+            container.RegisterSingleton<ILicensingCommunicator, LicensingCommunicator>();
+            container.RegisterSingleton<ILicensingService, LicensingService>();
+            LicensingService = container.Resolve<ILicensingService>();
+
+            MainWindow = new Window { Content = new MainContent { DataContext = container.Resolve<MainContentVM>() } };
+            MainWindow.Show();
+        }
 
         /// <summary>
         /// Closes the program's agent before the background service is started. The agent program

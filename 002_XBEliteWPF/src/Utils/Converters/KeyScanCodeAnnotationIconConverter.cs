@@ -1,11 +1,12 @@
 using System;
 using System.Windows.Data;
 using System.Windows.Markup;
-using XBEliteWPF.Infrastructure;
+using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
+using XBEliteWPF.Utils.XBUtil;
 
 namespace XBEliteWPF.Utils.Converters
 {
-    [ValueConversion(typeof(KeyScanCode), typeof(String))]
+    [ValueConversion(typeof(KeyScanCodeV2), typeof(String))]
     public class KeyScanCodeAnnotationIconConverter : MarkupExtension, IValueConverter
     {
         private static KeyScanCodeAnnotationIconConverter _converter;
@@ -20,7 +21,7 @@ namespace XBEliteWPF.Utils.Converters
             // The second argument is true only when no ConverterParameter is set. Any parameter,
             // whatever its value, passes false. A value that is not a KeyScanCode makes the cast
             // throw InvalidCastException.
-            return XBUtils.GetAnnotationImageUriForKeyScanCode((KeyScanCode)value, parameter == null); //put a parameter: something like "shortRC"            
+            return XBUtils.GetAnnotationImageUriForKeyScanCode((KeyScanCodeV2)value, parameter == null); //put a parameter: something like "shortRC"            
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

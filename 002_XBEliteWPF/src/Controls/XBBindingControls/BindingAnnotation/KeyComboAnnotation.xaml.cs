@@ -2,8 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using XBEliteWPF.Infrastructure.KeyBindings;
 using System.Collections.ObjectModel;
-using XBEliteWPF.MappingLogic;
-using XBEliteWPF.Shared;
+using XBEliteWPF.Infrastructure.KeyBindings.XB;
 using XBEliteWPF.Controls.XBBindingControls.BindingAnnotation;
 using System.Windows.Media.Animation;
 

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Media;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
-using XBEliteWPF.Utils;
+using XBUtil = XBEliteWPF.Utils.XBUtil;
 
 namespace XBEliteWPF.Controls.XBBindingControls.BindingAnnotation
 {

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using XBEliteWPF.MappingLogic;
 using XBEliteWPF.Infrastructure.KeyBindings;
 
 namespace XBEliteWPF.Controls.XBBindingControls.BindingFrame.BindingFrameViews
