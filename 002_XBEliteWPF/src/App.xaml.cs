@@ -44,6 +44,10 @@ namespace XBEliteWPF
             container.RegisterSingleton<ILicensingCommunicator, LicensingCommunicator>();
             container.RegisterSingleton<ILicensingService, LicensingService>();
             LicensingService = container.Resolve<ILicensingService>();
+            container.RegisterSingleton<IXBServiceCommunicator, XBServiceCommunicator>();
+            XBServiceCommunicator = container.Resolve<IXBServiceCommunicator>();
+            container.RegisterSingleton<IGamepadService, GamepadService>();
+            container.RegisterSingleton<IKeyPressedPollerService, KeyPressedPollerService>();
 
             MainWindow = new Window { Content = new MainContent { DataContext = container.Resolve<MainContentVM>() } };
             MainWindow.Show();

@@ -1,18 +1,8 @@
 using System.Windows;
-using BelsaZo;
-using Microsoft.Practices.Unity;
+using Unity;
 using Prism.Commands;
 using XBEliteWPF.DataModels.InitializedDevicesCollection;
-using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.Controller;
-using XBEliteWPF.Interfaces;
-using XBEliteWPF.Interfaces.KeyBindings;
-using XBEliteWPF.Interfaces.RegionNameProvider;
-using XBEliteWPF.Interfaces.ViewModels;
-using XBEliteWPF.Models;
-using XBEliteWPF.Utils;
-using XBEliteWPF.Utils.JConvertors;
-using XBEliteWPF.Utils.PrismUtils;
 using XBEliteWPF.ViewModels.Base;
 
 namespace XBEliteWPF.ViewModels

@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using JalraLia.NET.Common.ViewModel.BindableBase;
+using Unity;
 using XBEliteWPF.Controls.XBBindingControls.BindingAnnotation;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure;
+using XBEliteWPF.Infrastructure.Controller;
 using XBEliteWPF.Infrastructure.KeyBindings.XB;
 using XBEliteWPF.Services.Interfaces;
+using XBEliteWPF.ViewModels.Base;
 
 namespace XBEliteWPF.ViewModels
 {
@@ -13,18 +15,22 @@ namespace XBEliteWPF.ViewModels
     /// The main window's content: the screens of the program, and the key poller that follows the
     /// current controller's buttons while they are shown.
     /// </summary>
-    public class MainContentVM : ZBindableBase, IKeyPressedEventHandler
+    public class MainContentVM : BaseServicesVM, IKeyPressedEventHandler
     {
         private readonly IKeyPressedPollerService _keyPressedPollerService;
         private XBBinding _currentXBBinding;
         private ObservableCollection<BaseMacroAnnotation> _macroAnnotationsList;
 
-        public MainContentVM(IKeyPressedPollerService keyPressedPollerService)
+        public MainContentVM(IUnityContainer uc, IKeyPressedPollerService keyPressedPollerService)
+            : base(uc)
         {
+            InitializeElite2VM = uc.Resolve<InitializeElite2VM>();
             _keyPressedPollerService = keyPressedPollerService;
             _keyPressedPollerService.Subscribe(this);
             _keyPressedPollerService.StartPolling();
         }
+
+        public InitializeElite2VM InitializeElite2VM { get; }
 
         /// <summary>
         /// The binding shown in the binding frame; its macro is shown as combo annotations.
@@ -36,7 +42,7 @@ namespace XBEliteWPF.ViewModels
             {
                 if (SetProperty(ref _currentXBBinding, value))
                 {
-                    MacroAnnotationsList = MacroAnnotationsListBuilder.Build(value?.SingleActivator.MacroSequence, ControllerTypeEnum.Unknown);
+                    MacroAnnotationsList = MacroAnnotationsListBuilder.Build(value?.SingleActivator.MacroSequence, (GamepadService.CurrentGamepad as ControllerVM)?.ControllerType ?? ControllerTypeEnum.Unknown);
                 }
             }
         }
