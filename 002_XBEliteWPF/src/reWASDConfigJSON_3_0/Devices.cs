@@ -62,18 +62,12 @@ namespace reWASDConfigJSON_3_0
     }
 
     /// <summary>
-    /// Stick and trigger settings of a device in one shift layer (id 1 to 4).
+    /// A device's entry for one shift layer (id 1 to 4).
     /// </summary>
     public partial class HardwareDeviceShift
     {
         [JsonProperty("id")]
         public long Id { get; set; }
-
-        [JsonProperty("sticks")]
-        public List<StickElement> Sticks { get; set; }
-
-        [JsonProperty("triggers")]
-        public List<TriggerElement> Triggers { get; set; }
     }
 
     public partial class StickElement

@@ -79,7 +79,7 @@ namespace XBEliteWPF.Infrastructure.JSON
                             // JSON shift ids are 1-based while layer slots are 0-based: layer 0 is
                             // Id 1. Find returns null when an id is absent, so ShiftShift on that
                             // result throws.
-                            var itemShift = shiftsList.Find(u => u.Id == shiftId + 1).ShiftShift;
+                            var itemShift = shiftsList.Find(u => u.ShiftShift.Id == shiftId + 1).ShiftShift;
                             if (itemShift != null)
                             {
                                 // Only a single-button trigger can become a shift modifier;

@@ -38,7 +38,8 @@ namespace XBEliteWPF.Infrastructure.JSON
         return false;
       }
 
-      //Root of json tree
+      //Root of json tree, new for each write
+      _reWASDconfigJson = JsonCreate();
       RewasdJson jsonRoot = JsonGet(true);
       if (jsonRoot == null)
       {

@@ -8,7 +8,6 @@ using reWASDUACHelper.Models;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes.Enums;
-using XBEliteWPF.Infrastructure.JSON.ConfigJSONSchema_3_0_1;
 using XBEliteWPFVMProfile = XBEliteWPF.ViewModels.Profile;
 using XBEliteWPF.ViewModels;
 using XBEliteWPF.Infrastructure.KeyBindings.XB;
@@ -49,7 +48,7 @@ namespace XBEliteWPF.Infrastructure.JSON
 			if (rootJson == null)
 				return;
 			//Shift
-			ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.ShiftShift shiftSchema = null;
+			reWASDConfigJSON_3_0.ShiftShift shiftSchema = null;
 			if (isShift)
 			{
 				var jsonShiftList = JsonGetShiftList(ref rootJson, true);
@@ -92,15 +91,15 @@ namespace XBEliteWPF.Infrastructure.JSON
 			// entry.
 			if (binding.SingleActivator.MacroSequence.Count == 0 && !binding.SingleActivator.IsVirtualMappingPresent && !binding.SingleActivator.IsDescriptionPresent)
 				return;
-			var mapping = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Mapping();
+			var mapping = new reWASDConfigJSON_3_0.Mapping();
 			if (mapping.Condition == null)
-				mapping.Condition = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Condition();
+				mapping.Condition = new reWASDConfigJSON_3_0.Condition();
 			if (isShift)
 			{
 				mapping.Condition.ShiftId = (long)(shiftNum + 1);
 			}
 			if (mapping.Condition.Mask == null)
-				mapping.Condition.Mask = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.ConditionMask();
+				mapping.Condition.Mask = new reWASDConfigJSON_3_0.ConditionMask();
 			mapping.Condition.Mask.Id = maskCounter;
 			if (singleActivator.MacroSequence.Count > 0)
 			{
@@ -113,24 +112,24 @@ namespace XBEliteWPF.Infrastructure.JSON
 			if (singleActivator.IsVirtualMappingPresent || !string.IsNullOrEmpty(singleActivator.Description))
 			{
 				if (mapping.Condition.Mask.Activator == null)
-					mapping.Condition.Mask.Activator = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Activator { Type = ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.ActivatorType.Single };
-				mapping.Condition.Mask.Activator.Type = ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.ActivatorType.Single;
-				mapping.Condition.Mask.Activator.Mode = ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Mode.Onetime;
+					mapping.Condition.Mask.Activator = new reWASDConfigJSON_3_0.Activator { Type = reWASDConfigJSON_3_0.ActivatorType.Single };
+				mapping.Condition.Mask.Activator.Type = reWASDConfigJSON_3_0.ActivatorType.Single;
+				mapping.Condition.Mask.Activator.Mode = reWASDConfigJSON_3_0.Mode.Onetime;
 			}
 			if (singleActivator.MacroSequence.Count > 0 || singleActivator.IsRumble)
 			{
 				if (mapping.Condition.Mask.Activator == null)
-					mapping.Condition.Mask.Activator = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Activator { Type = ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.ActivatorType.Single };
+					mapping.Condition.Mask.Activator = new reWASDConfigJSON_3_0.Activator { Type = reWASDConfigJSON_3_0.ActivatorType.Single };
 				// The activator mode comes from the sequence type combined with the turbo and
 				// toggle flags and the repeat count. When conversion fails, the mode set above is
 				// kept.
 				if (ConvertMacroSequenceType(ActivatorType.Single, singleActivator.MacroSequence.MacroSequenceType, out var macroSequenceType, singleActivator.turboFlagForCompiler, singleActivator.toggleFlagForCompiler, singleActivator.MacroSequence.RepeatCount))
 				{
 					mapping.Condition.Mask.Activator.Mode = macroSequenceType;
-					if (mapping.Condition.Mask.Activator.Mode == ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Mode.Onetime)
+					if (mapping.Condition.Mask.Activator.Mode == reWASDConfigJSON_3_0.Mode.Onetime)
 					{
 						if (mapping.Condition.Mask.Activator.Params == null)
-							mapping.Condition.Mask.Activator.Params = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.ActivatorParams();
+							mapping.Condition.Mask.Activator.Params = new reWASDConfigJSON_3_0.ActivatorParams();
 						// One-time mode is written with the expert flag set.
 						mapping.Condition.Mask.Activator.Params.expert = true;
 					}
@@ -141,7 +140,7 @@ namespace XBEliteWPF.Infrastructure.JSON
 					if (singleActivator.MacroSequence.IsOnetime && singleActivator.MacroSequence.RepeatCount > 1)
 					{
 						if (mapping.Condition.Mask.Activator.Params == null)
-							mapping.Condition.Mask.Activator.Params = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.ActivatorParams();
+							mapping.Condition.Mask.Activator.Params = new reWASDConfigJSON_3_0.ActivatorParams();
 						// The repeat count is capped at 9999. For example, 12000 is written as
 						// 9999.
 						mapping.Condition.Mask.Activator.Params.times = singleActivator.MacroSequence.RepeatCount <= 9999 ? singleActivator.MacroSequence.RepeatCount : 9999;
@@ -149,7 +148,7 @@ namespace XBEliteWPF.Infrastructure.JSON
 					if (singleActivator.MacroSequence.IsOnetime && singleActivator.MacroSequence.RepeatInterval > 0)
 					{
 						if (mapping.Condition.Mask.Activator.Params == null)
-							mapping.Condition.Mask.Activator.Params = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.ActivatorParams();
+							mapping.Condition.Mask.Activator.Params = new reWASDConfigJSON_3_0.ActivatorParams();
 
 						// Intervals are stored in 10 ms units in one byte. 2550 ms becomes 255;
 						// anything longer is written as the maximum 0xFF.
@@ -167,7 +166,7 @@ namespace XBEliteWPF.Infrastructure.JSON
 				else if (singleActivator.turboFlagForCompiler && singleActivator.TurboDelay > 0 && singleActivator.TurboDelay <= 2550)
 				{
 					if (mapping.Condition.Mask.Activator.Params == null)
-						mapping.Condition.Mask.Activator.Params = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.ActivatorParams();
+						mapping.Condition.Mask.Activator.Params = new reWASDConfigJSON_3_0.ActivatorParams();
 					uint pause = singleActivator.TurboDelay / (uint)10;
 					mapping.Condition.Mask.Activator.Params.pause = pause;
 				}
@@ -183,7 +182,7 @@ namespace XBEliteWPF.Infrastructure.JSON
 						if (singleActivator.MacroSequence.KeyDelay >= 0 && singleActivator.MacroSequence.KeyDelay <= 500 && singleActivator.MacroSequence.KeyDelay != 10)
 						{
 							if (mapping.Condition.Mask.Activator.Params == null)
-								mapping.Condition.Mask.Activator.Params = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.ActivatorParams();
+								mapping.Condition.Mask.Activator.Params = new reWASDConfigJSON_3_0.ActivatorParams();
 							int delay = singleActivator.MacroSequence.KeyDelay / 10;
 							mapping.Condition.Mask.Activator.Params.delay = delay;
 						}
@@ -203,9 +202,9 @@ namespace XBEliteWPF.Infrastructure.JSON
 					 || (singleActivator.IsRumbleRightMotor && singleActivator.RumbleRightMotorSpeed > 0 && singleActivator.RumbleRightMotorSpeed <= 100))
 				{
 					if (mapping.Macros == null)
-						mapping.Macros = new List<ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.RewasdJso>();
-					var rewasdJson = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.RewasdJso();
-					rewasdJson.Rumble = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Rumble();
+						mapping.Macros = new List<reWASDConfigJSON_3_0.RewasdJso>();
+					var rewasdJson = new reWASDConfigJSON_3_0.RewasdJso();
+					rewasdJson.Rumble = new reWASDConfigJSON_3_0.Rumble();
 					// Above 255 units, the duration is capped at 0xFF. For example, 4000 ms gives
 					// 400, which is written as 255.
 					if (duration <= 255)
@@ -219,26 +218,26 @@ namespace XBEliteWPF.Infrastructure.JSON
 					}
 					if (singleActivator.IsRumbleLeftTrigger && singleActivator.RumbleLeftTriggerSpeed > 0 && singleActivator.RumbleLeftTriggerSpeed <= 100)
 					{
-						if (rewasdJson.Rumble.Amplitude == null) rewasdJson.Rumble.Amplitude = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Amplitude();
-						if (rewasdJson.Rumble.Amplitude.Trigger == null) rewasdJson.Rumble.Amplitude.Trigger = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Trigger();
+						if (rewasdJson.Rumble.Amplitude == null) rewasdJson.Rumble.Amplitude = new reWASDConfigJSON_3_0.Amplitude();
+						if (rewasdJson.Rumble.Amplitude.Trigger == null) rewasdJson.Rumble.Amplitude.Trigger = new reWASDConfigJSON_3_0.Trigger();
 						rewasdJson.Rumble.Amplitude.Trigger.Left = (uint)singleActivator.RumbleLeftTriggerSpeed;
 					}
 					if (singleActivator.IsRumbleRightTrigger && singleActivator.RumbleRightTriggerSpeed > 0 && singleActivator.RumbleRightTriggerSpeed <= 100)
 					{
-						if (rewasdJson.Rumble.Amplitude == null) rewasdJson.Rumble.Amplitude = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Amplitude();
-						if (rewasdJson.Rumble.Amplitude.Trigger == null) rewasdJson.Rumble.Amplitude.Trigger = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Trigger();
+						if (rewasdJson.Rumble.Amplitude == null) rewasdJson.Rumble.Amplitude = new reWASDConfigJSON_3_0.Amplitude();
+						if (rewasdJson.Rumble.Amplitude.Trigger == null) rewasdJson.Rumble.Amplitude.Trigger = new reWASDConfigJSON_3_0.Trigger();
 						rewasdJson.Rumble.Amplitude.Trigger.Right = (uint)singleActivator.RumbleRightTriggerSpeed;
 					}
 					if (singleActivator.IsRumbleLeftMotor && singleActivator.RumbleLeftMotorSpeed > 0 && singleActivator.RumbleLeftMotorSpeed <= 100)
 					{
-						if (rewasdJson.Rumble.Amplitude == null) rewasdJson.Rumble.Amplitude = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Amplitude();
-						if (rewasdJson.Rumble.Amplitude.Motor == null) rewasdJson.Rumble.Amplitude.Motor = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Motor();
+						if (rewasdJson.Rumble.Amplitude == null) rewasdJson.Rumble.Amplitude = new reWASDConfigJSON_3_0.Amplitude();
+						if (rewasdJson.Rumble.Amplitude.Motor == null) rewasdJson.Rumble.Amplitude.Motor = new reWASDConfigJSON_3_0.Motor();
 						rewasdJson.Rumble.Amplitude.Motor.Left = (uint)singleActivator.RumbleLeftMotorSpeed;
 					}
 					if (singleActivator.IsRumbleRightMotor && singleActivator.RumbleRightMotorSpeed > 0 && singleActivator.RumbleRightMotorSpeed <= 100)
 					{
-						if (rewasdJson.Rumble.Amplitude == null) rewasdJson.Rumble.Amplitude = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Amplitude();
-						if (rewasdJson.Rumble.Amplitude.Motor == null) rewasdJson.Rumble.Amplitude.Motor = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Motor();
+						if (rewasdJson.Rumble.Amplitude == null) rewasdJson.Rumble.Amplitude = new reWASDConfigJSON_3_0.Amplitude();
+						if (rewasdJson.Rumble.Amplitude.Motor == null) rewasdJson.Rumble.Amplitude.Motor = new reWASDConfigJSON_3_0.Motor();
 						rewasdJson.Rumble.Amplitude.Motor.Right = (uint)singleActivator.RumbleRightMotorSpeed;
 					}
 					mapping.Macros.Add(rewasdJson);
@@ -249,14 +248,14 @@ namespace XBEliteWPF.Infrastructure.JSON
 			{
 				mapping.Description = singleActivator.Description;
 				if (mapping.Condition.Mask.Activator.Mode == null)
-					mapping.Condition.Mask.Activator.Mode = ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Mode.Onetime;
+					mapping.Condition.Mask.Activator.Mode = reWASDConfigJSON_3_0.Mode.Onetime;
 			}
 			if (saveMacros)
 			{
 				if (singleActivator.MacroSequence.Count > 0 || (singleActivator.MacroSequence.Count == 0 && singleActivator.IsVirtualMappingPresent))
 				{
 					if (mapping.Macros == null)
-						mapping.Macros = new List<ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.RewasdJso>();
+						mapping.Macros = new List<reWASDConfigJSON_3_0.RewasdJso>();
 				}
 				// A virtual mapping with no steps is written as a single hold-until-release action
 				// with a repeat count of 1.
@@ -271,7 +270,7 @@ namespace XBEliteWPF.Infrastructure.JSON
 					if (singleActivator.turboFlagForCompiler && singleActivator.TurboDelay > 0 && singleActivator.TurboDelay <= 2550)
 					{
 						if (mapping.Condition.Mask.Activator.Params == null)
-							mapping.Condition.Mask.Activator.Params = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.ActivatorParams();
+							mapping.Condition.Mask.Activator.Params = new reWASDConfigJSON_3_0.ActivatorParams();
 						uint pause = singleActivator.TurboDelay / (uint)10;
 						mapping.Condition.Mask.Activator.Params.pause = pause;
 					}
@@ -296,8 +295,8 @@ namespace XBEliteWPF.Infrastructure.JSON
 							var button = KeyScanCodeV2.FindGamepadButtonByKeyScanCode(keyScanCodeV2);
 							if (button != GamepadButton.BTN_EMPTY && GamepadButtonDescription.FindGamepadButtonDescriptionByGamepadButton(button) != null)
 							{
-								var rewasdJson = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.RewasdJso();
-								if (rewasdJson.Gamepad == null) rewasdJson.Gamepad = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Gamepad();
+								var rewasdJson = new reWASDConfigJSON_3_0.RewasdJso();
+								if (rewasdJson.Gamepad == null) rewasdJson.Gamepad = new reWASDConfigJSON_3_0.Gamepad();
 								// A plain mapped key always targets gamepad id 1.
 								rewasdJson.Gamepad.Id = 1;
 								rewasdJson.Gamepad.ButtonId = (int)button;
@@ -323,10 +322,10 @@ namespace XBEliteWPF.Infrastructure.JSON
 						}
 						if (singleActivator.MappedKey.IsKeyboard || singleActivator.MappedKey.IsMouse)
 						{
-							var rewasdJson = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.RewasdJso();
+							var rewasdJson = new reWASDConfigJSON_3_0.RewasdJso();
 							if (singleActivator.MappedKey.IsKeyboard)
 							{
-								if (rewasdJson.Keyboard == null) rewasdJson.Keyboard = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.MacroKeyboard();
+								if (rewasdJson.Keyboard == null) rewasdJson.Keyboard = new reWASDConfigJSON_3_0.MacroKeyboard();
 								rewasdJson.Keyboard.ButtonId = buttonId;
 								// The description is read by the same index, so the index must
 								// stay inside SCAN_CODE_TABLE.
@@ -334,7 +333,7 @@ namespace XBEliteWPF.Infrastructure.JSON
 							}
 							if (singleActivator.MappedKey.IsMouse)
 							{
-								if (rewasdJson.Mouse == null) rewasdJson.Mouse = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.MacroMouse();
+								if (rewasdJson.Mouse == null) rewasdJson.Mouse = new reWASDConfigJSON_3_0.MacroMouse();
 								if (singleActivator.MappedKey.IsMouseDigital)
 								{
 									// Mouse buttons are numbered from 1. Index 248 becomes button
@@ -360,8 +359,8 @@ namespace XBEliteWPF.Infrastructure.JSON
 						var userCommandId = GetUserCommandId(ref rootJson, command, true);
 						if (userCommandId != 0)
 						{
-							var rewasdJson = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.RewasdJso();
-							if (rewasdJson.UserCommand == null) rewasdJson.UserCommand = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.UserCommand();
+							var rewasdJson = new reWASDConfigJSON_3_0.RewasdJso();
+							if (rewasdJson.UserCommand == null) rewasdJson.UserCommand = new reWASDConfigJSON_3_0.UserCommand();
 							rewasdJson.UserCommand.Id = userCommandId;
 							mapping.Macros.Add(rewasdJson);
 						}
@@ -377,8 +376,8 @@ namespace XBEliteWPF.Infrastructure.JSON
 						var touchpadSwipeMacro = (MacroTouchSwipe)singleActivator.MacroSequence[i];
 						if (touchpadSwipeMacro.GamepadButton.IsTouchpadSwipe() && touchpadSwipeMacro.Duration > 0)
 						{
-							var rewasdJson = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.RewasdJso();
-							if (rewasdJson.Gamepad == null) rewasdJson.Gamepad = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Gamepad();
+							var rewasdJson = new reWASDConfigJSON_3_0.RewasdJso();
+							if (rewasdJson.Gamepad == null) rewasdJson.Gamepad = new reWASDConfigJSON_3_0.Gamepad();
 							var button = touchpadSwipeMacro.GamepadButton;
 							// Step gamepad indexes are zero-based, while the JSON ids are
 							// one-based.
@@ -400,8 +399,8 @@ namespace XBEliteWPF.Infrastructure.JSON
 						var touchpadZoomMacro = (MacroTouchZoom)singleActivator.MacroSequence[i];
 						if (touchpadZoomMacro.GamepadButton.IsTouchpadZoom() && touchpadZoomMacro.Duration > 0)
 						{
-							var rewasdJson = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.RewasdJso();
-							if (rewasdJson.Gamepad == null) rewasdJson.Gamepad = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Gamepad();
+							var rewasdJson = new reWASDConfigJSON_3_0.RewasdJso();
+							if (rewasdJson.Gamepad == null) rewasdJson.Gamepad = new reWASDConfigJSON_3_0.Gamepad();
 							var button = touchpadZoomMacro.GamepadButton;
 							rewasdJson.Gamepad.Id = touchpadZoomMacro.GamepadIndex + 1;
 							rewasdJson.Gamepad.ButtonId = (int)button;
@@ -420,8 +419,8 @@ namespace XBEliteWPF.Infrastructure.JSON
 						var gamepadStickMacro = (MacroGamepadStick)singleActivator.MacroSequence[i];
 						if (gamepadStickMacro.GamepadButtonDescription.Button.IsAnyStickDirection())
 						{
-							var rewasdJson = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.RewasdJso();
-							if (rewasdJson.Gamepad == null) rewasdJson.Gamepad = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Gamepad();
+							var rewasdJson = new reWASDConfigJSON_3_0.RewasdJso();
+							if (rewasdJson.Gamepad == null) rewasdJson.Gamepad = new reWASDConfigJSON_3_0.Gamepad();
 							var value = gamepadStickMacro.DeflectionPercentage;
 							var button = gamepadStickMacro.GamepadButtonDescription.Button;
 							// A negative deflection is written as a positive value on the opposite
@@ -475,8 +474,8 @@ namespace XBEliteWPF.Infrastructure.JSON
 					if (singleActivator.MacroSequence[i].IsGamepadBinding)
 					{
 						var gamepadBindingMacro = (MacroGamepadBinding)singleActivator.MacroSequence[i];
-						var rewasdJson = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.RewasdJso();
-						if (rewasdJson.Gamepad == null) rewasdJson.Gamepad = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Gamepad();
+						var rewasdJson = new reWASDConfigJSON_3_0.RewasdJso();
+						if (rewasdJson.Gamepad == null) rewasdJson.Gamepad = new reWASDConfigJSON_3_0.Gamepad();
 						rewasdJson.Gamepad.Id = gamepadBindingMacro.GamepadIndex + 1;
 						rewasdJson.Gamepad.ButtonId = (int)gamepadBindingMacro.GamepadButtonDescription.Button;
 						var description = XBUtils.GetGamepadButtonDescription(gamepadBindingMacro.GamepadButtonDescription.Button);
@@ -490,15 +489,15 @@ namespace XBEliteWPF.Infrastructure.JSON
 						{
 							if (gamepadBindingMacro.MacroKeyType == MacroKeyType.Down)
 							{
-								rewasdJson.Gamepad.Action = ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Action.Down;
+								rewasdJson.Gamepad.Action = reWASDConfigJSON_3_0.Action.Down;
 							}
 							else if (gamepadBindingMacro.MacroKeyType == MacroKeyType.SingleDown)
 							{
-								rewasdJson.Gamepad.Action = ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Action.SingleDown;
+								rewasdJson.Gamepad.Action = reWASDConfigJSON_3_0.Action.SingleDown;
 							}
 							else if (gamepadBindingMacro.MacroKeyType == MacroKeyType.Up)
 							{
-								rewasdJson.Gamepad.Action = ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Action.Up;
+								rewasdJson.Gamepad.Action = reWASDConfigJSON_3_0.Action.Up;
 							}
 						}
 						mapping.Macros.Add(rewasdJson);
@@ -528,8 +527,8 @@ namespace XBEliteWPF.Infrastructure.JSON
 									var button = KeyScanCodeV2.FindGamepadButtonByKeyScanCode(keyBindingMacro.KeyScanCode);
 									if (button != GamepadButton.BTN_EMPTY && GamepadButtonDescription.FindGamepadButtonDescriptionByGamepadButton(button) != null)
 									{
-										var rewasdJson = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.RewasdJso();
-										if (rewasdJson.Gamepad == null) rewasdJson.Gamepad = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Gamepad();
+										var rewasdJson = new reWASDConfigJSON_3_0.RewasdJso();
+										if (rewasdJson.Gamepad == null) rewasdJson.Gamepad = new reWASDConfigJSON_3_0.Gamepad();
 										rewasdJson.Gamepad.Id = 1;
 										rewasdJson.Gamepad.ButtonId = (int)button;
 										if (button.IsAnyStickDirection())
@@ -551,15 +550,15 @@ namespace XBEliteWPF.Infrastructure.JSON
 										{
 											if (keyBindingMacro.MacroKeyType == MacroKeyType.Down)
 											{
-												rewasdJson.Gamepad.Action = ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Action.Down;
+												rewasdJson.Gamepad.Action = reWASDConfigJSON_3_0.Action.Down;
 											}
 											else if (keyBindingMacro.MacroKeyType == MacroKeyType.SingleDown)
 											{
-												rewasdJson.Gamepad.Action = ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Action.SingleDown;
+												rewasdJson.Gamepad.Action = reWASDConfigJSON_3_0.Action.SingleDown;
 											}
 											else if (keyBindingMacro.MacroKeyType == MacroKeyType.Up)
 											{
-												rewasdJson.Gamepad.Action = ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Action.Up;
+												rewasdJson.Gamepad.Action = reWASDConfigJSON_3_0.Action.Up;
 											}
 										}
 										mapping.Macros.Add(rewasdJson);
@@ -567,10 +566,10 @@ namespace XBEliteWPF.Infrastructure.JSON
 								}
 								if (keyBindingMacro.KeyScanCode.IsKeyboard || keyBindingMacro.KeyScanCode.IsMouse)
 								{
-									var rewasdJson = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.RewasdJso();
+									var rewasdJson = new reWASDConfigJSON_3_0.RewasdJso();
 									if (keyBindingMacro.KeyScanCode.IsKeyboard)
 									{
-										if (rewasdJson.Keyboard == null) rewasdJson.Keyboard = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.MacroKeyboard();
+										if (rewasdJson.Keyboard == null) rewasdJson.Keyboard = new reWASDConfigJSON_3_0.MacroKeyboard();
 										rewasdJson.Keyboard.ButtonId = buttonId;
 										// The byte buttonId indexes the scan-code table directly.
 										rewasdJson.Keyboard.Description = KeyScanCodeV2.SCAN_CODE_TABLE[buttonId].Description;
@@ -578,21 +577,21 @@ namespace XBEliteWPF.Infrastructure.JSON
 										{
 											if (keyBindingMacro.MacroKeyType == MacroKeyType.Down)
 											{
-												rewasdJson.Keyboard.Action = ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Action.Down;
+												rewasdJson.Keyboard.Action = reWASDConfigJSON_3_0.Action.Down;
 											}
 											else if (keyBindingMacro.MacroKeyType == MacroKeyType.SingleDown)
 											{
-												rewasdJson.Keyboard.Action = ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Action.SingleDown;
+												rewasdJson.Keyboard.Action = reWASDConfigJSON_3_0.Action.SingleDown;
 											}
 											else if (keyBindingMacro.MacroKeyType == MacroKeyType.Up)
 											{
-												rewasdJson.Keyboard.Action = ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Action.Up;
+												rewasdJson.Keyboard.Action = reWASDConfigJSON_3_0.Action.Up;
 											}
 										}
 									}
 									if (keyBindingMacro.KeyScanCode.IsMouse)
 									{
-										if (rewasdJson.Mouse == null) rewasdJson.Mouse = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.MacroMouse();
+										if (rewasdJson.Mouse == null) rewasdJson.Mouse = new reWASDConfigJSON_3_0.MacroMouse();
 										if (keyBindingMacro.KeyScanCode.IsMouseDigital)
 										{
 											rewasdJson.Mouse.ButtonId = (uint)(buttonId - 248 + 1);
@@ -601,15 +600,15 @@ namespace XBEliteWPF.Infrastructure.JSON
 											{
 												if (keyBindingMacro.MacroKeyType == MacroKeyType.Down)
 												{
-													rewasdJson.Mouse.Action = ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Action.Down;
+													rewasdJson.Mouse.Action = reWASDConfigJSON_3_0.Action.Down;
 												}
 												else if (keyBindingMacro.MacroKeyType == MacroKeyType.SingleDown)
 												{
-													rewasdJson.Mouse.Action = ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Action.SingleDown;
+													rewasdJson.Mouse.Action = reWASDConfigJSON_3_0.Action.SingleDown;
 												}
 												else if (keyBindingMacro.MacroKeyType == MacroKeyType.Up)
 												{
-													rewasdJson.Mouse.Action = ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Action.Up;
+													rewasdJson.Mouse.Action = reWASDConfigJSON_3_0.Action.Up;
 												}
 											}
 										}
@@ -629,8 +628,8 @@ namespace XBEliteWPF.Infrastructure.JSON
 					}
 					if (singleActivator.MacroSequence[i].IsPause)
 					{
-						var rewasdJson = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.RewasdJso();
-						if (rewasdJson.Pause == null) rewasdJson.Pause = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Pause();
+						var rewasdJson = new reWASDConfigJSON_3_0.RewasdJso();
+						if (rewasdJson.Pause == null) rewasdJson.Pause = new reWASDConfigJSON_3_0.Pause();
 						var pauseMacro = (MacroPause)singleActivator.MacroSequence[i];
 						// Zero-length pauses are dropped entirely.
 						if (pauseMacro.Duration > 0)
@@ -664,16 +663,16 @@ namespace XBEliteWPF.Infrastructure.JSON
 						// ends the loop, and every later step is skipped.
 						if (singleActivator.MacroSequence.MacroSequenceType != MacroSequenceType.Onetime && singleActivator.MacroSequence.MacroSequenceType != MacroSequenceType.HoldUntilRelease)
 							break;
-						var rewasdJson = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.RewasdJso();
-						if (rewasdJson.Break == null) rewasdJson.Break = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Break();
+						var rewasdJson = new reWASDConfigJSON_3_0.RewasdJso();
+						if (rewasdJson.Break == null) rewasdJson.Break = new reWASDConfigJSON_3_0.Break();
 						mapping.Macros.Add(rewasdJson);
 					}
 					// A rumble step at index 0 is skipped when the activator's own rumble flag is
 					// set. Rumble steps at every later index are always written.
 					if ((i == 0 && !singleActivator.IsRumble && singleActivator.MacroSequence[0].IsRumble) || (i > 0 && singleActivator.MacroSequence[i].IsRumble))
 					{
-						var rewasdJson = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.RewasdJso();
-						if (rewasdJson.Rumble == null) rewasdJson.Rumble = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Rumble();
+						var rewasdJson = new reWASDConfigJSON_3_0.RewasdJso();
+						if (rewasdJson.Rumble == null) rewasdJson.Rumble = new reWASDConfigJSON_3_0.Rumble();
 						var rumbleMacro = (MacroRumble)singleActivator.MacroSequence[i];
 						if (rumbleMacro.Duration > 0)
 						{
@@ -684,26 +683,26 @@ namespace XBEliteWPF.Infrastructure.JSON
 							rewasdJson.Rumble.Duration = duration;
 							if (rumbleMacro.TriggerLeft > 0 && rumbleMacro.TriggerLeft <= 100)
 							{
-								if (rewasdJson.Rumble.Amplitude == null) rewasdJson.Rumble.Amplitude = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Amplitude();
-								if (rewasdJson.Rumble.Amplitude.Trigger == null) rewasdJson.Rumble.Amplitude.Trigger = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Trigger();
+								if (rewasdJson.Rumble.Amplitude == null) rewasdJson.Rumble.Amplitude = new reWASDConfigJSON_3_0.Amplitude();
+								if (rewasdJson.Rumble.Amplitude.Trigger == null) rewasdJson.Rumble.Amplitude.Trigger = new reWASDConfigJSON_3_0.Trigger();
 								rewasdJson.Rumble.Amplitude.Trigger.Left = (uint)rumbleMacro.TriggerLeft;
 							}
 							if (rumbleMacro.TriggerRight > 0 && rumbleMacro.TriggerRight <= 100)
 							{
-								if (rewasdJson.Rumble.Amplitude == null) rewasdJson.Rumble.Amplitude = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Amplitude();
-								if (rewasdJson.Rumble.Amplitude.Trigger == null) rewasdJson.Rumble.Amplitude.Trigger = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Trigger();
+								if (rewasdJson.Rumble.Amplitude == null) rewasdJson.Rumble.Amplitude = new reWASDConfigJSON_3_0.Amplitude();
+								if (rewasdJson.Rumble.Amplitude.Trigger == null) rewasdJson.Rumble.Amplitude.Trigger = new reWASDConfigJSON_3_0.Trigger();
 								rewasdJson.Rumble.Amplitude.Trigger.Right = (uint)rumbleMacro.TriggerRight;
 							}
 							if (rumbleMacro.MotorLeft > 0 && rumbleMacro.MotorLeft <= 100)
 							{
-								if (rewasdJson.Rumble.Amplitude == null) rewasdJson.Rumble.Amplitude = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Amplitude();
-								if (rewasdJson.Rumble.Amplitude.Motor == null) rewasdJson.Rumble.Amplitude.Motor = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Motor();
+								if (rewasdJson.Rumble.Amplitude == null) rewasdJson.Rumble.Amplitude = new reWASDConfigJSON_3_0.Amplitude();
+								if (rewasdJson.Rumble.Amplitude.Motor == null) rewasdJson.Rumble.Amplitude.Motor = new reWASDConfigJSON_3_0.Motor();
 								rewasdJson.Rumble.Amplitude.Motor.Left = (uint)rumbleMacro.MotorLeft;
 							}
 							if (rumbleMacro.MotorRight > 0 && rumbleMacro.MotorRight <= 100)
 							{
-								if (rewasdJson.Rumble.Amplitude == null) rewasdJson.Rumble.Amplitude = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Amplitude();
-								if (rewasdJson.Rumble.Amplitude.Motor == null) rewasdJson.Rumble.Amplitude.Motor = new ConfigJSONSchema_3_0_1.reWASDConfigJSON_3_0.Motor();
+								if (rewasdJson.Rumble.Amplitude == null) rewasdJson.Rumble.Amplitude = new reWASDConfigJSON_3_0.Amplitude();
+								if (rewasdJson.Rumble.Amplitude.Motor == null) rewasdJson.Rumble.Amplitude.Motor = new reWASDConfigJSON_3_0.Motor();
 								rewasdJson.Rumble.Amplitude.Motor.Right = (uint)rumbleMacro.MotorRight;
 
 							}

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure.DataModelValidation.VirtualMapping;
-using XBEliteWPF.Infrastructure.JSON.reWASDConfigJSON_3_0;
+using reWASDConfigJSON_3_0;
 using XBEliteWPF.Infrastructure.KeyBindings;
 using XBEliteWPF.Infrastructure.KeyBindings.ActivatorXB;
 using XBEliteWPF.Infrastructure.KeyBindings.ControllerBindings;

@@ -21,6 +21,7 @@ using XBEliteWPF.Infrastructure.ExtensionClasses;
 using XBEliteWPF.Infrastructure.KeyBindings.BinaryBindingsExtensions;
 using System.Linq;
 using ActivatorType = XBEliteWPF.Enums.ActivatorType;
+using Direction = reWASDConfigJSON_3_0.Direction;
 
 namespace XBEliteWPF.Infrastructure.JSON
 {
@@ -203,7 +204,7 @@ namespace XBEliteWPF.Infrastructure.JSON
                                                 if ((maskSetGroup.Name == "keyboard") || (maskSetGroup.Name == "mouse"))
                                                 {
                                                     // mouse scan codes is hardcoded as 'keyboard + 248' in our engine 
-                                                    if (scanNumber <= KeyScanCodes.KeyScanCodeV2.SCAN_CODE_TABLE.Length - 1) // reverse compatibility
+                                                    if (scanNumber <= KeyScanCodeV2.SCAN_CODE_TABLE.Length - 1) // reverse compatibility
                                                     {
                                                         if ((maskSetGroup.Name == "keyboard") || (maskSetGroup.Name == "mouse"))
                                                         {
@@ -220,7 +221,7 @@ namespace XBEliteWPF.Infrastructure.JSON
                                                                 // file numbers mouse groups from 0 or from 1.
                                                                 newMaskItem.MaskConditions[itemConditionSlotnum].ControllerFamilyIndex = (byte)(maskSetGroup.Id - minMouseId - 1);
                                                             }
-                                                            newMaskItem.MaskConditions[itemConditionSlotnum].KeyScanCode = KeyScanCodes.KeyScanCodeV2.SCAN_CODE_TABLE[scanNumber];
+                                                            newMaskItem.MaskConditions[itemConditionSlotnum].KeyScanCode = KeyScanCodeV2.SCAN_CODE_TABLE[scanNumber];
                                                             itemConditionSlotnum++;
                                                         }
                                                     }                                                 

@@ -119,7 +119,7 @@ namespace XBEliteWPF.Infrastructure.JSON
 
                 // The mode is taken from the sequence type, turbo/toggle flags and repeat count.
                 // When conversion fails, the mode set above, or none, is kept.
-                if (ConvertMacroSequenceType(activatorType: ActivatorType.Single, macroSequenceType: activator.MacroSequence.MacroSequenceType, mode: out var mode, turbo: activator.turboFlagForCompiler, toggle: activator.toggleFlagForCompiler, repeatCount: activator.MacroSequence.RepeatCount))
+                if (ConvertMacroSequenceType(activatorType: ActivatorType.Single, macroSequenceType: activator.MacroSequence.MacroSequenceType, mode: out var mode, isTurbo: activator.turboFlagForCompiler, isToggle: activator.toggleFlagForCompiler, repeatCount: activator.MacroSequence.RepeatCount))
                 {
                     mapping.Condition.Mask.Activator.Mode = mode;
                     if (mapping.Condition.Mask.Activator.Mode == reWASDConfigJSON_3_0.Mode.Onetime)
@@ -230,7 +230,7 @@ namespace XBEliteWPF.Infrastructure.JSON
                 // count of 1.
                 if (activator.MacroSequence.Count == 0 && activator.IsVirtualMappingPresent)
                 {
-                    if (ConvertMacroSequenceType(activatorType: ActivatorType.Single, macroSequenceType: MacroSequenceType.HoldUntilRelease, mode: out var mode, turbo: activator.turboFlagForCompiler, toggle: activator.toggleFlagForCompiler, repeatCount: 1))
+                    if (ConvertMacroSequenceType(activatorType: ActivatorType.Single, macroSequenceType: MacroSequenceType.HoldUntilRelease, mode: out var mode, isTurbo: activator.turboFlagForCompiler, isToggle: activator.toggleFlagForCompiler, repeatCount: 1))
                     {
                         mapping.Condition.Mask.Activator.Mode = mode;
                     }
