@@ -8,9 +8,9 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.MacroBinding
     [Serializable]
     public class MacroPause : BaseMacro
     {
-        public long Duration { get; set; }
+        public uint Duration { get; set; }
 
-        public MacroPause(MacroSequence hostMacroSequence, long duration) : base(hostMacroSequence)
+        public MacroPause(MacroSequence hostMacroSequence, uint duration) : base(hostMacroSequence)
         {
             Duration = duration;
         }

@@ -28,6 +28,20 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.Mask
         }
 
         /// <summary>
+        /// Another item of the collection has the same keys (see ValidateIsDuplicateToAnotherForChildren).
+        /// </summary>
+        public bool IsDuplicateToAnother { get; set; }
+
+        /// <summary>
+        /// Brings what is worked out from the conditions (their bit mask) up to date after they are
+        /// set.
+        /// </summary>
+        public void ValidateInternalConditions()
+        {
+            MaskConditions.RecalculateBitMask();
+        }
+
+        /// <summary>
         /// A mask holds more keys than a plain binding does, and no key twice.
         /// </summary>
         public bool IsMaskConditionsValid
@@ -74,6 +88,17 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.Mask
             if (!SuppressNotification)
             {
                 base.OnCollectionChanged(e);
+            }
+        }
+
+        /// <summary>
+        /// Marks each item whose keys an earlier item already has.
+        /// </summary>
+        public void ValidateIsDuplicateToAnotherForChildren()
+        {
+            for (int i = 0; i < Count; i++)
+            {
+                this[i].IsDuplicateToAnother = this.Take(i).Any(x => x.MaskConditions.MaskItemBitMaskWrapper.Equals(this[i].MaskConditions.MaskItemBitMaskWrapper));
             }
         }
 

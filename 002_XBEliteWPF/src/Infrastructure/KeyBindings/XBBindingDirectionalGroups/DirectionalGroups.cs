@@ -54,7 +54,13 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XBBindingDirectionalGroups
         public bool IsEllipticZoning
         {
             get { return !IsRadialZoning; }
+            set { IsRadialZoning = !value; }
         }
+
+        /// <summary>
+        /// The zones may take different X and Y values (elliptic zoning).
+        /// </summary>
+        public bool IsZonesShapeChangeAllowed { get; set; } = true;
 
         public BaseDirectionalAnalogGroup(BaseXBBindingCollection hostCollection, GamepadButton up, GamepadButton down, GamepadButton left, GamepadButton right,
             ushort defaultLow, ushort defaultMed, ushort defaultHigh)
