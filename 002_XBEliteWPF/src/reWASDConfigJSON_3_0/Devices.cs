@@ -45,6 +45,15 @@ namespace reWASDConfigJSON_3_0
         [JsonProperty("default")]
         public HardwareDeviceDefault Default { get; set; }
 
+        [JsonProperty("keyboard")]
+        public HardwareDeviceKeyboard Keyboard { get; set; }
+
+        [JsonProperty("mouse")]
+        public HardwareDeviceMouse Mouse { get; set; }
+
+        [JsonProperty("virtualSticks")]
+        public List<VirtualStick> VirtualSticks { get; set; }
+
         [JsonProperty("shifts")]
         public List<HardwareDeviceShift> Shifts { get; set; }
     }
@@ -70,6 +79,42 @@ namespace reWASDConfigJSON_3_0
         public long Id { get; set; }
     }
 
+    /// <summary>
+    /// The virtual keyboard's key repeat.
+    /// </summary>
+    public partial class HardwareDeviceKeyboard
+    {
+        [JsonProperty("repeatRate")]
+        public XBEliteWPF.Enums.KeyboardRepeatType RepeatRate { get; set; }
+
+        [JsonProperty("repeatValue")]
+        public long? RepeatValue { get; set; }
+    }
+
+    /// <summary>
+    /// The virtual mouse's speed and wheel, and the zones of mouse movement read as a stick.
+    /// </summary>
+    public partial class HardwareDeviceMouse
+    {
+        [JsonProperty("sensitivity")]
+        public long Sensitivity { get; set; }
+
+        [JsonProperty("deflection")]
+        public long Deflection { get; set; }
+
+        [JsonProperty("acceleration")]
+        public long Acceleration { get; set; }
+
+        [JsonProperty("wheelDeflection")]
+        public long WheelDeflection { get; set; }
+
+        [JsonProperty("stick")]
+        public StickClass Stick { get; set; }
+    }
+
+    /// <summary>
+    /// A physical stick: its zones, inverted axes and whether its axes are swapped.
+    /// </summary>
     public partial class StickElement
     {
         [JsonProperty("name")]
@@ -77,12 +122,63 @@ namespace reWASDConfigJSON_3_0
 
         [JsonProperty("zones")]
         public List<ZoneElement> Zones { get; set; }
+
+        [JsonProperty("invert")]
+        public List<Axis> Invert { get; set; }
+
+        [JsonProperty("swap")]
+        public bool? Swap { get; set; }
     }
 
     public partial class StickClass
     {
         [JsonProperty("zones")]
         public List<ZoneElement> Zones { get; set; }
+    }
+
+    /// <summary>
+    /// How an emulated stick moves, in a layer (shiftId 1 to 4, none for the main layer).
+    /// </summary>
+    public partial class VirtualStick
+    {
+        [JsonProperty("shiftId")]
+        public long? ShiftId { get; set; }
+
+        [JsonProperty("name")]
+        public StickEnum Name { get; set; }
+
+        [JsonProperty("radial")]
+        public bool Radial { get; set; }
+
+        [JsonProperty("initialDeflection")]
+        public long InitialDeflection { get; set; }
+
+        [JsonProperty("initialDeflectionY")]
+        public long InitialDeflectionY { get; set; }
+
+        [JsonProperty("maxDeflection")]
+        public long MaxDeflection { get; set; }
+
+        [JsonProperty("maxDeflectionY")]
+        public long MaxDeflectionY { get; set; }
+
+        [JsonProperty("initialSpeed")]
+        public long InitialSpeed { get; set; }
+
+        [JsonProperty("initialSpeedY")]
+        public long InitialSpeedY { get; set; }
+
+        [JsonProperty("acceleration")]
+        public long Acceleration { get; set; }
+
+        [JsonProperty("accelerationY")]
+        public long AccelerationY { get; set; }
+
+        [JsonProperty("multiplierX")]
+        public long MultiplierX { get; set; }
+
+        [JsonProperty("multiplierY")]
+        public long MultiplierY { get; set; }
     }
 
     public partial class TriggerElement

@@ -77,6 +77,12 @@ namespace reWASDConfigJSON_3_0
 
         [JsonProperty("processNames")]
         public List<string> ProcessNames { get; set; }
+
+        [JsonProperty("virtualGamepad")]
+        public GamepadType? VirtualGamepad { get; set; }
+
+        [JsonProperty("virtualSticks")]
+        public List<VirtualStick> VirtualSticks { get; set; }
     }
 
     public partial class UserCommand

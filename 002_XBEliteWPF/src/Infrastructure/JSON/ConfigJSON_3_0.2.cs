@@ -1,7 +1,6 @@
 namespace XBEliteWPF.Infrastructure.JSON
 {
     using Enums;
-    using Infrastructure.Entities;
     using Infrastructure.KeyBindings;
     using Infrastructure.KeyBindings.ControllerBindings;
     using Infrastructure.KeyBindings.XB;

@@ -3,21 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using XBEliteWPF.Infrastructure.KeyBindings;
-using XBEliteWPF.Infrastructure.KeyBindings.Layout;
 using XBEliteWPF.Enums;
 using reWASDConfigJSON_3_0;
 using XBEliteWPF.Infrastructure.KeyBindings.ShiftModificators;
 using XBEliteWPF.Infrastructure.KeyBindings.Mask;
 using XBEliteWPF.Utils;
 using JalraLia.NET.Common.Utils;
-using XBEliteWPF.Infrastructure.Macro;
 using System.Windows.Input;
-using XBEliteWPF.Infrastructure.Macro.MacroItems;
 using XBEliteWPF.Utils.XBUtil;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Services;
-using XBEliteWPF.Utils.wrappers;
-using reWASD.UI.Enums;
 
 namespace XBEliteWPF.Infrastructure.JSON
 {
@@ -179,6 +174,7 @@ namespace XBEliteWPF.Infrastructure.JSON
 
       //Gamepads
       _maskItemConditionDictionary.Clear();
+      _maskItemConditionCollectionDictionary.Clear();
       foreach (MainXBBindingCollectionWrapper bindingWrapper in bindingsCollections.GetGamepadCollections())
       {
         if (bindingWrapper?.MainXBBindingCollection == null) continue;
@@ -565,7 +561,7 @@ namespace XBEliteWPF.Infrastructure.JSON
     /// Builds a compensation preset for one stick axis of the virtual gamepad at the given 0-based
     /// gamepad index. The stored id is 1-based.
     /// </summary>
-    private RewasdJso CreateVirtualStickCompensation(byte gamepadIndex, GamepadButton button, int percentage)
+    private RewasdJso CreateVirtualStickCompensation(int gamepadIndex, GamepadButton button, int percentage)
     {
       RewasdJso preset = new RewasdJso();
       if (preset.Gamepad == null)

@@ -62,7 +62,7 @@ namespace XBEliteWPF.Infrastructure.JSON
 
             // Keyboard, mouse and stick settings are written only when they differ from defaults,
             // so a default profile leaves those sections out of the JSON.
-            if (bindings.VirtualKeyboardRepeatRate != XBEliteWPF.Enums.KeyboardRepeatRate.Default)
+            if (bindings.VirtualKeyboardRepeatRate != XBEliteWPF.Enums.KeyboardRepeatType.Native)
             {
                 if (!WriteKeyboardSettings(ref hardwareDevice, ref bindings))
                 {
@@ -281,12 +281,13 @@ namespace XBEliteWPF.Infrastructure.JSON
             if (shiftXbBindingCollections.Count > 0)
             {
                 // One condition object is reused for every shift button; only its GamepadButton
-                // changes. The BTN_CONNECT value in the constructor is a placeholder that is
+                // changes. The BTN_CONNECT value set here is a placeholder that is
                 // overwritten before the object is used.
                 XBEliteWPF.Infrastructure.KeyBindings.Mask.MaskItemCondition tempItem =
-                    new XBEliteWPF.Infrastructure.KeyBindings.Mask.MaskItemCondition(deviceIndex,
-                        XBEliteWPF.Enums.GamepadButton.BTN_CONNECT)
+                    new XBEliteWPF.Infrastructure.KeyBindings.Mask.MaskItemCondition()
                     {
+                        ControllerFamilyIndex = deviceIndex,
+                        GamepadButton = XBEliteWPF.Enums.GamepadButton.BTN_CONNECT,
                         ControllerFamily = XBEliteWPF.Enums.ControllerFamily.Gamepad
                     };
                 foreach (XBEliteWPF.Infrastructure.KeyBindings.ShiftXBBindingCollection shiftXbBindingCollection in
