@@ -24,3 +24,15 @@ namespace System.Windows.Media
         }
     }
 }
+
+namespace System.Windows.Input
+{
+    public enum MouseButton
+    {
+        Left,
+        Middle,
+        Right,
+        XButton1,
+        XButton2,
+    }
+}

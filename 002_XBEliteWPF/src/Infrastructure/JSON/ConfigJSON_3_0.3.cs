@@ -58,9 +58,9 @@ namespace XBEliteWPF.Infrastructure.JSON
             // positives.
             if (jsonInfo != null)
             {
-                if (rewasdJson.Masks?.Count > 0) jsonInfo.IsMaskExist = true;
-                if (rewasdJson.Mappings?.Count > 0) jsonInfo.IsMappingExist = true;
-                if (rewasdJson.UserCommands?.Count > 0) jsonInfo.IsUserCommandExist = true;
+                if (rewasdJson?.Masks?.Count > 0) jsonInfo.IsMaskExist = true;
+                if (rewasdJson?.Mappings?.Count > 0) jsonInfo.IsMappingExist = true;
+                if (rewasdJson?.UserCommands?.Count > 0) jsonInfo.IsUserCommandExist = true;
             }
             if (JsonGetDevices(ref rewasdJson, false) != null)
             {
@@ -77,9 +77,8 @@ namespace XBEliteWPF.Infrastructure.JSON
                         for (int shiftId = 0; shiftId < 4; shiftId++)
                         {
                             // JSON shift ids are 1-based while layer slots are 0-based: layer 0 is
-                            // Id 1. Find returns null when an id is absent, so ShiftShift on that
-                            // result throws.
-                            var itemShift = shiftsList.Find(u => u.ShiftShift.Id == shiftId + 1).ShiftShift;
+                            // Id 1. The writer leaves unused shifts out, so an id may be absent.
+                            var itemShift = shiftsList.Find(u => u.ShiftShift.Id == shiftId + 1)?.ShiftShift;
                             if (itemShift != null)
                             {
                                 // Only a single-button trigger can become a shift modifier;
@@ -518,10 +517,13 @@ namespace XBEliteWPF.Infrastructure.JSON
                             bindings[button].ActivatorXBBindingDictionary[activatorType].MacroSequence.RepeatInterval = 0;
                         }
                     }
-                    // Writing the description assumes an entry for this activator type exists,
-                    // even when the macro was rejected above.
+                    // A description alone (the macro rejected above) still gets its activator.
                     if (!string.IsNullOrEmpty(noSingleActivatorDescription))
                     {
+                        if (!bindings[button].ActivatorXBBindingDictionary.ContainsKey(activatorType))
+                        {
+                            bindings[button].ActivatorXBBindingDictionary[activatorType] = new ActivatorXBBinding(curButtonDescription.Button, activatorType, macroSequence, null, "");
+                        }
                         bindings[button].ActivatorXBBindingDictionary[activatorType].Description = noSingleActivatorDescription;
                     }
                 }

@@ -423,7 +423,7 @@ namespace XBEliteWPF.Infrastructure.JSON
                 macros.RemoveAt(0);
             }
             if (macros.Count == 1 && macros[0].Pause == null && macros[0].Break == null && macros[0].Rumble == null &&
-                (macros[0].Gamepad?.Action ?? macros[0].Keyboard?.Action ?? macros[0].Mouse?.Action) == null && macros[0].Gamepad?.Compensation != true)
+                GetMacroAction(macros[0]) == null && macros[0].Gamepad?.Compensation != true)
             {
                 rewasdMapping = ReadMappedKey(macros[0]);
                 if (rewasdMapping != null)
@@ -435,7 +435,7 @@ namespace XBEliteWPF.Infrastructure.JSON
             MacroGamepadStickCompensation compensation = null;
             foreach (var macro in macros)
             {
-                var keyType = ConvertActivatorKeyAction(macro.Gamepad?.Action ?? macro.Keyboard?.Action ?? macro.Mouse?.Action, macroSequence.MacroSequenceType);
+                var keyType = ConvertActivatorKeyAction(GetMacroAction(macro), macroSequence.MacroSequenceType);
                 if (macro.Gamepad?.Compensation == true)
                 {
                     if (compensation == null)
@@ -491,6 +491,11 @@ namespace XBEliteWPF.Infrastructure.JSON
                         (int)(macro.Rumble.Amplitude?.Trigger?.Left ?? 0), (int)(macro.Rumble.Amplitude?.Trigger?.Right ?? 0)));
                 }
             }
+        }
+
+        private reWASDConfigJSON_3_0.Action? GetMacroAction(RewasdJso macro)
+        {
+            return macro.Gamepad?.Action ?? macro.Keyboard?.Action ?? macro.Mouse?.Action;
         }
 
         /// <summary>
