@@ -59,7 +59,7 @@ namespace XBEliteWPF.Tests
         [Fact]
         public void TooLongMacroIsOneAnnotation()
         {
-            MacroSequence sequence = Sequence(Enumerable.Range(0, MacroAnnotationsListBuilder.MAX_ANNOTATED_MACRO_ITEMS + 1).Select(i => (BaseMacro)new MacroPause(null, i)).ToArray());
+            MacroSequence sequence = Sequence(Enumerable.Range(0, MacroAnnotationsListBuilder.MAX_ANNOTATED_MACRO_ITEMS + 1).Select(i => (BaseMacro)new MacroPause(null, (uint)i)).ToArray());
 
             Assert.IsType<LongMacroAnnotation>(Assert.Single(MacroAnnotationsListBuilder.Build(sequence, ControllerTypeEnum.XboxOne)));
         }
