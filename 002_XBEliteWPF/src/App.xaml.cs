@@ -30,6 +30,11 @@ namespace XBEliteWPF
         public static IXBServiceCommunicator XBServiceCommunicator { get; set; }
 
         /// <summary>
+        /// How long a compiled shortcut (mask) holds its virtual button pressed.
+        /// </summary>
+        public static ushort ShortcutPressTimeInMs { get; set; } = Constants.ShortcutPressTimeDefaultInMs;
+
+        /// <summary>
         /// Closes the program's agent before the background service is started. The agent program
         /// is not part of this source, so there is none to close.
         /// </summary>

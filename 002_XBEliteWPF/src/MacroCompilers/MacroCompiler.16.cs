@@ -1,6 +1,7 @@
 using System.Linq;
 using JalraLia.NET.Common.Utils;
-using XBEliteWPF.Annotations;
+using JalraLia.NET.Common.Utils.Clases;
+using JetBrains.Annotations;
 using XBEliteWPF.ViewModels.Base;
 
 namespace XBEliteWPF.MacroCompilers

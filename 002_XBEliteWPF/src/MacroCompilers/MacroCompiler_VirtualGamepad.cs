@@ -6,12 +6,12 @@ using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindings;
 using XBEliteWPF.Infrastructure.KeyBindings.Mask;
+using XBEliteWPF.Infrastructure.KeyBindings.XBBindingDirectionalGroups;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.MacroCompilers;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtil;
 using XBEliteWPF.ViewModels.Base;
-using XBEliteWPF.Wizards.CustomMacroWizard;
 
 namespace XBEliteWPF.MacroCompilers
 {
@@ -550,7 +550,7 @@ namespace XBEliteWPF.MacroCompilers
             return true;
         }
 
-        private static bool CompileMouseStickZonesVirtualGlobalButtonManager(ref XBBindingDirectionalGroups.MouseDirectionalGroup mouseGroup, ref VirtualGlobalButtonsDictionary virtualGlobalButtonsDictionary, ControllerTypeEnum controllerType, byte controllerIndex, ref BelsaZo.REWASD_CONTROLLER_PROFILE controllerProfile, ref uint macroCounter, int modeIndex, ref uint totalMacroSizeError, ref List<byte[]> slotMacroList, ref uint currentMacroIndex)
+        private static bool CompileMouseStickZonesVirtualGlobalButtonManager(ref MouseDirectionalGroup mouseGroup, ref VirtualGlobalButtonsDictionary virtualGlobalButtonsDictionary, ControllerTypeEnum controllerType, byte controllerIndex, ref BelsaZo.REWASD_CONTROLLER_PROFILE controllerProfile, ref uint macroCounter, int modeIndex, ref uint totalMacroSizeError, ref List<byte[]> slotMacroList, ref uint currentMacroIndex)
         {
             // One bit per controller. The bitmask is cast to byte before being written into the
             // macro, so only its low 8 bits reach it.

@@ -1,7 +1,6 @@
 using BelsaZo;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure;
-using XBEliteWPF.Infrastructure.Controllers;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.Utils.XBUtil;
 
@@ -20,6 +19,10 @@ namespace XBEliteWPF.MacroCompilers
             /// button.
             /// </summary>
             Invalid = 0,
+            /// <summary>
+            /// A button with no type given yet: the same value as Invalid.
+            /// </summary>
+            Default = Invalid,
             Mouse,
             MouseUp,
             MouseDown,
