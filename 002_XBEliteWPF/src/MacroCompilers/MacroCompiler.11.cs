@@ -5,28 +5,22 @@ using System.Linq;
 using JalraLia.NET.Common.Utils;
 using XBEliteWPF.DataModels.ControllerProfileInfo;
 using XBEliteWPF.Enums;
-using XBEliteWPF.Features;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindings;
 using XBEliteWPF.Utils;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtil;
 using BelsaZo;
-using XBEliteWPF.Infrastructure.CustomSettings.ControlPad;
-using XBEliteWPF.Infrastructure.CustomSettings.Touchpad;
 using XBEliteWPF.Infrastructure.KeyBindings.Mask;
 using XBEliteWPF.Infrastructure.KeyBindings.XB;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
-using XBEliteWPF.Infrastructure.RumbleSettings;
-using LedControlMode = BelsaZo.LedControlMode;
-using Stick = XBEliteWPF.DataModels.ControllerProfileInfo.Stick;
 
 namespace XBEliteWPF.MacroCompilers
 {
 	public static partial class MacroCompiler
 	{
 		private static bool CompileGamepadHardwareToVirtualGamepad(
-			ref ControllerProfileInfo.ControllerProfileInfoCollection[] controllerInfos,
+			ref ControllerProfileInfoCollection[] controllerInfos,
 			ref REWASD_CONTROLLER_PROFILE controllerProfile,
 			ref MainXBBindingCollection bindingCollection, ref uint macroCounter, int modeIndex,
 			ref List<byte[]> slotMacroList,

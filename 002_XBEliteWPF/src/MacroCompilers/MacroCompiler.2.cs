@@ -14,9 +14,8 @@ using XBEliteWPF.Utils;
 using XBEliteWPF.Utils.Extensions;
 using JalraLia.NET.Common.Utils;
 using XBEliteWPF.Utils.XBUtil;
-using Prism.Ioc;
 using XBEliteWPF.Services.Interfaces;
-using XBEliteWPF.Services.GamepadService;
+using static XBEliteWPF.Services.GamepadService;
 
 namespace XBEliteWPF.MacroCompilers
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BelsaZo;
 using JalraLia.NET.Common.Utils;
-using SCP_Shared.JSONClasses;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindings;

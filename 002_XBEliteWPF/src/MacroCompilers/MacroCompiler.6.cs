@@ -2,56 +2,25 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Prism.Events;
-using XBEliteWPF.Bindings;
-using XBEliteWPF.Events;
 using XBEliteWPF.Infrastructure;
-using XBEliteWPF.Infrastructure.Controllers;
 using XBEliteWPF.Infrastructure.KeyBindings;
 using XBEliteWPF.Infrastructure.KeyBindings.XB;
 using XBEliteWPF.Infrastructure.KeyBindings.Mask;
 using XBEliteWPF.Utils;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Enums;
-using XBEliteWPF.Infrastructure.Configs;
-using XBEliteWPF.Infrastructure.EventArguments;
-using XBEliteWPF.SettingsPages.LocalMappingsPage.DTO;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 
 using static BelsaZo.JALRALIA_GAMEPAD_STICK_DEFLECTION;
 using static BelsaZo.REWASD_CURVE_TYPE;
-using XBEliteWPF.Infrastructure.Mappings;
-using XBEliteWPF.Utils.MouseUtil;
 using System.ServiceProcess;
 using BelsaZo;
 
-using ArgumentDTO = XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes.ScanCodesParseUtils.ArgumentDTO;
-using XBEliteWPF.Infrastructure.Mappings.MacroKeyMap;
-using XBEliteWPF.Tray;
 using JalraLia.NET.Common.Utils;
-using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes.ScanCodesParseUtils;
 using XBEliteWPF.Utils.XBUtil;
-using XBEliteWPF.Infrastructure.reWASDMapping.MacroProperties;
-using XBEliteWPF.Infrastructure.Logs;
-using Gma.System.MouseKeyHook;
-using XBEliteWPF.APIs.Windows;
-using XBEliteWPF.Infrastructure.MouseKeyResolving;
-using reWASDEngine;
-using XBEliteWPF.Infrastructure.ProgramSettings;
-using XBEliteWPF.Infrastructure.Enums;
-using System.Windows.Interop;
-using Microsoft.Practices.ServiceLocation;
-using XBEliteWPF.DataContexts;
-using XBEliteWPF.SettingsPages.PhysicalControllerMappingsPage;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using System.Windows;
-using Manatee.Json;
-using XBEliteWPF.Infrastructure.KeyCodes;
-using XBEliteWPF.Infrastructure.PhysicalControllerButtons;
-using JalraLia.NET.Common.Utils.WindowsService;
-using XBEliteWPF.Infrastructure.reWASDMapping.MacroProperties.MacroParameters;
-using XBEliteWPF.Infrastructure.Notifications;
-using XBEliteWPF.SettingsPages.ProgramSettingsPage;
 
 namespace XBEliteWPF.MacroCompilers
 {

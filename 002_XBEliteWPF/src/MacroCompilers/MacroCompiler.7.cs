@@ -1,14 +1,11 @@
 using JalraLia.NET.Common.Utils;
 using BelsaZo;
-using DiscSoftWASDAPIClientDotNet;
 using System;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindings;
-using XBEliteServiceClientForGUI = XBEliteWPF.Services.XBEliteServiceClient;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtil;
-using XBEliteWPF.ViewModel;
 
 namespace XBEliteWPF.MacroCompilers
 {
@@ -136,7 +133,7 @@ namespace XBEliteWPF.MacroCompilers
         /// <summary>
         /// True when any remap section flag is set on the gamepad part of the table.
         /// </summary>
-        private static bool IsGamepadHardwareMappingPresent(ref DISC_SOFT_KERNEL_REMAP newKernelRemap)
+        private static bool IsGamepadHardwareMappingPresent(ref JALRALIA_KERNEL_REMAP newKernelRemap)
         {
             return IsAnyRemapFlagPresent(ref newKernelRemap.Gamepad.Flags);
         }
@@ -147,7 +144,7 @@ namespace XBEliteWPF.MacroCompilers
         /// gains the ADVANCED bit. Each binding also records ADVANCED in its own FeatureFlags when
         /// that applies.
         /// </summary>
-        private static void PrepareGamepadKernelRemap(ref DISC_SOFT_KERNEL_REMAP newKernelRemap, MainXBBindingCollection bindings,
+        private static void PrepareGamepadKernelRemap(ref JALRALIA_KERNEL_REMAP newKernelRemap, MainXBBindingCollection bindings,
                                                       ControllerTypeEnum controllerType, byte controllerIndex,
                                                       ref bool hwMappingWithoutUnmappingPresent, ref bool unmappingPresent,
                                                       ref bool skippedAdvancedMapping, ref uint featureFlags,

@@ -2,7 +2,6 @@ using System.Windows;
 using JalraLia.NET.Common.Utils;
 using reWASDUACHelper;
 using XBEliteWPF.Infrastructure;
-using XBEliteWPF.Infrastructure.CommandParameter;
 using XBEliteWPF.Infrastructure.KeyBindings;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.Utils.Extensions;

@@ -10,7 +10,8 @@ namespace XBEliteWPF.MacroCompilers
     {
         /// <summary>
         /// A virtual button the service keeps for the profile (one per controller, type and mode),
-        /// set and read by the mouse-stick and zone managers.
+        /// set and read by the mouse-stick and zone managers. MacroCompiler_VirtualGamepad.cs, out
+        /// of the build, holds the same members: this part goes when that file comes in.
         /// </summary>
         private partial class VirtualGlobalButton
         {

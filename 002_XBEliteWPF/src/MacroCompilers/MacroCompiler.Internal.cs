@@ -6,14 +6,10 @@ using JalraLia.NET.Common.Utils;
 
 using XBEliteWPF.DataModels.ControllerProfileInfo;
 using XBEliteWPF.Enums;
-using XBEliteWPF.Enums.ModifiersLibrary;
 using XBEliteWPF.Infrastructure;
-using XBEliteWPF.Infrastructure.Constants;
 using XBEliteWPF.Infrastructure.KeyBindings;
-using XBEliteWPF.Infrastructure.KeyBindings.KeyBindingRecordings;
 using XBEliteWPF.Infrastructure.KeyBindings.Mask;
 using XBEliteWPF.Infrastructure.KeyBindings.XB;
-using XBEliteWPF.Infrastructure.LibraryModels;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.Utils.Extensions;
 

@@ -8,7 +8,6 @@ using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindings.Mask;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.Utils.Extensions;
-using XBEliteWPF.Utils.JConvertors;
 using XBEliteWPF.Utils.XBUtil;
 
 namespace XBEliteWPF.MacroCompilers

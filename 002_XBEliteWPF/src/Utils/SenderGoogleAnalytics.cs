@@ -1,7 +1,7 @@
 using JalraLia.NET.Common.Utils;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure.Controller;
-using XBEliteWPF.Services.GamepadService;
+using static XBEliteWPF.Services.GamepadService;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,0 +1,19 @@
+using XBEliteWPF.Infrastructure;
+using XBEliteWPF.Infrastructure.KeyBindings;
+using XBEliteWPF.Infrastructure.KeyBindings.ShiftModificators;
+
+namespace XBEliteWPF.Services.Interfaces
+{
+    /// <summary>
+    /// Reads config files for the program.
+    /// </summary>
+    public interface IConfigFileService
+    {
+        /// <summary>
+        /// Reads the config at configPath into the device set and shift modifiers; jsonInfo, when
+        /// given, learns what the file holds beside its devices. False when it cannot be read.
+        /// </summary>
+        bool ParseConfigFile(string configPath, ref MainXBBindingCollectionWrapperCollection bindingsCollections, ref ShiftModificatorDictionary shiftModificators,
+            out bool readWasUpdated, bool verbose, JsonInfo jsonInfo = null);
+    }
+}
