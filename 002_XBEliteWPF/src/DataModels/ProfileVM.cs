@@ -13,7 +13,9 @@ using XBEliteWPF.DataModels.GamepadActiveProfiles;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure.KeyBindings;
 using XBEliteWPF.Services.Interfaces;
-using XBEliteWPF.Utils;
+using XBEliteWPF.Infrastructure.KeyBindings.ShiftModificators;
+using XBEliteWPF.Utils.XBUtil;
+using BelsaZo;
 using XBEliteWPF.ViewModels;
 using XBEliteWPF.ViewModels.Base;
 using XBEliteWPF.Views.SecondaryWindows;
@@ -44,8 +46,8 @@ namespace XBEliteWPF.DataModels
         private string _name;
         private string _gameName;
         private string _profilePath;
-        private ushort[] _thresholds;
-        private ulong[] _shiftTypeMask;
+        private MainXBBindingCollectionWrapperCollection _bindingsCollections;
+        private ShiftModificatorDictionary _shiftModificators;
         private IConfigFileService _configFileService;
         private bool _isAnyButtonMapped;
         private bool _isInEditMode;
@@ -147,12 +149,15 @@ namespace XBEliteWPF.DataModels
         }
 
         /// <summary>
-        /// Replaces the collection on every call. The handlers are attached to the new instance so
+        /// Replaces the collection on every call: the profile edits the first gamepad's bindings of
+        /// a new device set, which a read fills. The handlers are attached to the new instance so
         /// the Save command's enabled state follows edits made to it.
         /// </summary>
         private void CreateBindingCollection()
         {
-            BindingCollection = new MainXBBindingCollection();
+            _bindingsCollections = XBUtils.CreateDefaultCollectionXBBindingWrappers();
+            _shiftModificators = XBUtils.CreateDefaultShiftModificatorsCollection();
+            BindingCollection = _bindingsCollections.FindGamepadCollection(0, true).MainXBBindingCollection;
             BindingCollection.OnMainOrShiftCollectionItemPropertyChangedExtended += (s, e) => { SaveProfileCommand.RaiseCanExecuteChanged(); };
             BindingCollection.IsChangedModifiedEvent += () => { SaveProfileCommand.RaiseCanExecuteChanged(); };
         }
@@ -161,19 +166,20 @@ namespace XBEliteWPF.DataModels
         public bool ReadProfileFromXML(bool verbose = true)
         {
             // A fresh collection for each read, so nothing from an earlier read survives. If
-            // parsing fails, false is returned before any threshold or name is touched.
+            // parsing fails, false is returned before any name is touched.
             CreateBindingCollection();
             bool isSuccess = false;
             bool readWasUpdated = false;
             bool doesReadProfileHaveAnyMapping = false;
 
-            // The threshold and shift-mask arrays received here are kept. SaveProfileToXML writes
-            // back into the same arrays.
-            if (!_configFileService.ParseConfigFile(ProfilePath, BindingCollection, out _thresholds, out _shiftTypeMask,
-                out readWasUpdated, out doesReadProfileHaveAnyMapping, verbose))
+            // The device set and shift modifiers read here are kept: SaveProfileToXML writes them
+            // back. The thresholds are read into the collection itself.
+            if (!_configFileService.ParseConfigFile(ProfilePath, ref _bindingsCollections, ref _shiftModificators,
+                out readWasUpdated, verbose))
             {
                 return false;
             }
+            doesReadProfileHaveAnyMapping = BindingCollection.Any(x => x.Value.IsRemapedOrUnmapped || x.Value.IsAnyActivatorVirtualMappingPresent);
 
             // A known GameName overrides the app name stored in the file. Otherwise the file's
             // value stays.
@@ -182,30 +188,6 @@ namespace XBEliteWPF.DataModels
                 BindingCollection.AppName = GameName;
             }
             IsAnyButtonMapped = doesReadProfileHaveAnyMapping;
-
-            // Threshold layout, three values per axis: 0-2 left stick X, 3-5 right stick X, 6-8
-            // left trigger, 9-11 right trigger, 12-14 left stick Y, 15-17 right stick Y.
-            BindingCollection.LeftStickXLow = _thresholds[0];
-            BindingCollection.LeftStickXMed = _thresholds[1];
-            BindingCollection.LeftStickXHigh = _thresholds[2];
-
-            BindingCollection.RightStickXLow = _thresholds[3];
-            BindingCollection.RightStickXMed = _thresholds[4];
-            BindingCollection.RightStickXHigh = _thresholds[5];
-
-            BindingCollection.LeftTriggerLow = _thresholds[6];
-            BindingCollection.LeftTriggerRightDeadZone = BindingCollection.LeftTriggerRightDeadZone;
-
-            BindingCollection.RightTriggerLow = _thresholds[9];
-            BindingCollection.RightTriggerRightDeadZone = BindingCollection.RightTriggerRightDeadZone;
-
-            BindingCollection.LeftStickYLow = _thresholds[12];
-            BindingCollection.LeftStickYMed = _thresholds[13];
-            BindingCollection.LeftStickYHigh = _thresholds[14];
-
-            BindingCollection.RightStickYLow = _thresholds[15];
-            BindingCollection.RightStickYMed = _thresholds[16];
-            BindingCollection.RightStickYHigh = _thresholds[17];
 
             bool isChangewIndiEditStarted = false;
             try
@@ -247,40 +229,12 @@ namespace XBEliteWPF.DataModels
             if(allowUserConfirmations && !BindingCollection.CheckIfAllowedToSaveAnyShiftCollectionWithoutModifier())
                 return false;
             bool isSuccess = false;
-            // Writes use the same index layout as ReadProfileFromXML, so each value returns to the
-            // position it was read from.
             try
             {
-                //Collect triggers and stick values    
-                
-                _thresholds[0] = BindingCollection.LeftStickXLow;
-                _thresholds[1] = BindingCollection.LeftStickXMed;
-                _thresholds[2] = BindingCollection.LeftStickXHigh;
-
-                _thresholds[3] = BindingCollection.RightStickXLow;
-                _thresholds[4] = BindingCollection.RightStickXMed;
-                _thresholds[5] = BindingCollection.RightStickXHigh;
-
-                _thresholds[6] = BindingCollection.LeftTriggerLow;
-                _thresholds[7] = BindingCollection.LeftTriggerMed;
-                _thresholds[8] = BindingCollection.LeftTriggerHigh;
-
-                _thresholds[9] = BindingCollection.RightTriggerLow;
-                _thresholds[10] = BindingCollection.RightTriggerMed;
-                _thresholds[11] = BindingCollection.RightTriggerHigh;
-
-                _thresholds[12] = BindingCollection.LeftStickYLow;
-                _thresholds[13] = BindingCollection.LeftStickYMed;
-                _thresholds[14] = BindingCollection.LeftStickYHigh;
-
-                _thresholds[15] = BindingCollection.RightStickYLow;
-                _thresholds[16] = BindingCollection.RightStickYMed;
-                _thresholds[17] = BindingCollection.RightStickYHigh;
-
                 BindingCollection.PrepareForSave();
                 // The mapped flag comes from what was just written, so it tracks the file rather
                 // than the earlier read.
-                IsAnyButtonMapped = _configFileService.SaveConfigFile(ProfilePath, BindingCollection, _thresholds, _shiftTypeMask);
+                IsAnyButtonMapped = _configFileService.SaveConfigFile(ProfilePath, ref _bindingsCollections, ref _shiftModificators);
 
                 bool isChangewIndiEditStarted = false;
 
@@ -302,7 +256,7 @@ namespace XBEliteWPF.DataModels
         /// BindingCollection alone. On an exception every out value is set to an empty or zero
         /// value and null is returned. The error dialog is always shown here.
         /// </summary>
-        public XB_ELITE_SLOT_PROFILE? GetXBEliteProfile(out MainXBBindingCollection xmlBindingCollection, out bool needMacroFeature, out bool needAdvancedMappingFeature,
+        public REWASD_CONTROLLER_PROFILE? GetXBEliteProfile(out MainXBBindingCollection xmlBindingCollection, out bool needMacroFeature, out bool needAdvancedMappingFeature,
             out bool needRapidFireFeature, out XBEliteWPF.Services.GamepadService.MacroInfo macroInfo, out uint totalMacroSizeError, out bool isCheatsExist, out List<byte[]> slotMacroList, uint slotMacroIndex, bool patchOnFly = false,
             ControllerTypeEnum controllerType = ControllerTypeEnum.Unknown, bool isMacroFeatureUnlocked = false,
             bool isAdvancedMappingFeatureUnlocked = false, bool isTurboFeatureUnlocked = false, bool isToggleFeatureUnlocked = false)
@@ -537,8 +491,8 @@ namespace XBEliteWPF.DataModels
         private void SaveProfile()
         {
             bool isChangewIndiEditStarted = false;
-            // CanSave may prompt the user and can veto the save.
-            if (!BindingCollection.CanSave(true, ref isChangewIndiEditStarted))
+            // CanSave can veto the save.
+            if (!BindingCollection.CanSave)
                 return;
 
             SaveProfileToXML(true);
