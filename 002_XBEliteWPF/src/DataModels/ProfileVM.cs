@@ -491,8 +491,8 @@ namespace XBEliteWPF.DataModels
         private void SaveProfile()
         {
             bool isChangewIndiEditStarted = false;
-            // CanSave can veto the save.
-            if (!BindingCollection.CanSave)
+            // CanSave may prompt the user and can veto the save.
+            if (!BindingCollection.CanSave(true, ref isChangewIndiEditStarted))
                 return;
 
             SaveProfileToXML(true);

@@ -44,9 +44,9 @@ namespace XBEliteWPF.Infrastructure.KeyBindings
         /// <summary>
         /// A config can be saved when it has changes.
         /// </summary>
-        public bool CanSave
+        public bool CanSave(bool verbose, ref bool isEditStarted)
         {
-            get { return IsChangedIncludingShiftCollections; }
+            return IsChangedIncludingShiftCollections;
         }
 
         /// <summary>
