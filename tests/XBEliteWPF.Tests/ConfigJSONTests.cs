@@ -12,6 +12,9 @@ using XBEliteWPF.Infrastructure.KeyBindings.Mask;
 using XBEliteWPF.Infrastructure.KeyBindings.ShiftModificators;
 using XBEliteWPF.Infrastructure.KeyBindings.XB;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
+using XBEliteWPF.Services;
+using XBEliteWPF.Services.Interfaces;
+using XBEliteWPF.Utils;
 using XBEliteWPF.Utils.XBUtil;
 using Xunit;
 
@@ -22,10 +25,23 @@ namespace XBEliteWPF.Tests
         private static readonly KeyScanCodeV2 A = KeyScanCodeV2.FindKeyScanCodeByKey(Key.A);
         private static readonly KeyScanCodeV2 B = KeyScanCodeV2.FindKeyScanCodeByKey(Key.B);
         private static readonly KeyScanCodeV2 C = KeyScanCodeV2.FindKeyScanCodeByKey(Key.C);
+        /// <summary>
+        /// A saved file is handed to the service client to open it to all users; this client is
+        /// never connected, so that request waits on unanswered. It lives as long as the test run.
+        /// </summary>
+        private static readonly XBServiceCommunicator UnconnectedCommunicator = new XBServiceCommunicator(new AdminOperationsDecider(), null);
+
+        private readonly IXBServiceCommunicator _communicator = App.XBServiceCommunicator;
         private readonly string _file = Path.Combine(Path.GetTempPath(), "config-" + Guid.NewGuid() + ".json");
+
+        public ConfigJSONTests()
+        {
+            App.XBServiceCommunicator = UnconnectedCommunicator;
+        }
 
         public void Dispose()
         {
+            App.XBServiceCommunicator = _communicator;
             File.Delete(_file);
         }
 

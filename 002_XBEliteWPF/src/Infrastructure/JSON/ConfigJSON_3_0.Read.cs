@@ -43,7 +43,7 @@ namespace XBEliteWPF.Infrastructure.JSON
             }
         }
 
-        private void ReadVirtualSticks(List<VirtualStick> virtualSticks, long? shiftId, VirtualSticks settings)
+        private void ReadVirtualSticks(List<VirtualStick> virtualSticks, long? shiftId, KeyBindings.VirtualSticks settings)
         {
             if (virtualSticks == null)
             {

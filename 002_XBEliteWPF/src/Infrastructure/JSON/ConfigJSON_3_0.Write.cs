@@ -386,7 +386,7 @@ namespace XBEliteWPF.Infrastructure.JSON
             return true;
         }
 
-        private void AddVirtualSticks(List<VirtualStick> virtualSticks, VirtualSticks settings, long? shiftId)
+        private void AddVirtualSticks(List<VirtualStick> virtualSticks, KeyBindings.VirtualSticks settings, long? shiftId)
         {
             foreach (var stick in new[] { settings.VirtualLeftStick, settings.VirtualRightStick })
             {

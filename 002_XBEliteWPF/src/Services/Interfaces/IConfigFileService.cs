@@ -5,7 +5,7 @@ using XBEliteWPF.Infrastructure.KeyBindings.ShiftModificators;
 namespace XBEliteWPF.Services.Interfaces
 {
     /// <summary>
-    /// Reads config files for the program.
+    /// Reads and writes config files for the program.
     /// </summary>
     public interface IConfigFileService
     {
@@ -15,5 +15,15 @@ namespace XBEliteWPF.Services.Interfaces
         /// </summary>
         bool ParseConfigFile(string configPath, ref MainXBBindingCollectionWrapperCollection bindingsCollections, ref ShiftModificatorDictionary shiftModificators,
             out bool readWasUpdated, bool verbose, JsonInfo jsonInfo = null);
+
+        /// <summary>
+        /// Writes the device set and shift modifiers to configPath; true when a button is mapped.
+        /// </summary>
+        bool SaveConfigFile(string configPath, ref MainXBBindingCollectionWrapperCollection bindingsCollections, ref ShiftModificatorDictionary shiftModificators);
+
+        /// <summary>
+        /// The text of a new, empty config file.
+        /// </summary>
+        string GetDefaultProfile();
     }
 }
