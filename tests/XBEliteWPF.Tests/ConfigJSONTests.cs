@@ -72,6 +72,8 @@ namespace XBEliteWPF.Tests
             macro.Add(new MacroKeyBinding(macro, B, MacroKeyType.Up));
             gamepad[GamepadButton.BUTTON_6].ActivatorXBBindingDictionary[ActivatorType.Long] =
                 new Infrastructure.KeyBindings.ActivatorXB.ActivatorXBBinding(GamepadButton.BUTTON_6, ActivatorType.Long, null, C, "long");
+            gamepad[GamepadButton.BUTTON_7].ActivatorXBBindingDictionary[ActivatorType.Double] =
+                new Infrastructure.KeyBindings.ActivatorXB.ActivatorXBBinding(GamepadButton.BUTTON_7, ActivatorType.Double, null, null, "note");
             shifts[ShiftModificatorNum.Shift1].GamepadButton = GamepadButton.BUTTON_5;
             gamepad.ShiftXBBindingCollections[0][GamepadButton.BUTTON_1].SingleActivator.MappedKey = C;
             var keyboard = wrappers.FindKeyboardCollection(0, true).MainXBBindingCollection;
@@ -102,6 +104,7 @@ namespace XBEliteWPF.Tests
             var readLong = readGamepad[GamepadButton.BUTTON_6].ActivatorXBBindingDictionary[ActivatorType.Long];
             Assert.Equal("long", readLong.Description);
             Assert.Equal(new[] { C, C }, readLong.MacroSequence.OfType<MacroKeyBinding>().Select(x => x.KeyScanCode));
+            Assert.Equal("note", readGamepad[GamepadButton.BUTTON_7].ActivatorXBBindingDictionary[ActivatorType.Double].Description);
             Assert.Equal(GamepadButton.BUTTON_5, readShifts[ShiftModificatorNum.Shift1].GamepadButton);
             Assert.Same(C, readGamepad.ShiftXBBindingCollections[0][GamepadButton.BUTTON_1].SingleActivator.MappedKey);
             var readKey = read.FindKeyboardCollection(0).MainXBBindingCollection.ControllerBindings.Single();
