@@ -89,8 +89,8 @@ namespace XBEliteWPF.MacroCompilers
 					// The source is the slot index itself, and the destination is the stored value
 					// minus one. Either lookup returns null for a button that this controller type
 					// lacks, and then the slot is skipped.
-					GamepadButtonDescription srcGamepadButton = XBUtils.GetGamepadButton((DISC_SOFT_GAMEPAD_BUTTON) i, controllerType);
-					GamepadButtonDescription dstGamepadButton = XBUtils.GetGamepadButton((DISC_SOFT_GAMEPAD_BUTTON)(controllerProfile.Remap[controllerIndex, modeIndex].Gamepad.Buttons[i] - 1), controllerType);
+					GamepadButtonDescription srcGamepadButton = XBUtils.GetGamepadButton((JALRALIA_GAMEPAD_BUTTON) i, controllerType);
+					GamepadButtonDescription dstGamepadButton = XBUtils.GetGamepadButton((JALRALIA_GAMEPAD_BUTTON)(controllerProfile.Remap[controllerIndex, modeIndex].Gamepad.Buttons[i] - 1), controllerType);
 
 					if (srcGamepadButton != null && dstGamepadButton != null)
 					{
@@ -171,7 +171,7 @@ namespace XBEliteWPF.MacroCompilers
 												{
 													Tracer.TraceWriteTag(traceWriteTag, "    Activator  [hidden - activators]  [Main   ]  " +
 													                                    $"AutoMap      Gamepad [{controllerType.GetLetter()} {controllerIndex}: " +
-													                                    $"{GetGamepadButtonDescriptionForTrace((DISC_SOFT_GAMEPAD_BUTTON) XBUtils.GetGamepadButtonIndex(srcGamepadButton.Button, controllerType), controllerType)}]  ");
+													                                    $"{GetGamepadButtonDescriptionForTrace((JALRALIA_GAMEPAD_BUTTON) XBUtils.GetGamepadButtonIndex(srcGamepadButton.Button, controllerType), controllerType)}]  ");
 												}
 											}
 										}
@@ -210,7 +210,7 @@ namespace XBEliteWPF.MacroCompilers
 													Tracer.TraceWriteTag(traceWriteTag,
 														$"    Activator  [hidden - activators]  [Shift {modeIndex}]  " +
 														$"AutoMap      Gamepad [{controllerType.GetLetter()} {controllerIndex}: " +
-														$"{GetGamepadButtonDescriptionForTrace((DISC_SOFT_GAMEPAD_BUTTON) XBUtils.GetGamepadButtonIndex(srcGamepadButton.Button, controllerType), controllerType)}]  ");
+														$"{GetGamepadButtonDescriptionForTrace((JALRALIA_GAMEPAD_BUTTON) XBUtils.GetGamepadButtonIndex(srcGamepadButton.Button, controllerType), controllerType)}]  ");
 												}
 											}
 										}
@@ -242,7 +242,7 @@ namespace XBEliteWPF.MacroCompilers
 											{
 												Tracer.TraceWriteTag(traceWriteTag, $"    Activator  [hidden - masks]       [Shift {modeIndex}]  " +
 												                                    $"AutoMap      Gamepad [{controllerType.GetLetter()} {controllerIndex}: " +
-												                                    $"{GetGamepadButtonDescriptionForTrace((DISC_SOFT_GAMEPAD_BUTTON) XBUtils.GetGamepadButtonIndex(srcGamepadButton.Button, controllerType), controllerType)}]  ");
+												                                    $"{GetGamepadButtonDescriptionForTrace((JALRALIA_GAMEPAD_BUTTON) XBUtils.GetGamepadButtonIndex(srcGamepadButton.Button, controllerType), controllerType)}]  ");
 											}
 										}
 									}
@@ -408,9 +408,9 @@ namespace XBEliteWPF.MacroCompilers
 			byte actualRightStickX = controllerProfile.Remap[controllerIndex, modeIndex].Gamepad.RightStickX;
 			byte actualRightStickY = controllerProfile.Remap[controllerIndex, modeIndex].Gamepad.RightStickY;
 
-			DISC_SOFT_GAMEPAD_STICK_DEFLECTION leftStickDeflection =
+			JALRALIA_GAMEPAD_STICK_DEFLECTION leftStickDeflection =
 				controllerProfile.Remap[controllerIndex, modeIndex].Gamepad.LeftStickCurve;
-			DISC_SOFT_GAMEPAD_STICK_DEFLECTION rightStickDeflection =
+			JALRALIA_GAMEPAD_STICK_DEFLECTION rightStickDeflection =
 				controllerProfile.Remap[controllerIndex, modeIndex].Gamepad.RightStickCurve;
 
 			bool hasActivatorsOnLeftDirectionalGroup = false;
@@ -591,7 +591,7 @@ namespace XBEliteWPF.MacroCompilers
 					byte yCopyCommand = (int) REWASD_MACRO_COMMAND.REWASD_MACRO_VIRT_LEFT_STICK_Y;
 					// Deflection follows whichever virtual stick receives the axis. If X and Y go
 					// to different sticks, the later Y branch wins.
-					DISC_SOFT_GAMEPAD_STICK_DEFLECTION bindingStickDeflection = leftStickDeflection;
+					JALRALIA_GAMEPAD_STICK_DEFLECTION bindingStickDeflection = leftStickDeflection;
 
 					// The X value selects the target: 39 inverts on the same stick, 37 redirects
 					// to the right stick, and 41 redirects with inversion. Any other value keeps a
@@ -845,7 +845,7 @@ namespace XBEliteWPF.MacroCompilers
 					byte xCopyCommand = (int) REWASD_MACRO_COMMAND.REWASD_MACRO_VIRT_RIGHT_STICK_X;
 					byte yCopyCommand = (int) REWASD_MACRO_COMMAND.REWASD_MACRO_VIRT_RIGHT_STICK_Y;
 
-					DISC_SOFT_GAMEPAD_STICK_DEFLECTION bindingStickDeflection = rightStickDeflection;
+					JALRALIA_GAMEPAD_STICK_DEFLECTION bindingStickDeflection = rightStickDeflection;
 					// The X value selects the target: 41 inverts on the same stick, 35 redirects
 					// to the left stick, and 39 redirects with inversion.
 					if (actualRightStickX == 41)

@@ -175,9 +175,9 @@ namespace XBEliteWPF.MacroCompilers
                         TryShowUnmappedMouseWarning(
                             configPath: configPath,
                             ref mainBindingCollectionWrapperCollection,
-                            modificatorDictionary: ref modifiersCollection,
+                            shiftModificators: ref modifiersCollection,
                             licenseData: licenseData,
-                            logPrefix: logPrefix,
+                            traceWriteTag: logPrefix,
                             shouldCancelApply: out shouldCancelApply,
                             shouldReloadConfig: out shouldReloadConfig);
 
@@ -331,7 +331,7 @@ namespace XBEliteWPF.MacroCompilers
                             ref mainBindingCollectionWrapperCollection,
                             mainBindingCollectionWrapperCollection.MainMaskBindingCollection,
                             ref macroCounter,
-                            shiftModificator: i - 1,
+                            modeIndex: i - 1,
                             ref needMacroFeature,
                             ref needRapidFireFeature,
                             ref needAdvancedMappingFeature,
@@ -340,8 +340,8 @@ namespace XBEliteWPF.MacroCompilers
                             ref macroIndex,
                             ref isUserMacroExists,
                             licenseData: licenseData,
-                            realGamepadMask: ref realGamepadMask,
-                            logPrefix: logPrefix))
+                            macroInfo: ref realGamepadMask,
+                            traceWriteTag: logPrefix))
                         {
                             Tracer.TraceWrite("CompileConfigToControllerProfileSlot: CompileComplexMasks failed");
 
@@ -503,16 +503,16 @@ namespace XBEliteWPF.MacroCompilers
                                                 ref controllerProfile,
                                                 ref currentCollection,
                                                 ref macroCounter,
-                                                shiftModificatorIndex: i,
+                                                modeIndex: i,
                                                 ref slotMacroList,
                                                 currentControllerType,
-                                                gamepadControllerIndex: sampleControllerIndex,
+                                                controllerIndex: sampleControllerIndex,
                                                 ref macroIndex,
                                                 ref totalMacroSizeError,
-                                                analogTriggersPresent: analogTriggersPresent,
-                                                hasTouchpad: touchpadPresent,
-                                                isUnlockAdvanced: licenseData.IsAdvancedMappingFeatureUnlocked,
-                                                needCoreServicesVersion: needCoreServicesVersion,
+                                                controllerAnalogTriggersPresent: analogTriggersPresent,
+                                                controllerTouchpadPresent: touchpadPresent,
+                                                isAdvancedMappingFeatureUnlocked: licenseData.IsAdvancedMappingFeatureUnlocked,
+                                                featureFlags: needCoreServicesVersion,
                                                 logPrefix
                                                 ))
                                             {
@@ -541,10 +541,10 @@ namespace XBEliteWPF.MacroCompilers
                                                 if (!CompileOnRealDualshock(
                                                     ref controllerProfile,
                                                     ref macroCounter,
-                                                    shiftModificatorIndex: i,
+                                                    modeIndex: i,
                                                     ref slotMacroList,
                                                     currentControllerType: currentControllerType,
-                                                    gamepadControllerIndex: sampleControllerIndex,
+                                                    controllerIndex: sampleControllerIndex,
                                                     ref macroIndex,
                                                     ref totalMacroSizeError))
                                                 {
@@ -604,7 +604,7 @@ namespace XBEliteWPF.MacroCompilers
                                                 controllerIndex: controllerMask,
                                                 controllerType: currentControllerType,
                                                 macroCounter: ref macroCounter,
-                                                shiftModificatorIndex: i,
+                                                modeIndex: i,
                                                 totalMacroSizeError: ref totalMacroSizeError,
                                                 slotMacroList: ref slotMacroList,
                                                 macroIndex: ref macroIndex))
@@ -626,10 +626,10 @@ namespace XBEliteWPF.MacroCompilers
                                         // Unlike the virtual-gamepad and DS4 steps, a failure here
                                         // frees the bindings and aborts the whole apply.
                                         if (!CompileGamepad(
-                                            gamepadControllerIndex: sampleControllerIndex,
+                                            controllerIndex: sampleControllerIndex,
                                             controllerType: currentControllerType,
                                             controllerProfile: ref controllerProfile,
-                                            mainBindingCollection: ref currentCollection,
+                                            bindingCollection: ref currentCollection,
                                             ref macroCounter,
                                             ref needMacroFeature,
                                             ref needRapidFireFeature,
@@ -639,15 +639,15 @@ namespace XBEliteWPF.MacroCompilers
                                             ref macroIndex,
                                             ref isUserMacroExists,
                                             licenseData,
-                                            analogTriggersPresent: analogTriggersPresent,
-                                            triggerRumbleMotorPresent: triggerRumbleMotorPresent,
+                                            controllerAnalogTriggersPresent: analogTriggersPresent,
+                                            controllerTriggerRumbleMotorPresent: triggerRumbleMotorPresent,
                                             gyroOrAccelPresent,
-                                            isMultipleGamepad: isPairJoycon,
+                                            joyconPair: isPairJoycon,
                                             ref realGamepadMask,
-                                            isCommonProfileUsed: isCommonProfileUsed,
-                                            modificatorDictionary: modifiersCollection,
-                                            currentControllerTypes: ref controllerTypes,
-                                            logPrefix: logPrefix))
+                                            isClone: isCommonProfileUsed,
+                                            shiftModificators: modifiersCollection,
+                                            controllerTypes: ref controllerTypes,
+                                            traceWriteTag: logPrefix))
                                         {
                                             if (!string.IsNullOrEmpty(logPrefix))
                                             {
@@ -754,10 +754,10 @@ namespace XBEliteWPF.MacroCompilers
                                             keyboardIndex: keyboardControllerIndex,
                                             controllerTypeRecord: controllerInfo,
                                             ref controllerProfile,
-                                            mainBindingCollection: ref currentCollection,
+                                            bindingCollection: ref currentCollection,
                                             ref virtual_global_buttons,
                                             ref macroCounter,
-                                            shiftModificatorIndex: i,
+                                            modeIndex: i,
                                             needMacroFeature: ref needMacroFeature,
                                             needRapidFireFeature: ref needRapidFireFeature,
                                             needAdvancedMappingFeature: ref needAdvancedMappingFeature,
@@ -767,12 +767,12 @@ namespace XBEliteWPF.MacroCompilers
                                             ref isUserMacroExists,
                                             licenseData: licenseData,
                                             needAdvancedMapping: ref needAdvancedMappingFeature,
-                                            realGamepadMask: ref realGamepadMask,
+                                            macroInfo: ref realGamepadMask,
                                             ref hasTouchpad,
-                                            isCommonProfileUsed: isCommonProfileUsed,
-                                            modificatorDictionary: modifiersCollection,
+                                            isClone: isCommonProfileUsed,
+                                            shiftModificators: modifiersCollection,
                                             currentControllerTypes: ref controllerTypes,
-                                            logPrefix: logPrefix))
+                                            traceWriteTag: logPrefix))
                                         {
                                             Tracer.TraceWrite("CompileConfigToControllerProfileSlot: CompilePeripheral failed");
 
@@ -839,7 +839,7 @@ namespace XBEliteWPF.MacroCompilers
                             ref mainBindingCollectionWrapperCollection,
                             modificator,
                             ref macroCounter,
-                            shiftModificator: i - 1,
+                            modeIndex: i - 1,
                             ref needMacroFeature,
                             ref needRapidFireFeature,
                             ref needAdvancedMappingFeature,
@@ -848,8 +848,8 @@ namespace XBEliteWPF.MacroCompilers
                             ref macroIndex,
                             ref isUserMacroExists,
                             licenseData: licenseData,
-                            realGamepadMask: ref realGamepadMask,
-                            logPrefix: logPrefix))
+                            macroInfo: ref realGamepadMask,
+                            traceWriteTag: logPrefix))
                         {
                             Tracer.TraceWrite("CompileConfigToControllerProfileSlot: CompileComplexMasksShift failed");
 
@@ -947,17 +947,17 @@ namespace XBEliteWPF.MacroCompilers
                                                     ref controllerProfile,
                                                     ref currentCollection,
                                                     ref macroCounter,
-                                                    shiftModificatorIndex: i,
+                                                    modeIndex: i,
                                                     ref slotMacroList,
                                                     currentControllerType,
-                                                    gamepadControllerIndex: sampleControllerIndex,
+                                                    controllerIndex: sampleControllerIndex,
                                                     ref macroIndex,
                                                     ref totalMacroSizeError,
-                                                    analogTriggersPresent: analogTriggersPresent,
-                                                    hasTouchpad: touchpadPresent,
-                                                    isUnlockAdvanced: licenseData.IsAdvancedMappingFeatureUnlocked,
-                                                    needCoreServicesVersion: needCoreServicesVersion,
-                                                    logPrefix: logPrefix))
+                                                    controllerAnalogTriggersPresent: analogTriggersPresent,
+                                                    controllerTouchpadPresent: touchpadPresent,
+                                                    isAdvancedMappingFeatureUnlocked: licenseData.IsAdvancedMappingFeatureUnlocked,
+                                                    featureFlags: needCoreServicesVersion,
+                                                    traceWriteTag: logPrefix))
                                                 {
                                                     if (!string.IsNullOrEmpty(logPrefix))
                                                     {
@@ -974,10 +974,10 @@ namespace XBEliteWPF.MacroCompilers
                                                     if (!CompileOnRealDualshock(
                                                         ref controllerProfile,
                                                         ref macroCounter,
-                                                        shiftModificatorIndex: i,
+                                                        modeIndex: i,
                                                         ref slotMacroList,
                                                         currentControllerType: currentControllerType,
-                                                        gamepadControllerIndex: sampleControllerIndex,
+                                                        controllerIndex: sampleControllerIndex,
                                                         ref macroIndex,
                                                         ref totalMacroSizeError))
                                                     {
@@ -1010,7 +1010,7 @@ namespace XBEliteWPF.MacroCompilers
                                                     controllerIndex: controllerMask,
                                                     controllerType: currentControllerType,
                                                     macroCounter: ref macroCounter,
-                                                    shiftModificatorIndex: i,
+                                                    modeIndex: i,
                                                     totalMacroSizeError: ref totalMacroSizeError,
                                                     slotMacroList: ref slotMacroList,
                                                     macroIndex: ref macroIndex);
@@ -1022,13 +1022,13 @@ namespace XBEliteWPF.MacroCompilers
                                             if (i - 1 < currentCollection.ShiftXBBindingCollections.Count)
                                             {
                                                 if (!CompileGamepadShift(
-                                                    gamepadControllerIndex: sampleControllerIndex,
+                                                    controllerIndex: sampleControllerIndex,
                                                     controllerType: currentControllerType,
                                                     ref controllerProfile,
-                                                    mainBindingCollection: ref currentCollection,
+                                                    bindingCollection: ref currentCollection,
                                                     modificator,
                                                     ref macroCounter,
-                                                    shiftModificatorIndex: i - 1,
+                                                    modeIndex: i - 1,
                                                     ref needMacroFeature,
                                                     ref needRapidFireFeature,
                                                     ref needAdvancedMappingFeature,
@@ -1037,14 +1037,14 @@ namespace XBEliteWPF.MacroCompilers
                                                     ref macroIndex,
                                                     ref isUserMacroExists,
                                                     licenseData,
-                                                    analogTriggersPresent: analogTriggersPresent,
-                                                    triggerRumbleMotorPresent: triggerRumbleMotorPresent,
-                                                    gyroOrAccelPresent: gyroOrAccelPresent,
-                                                    isMultipleGamepad: isPairJoycon,
+                                                    controllerAnalogTriggersPresent: analogTriggersPresent,
+                                                    controllerTriggerRumbleMotorPresent: triggerRumbleMotorPresent,
+                                                    controllerGyroPresent: gyroOrAccelPresent,
+                                                    joyconPair: isPairJoycon,
                                                     ref realGamepadMask,
-                                                    isCommonProfileUsed: isCommonProfileUsed,
-                                                    muteMacroIndexes: ref shiftModifiersIndexesUsedInButtonsSample,
-                                                    logPrefix: logPrefix))
+                                                    isClone: isCommonProfileUsed,
+                                                    clearShiftModifier: ref shiftModifiersIndexesUsedInButtonsSample,
+                                                    traceWriteTag: logPrefix))
                                                 {
                                                     Tracer.TraceWrite("CompileConfigToControllerProfileSlot: CompileGamepadShift failed");
 
@@ -1087,7 +1087,7 @@ namespace XBEliteWPF.MacroCompilers
                                                     // index 4 becomes 0x0005. An index of -1 means no
                                                     // button was found, and nothing is written.
                                                     controllerProfile.ShiftTypeMask[i - 1, 0].ButtonAndFlags = (ushort)(0x0001 + buttonIndex);
-                                                    controllerProfile.ShiftTypeMask[i - 1, 0].ControllerMask = GetAllGamepadsBitmask(controllerTypes: in controllerTypes);
+                                                    controllerProfile.ShiftTypeMask[i - 1, 0].ControllerMask = GetAllGamepadsBitmask(controllerTypes: controllerTypes);
                                                 }
                                             }
                                             if (modifiersCollection[(ShiftModificatorNum)(i - 1)].IsToggle
@@ -1098,7 +1098,7 @@ namespace XBEliteWPF.MacroCompilers
                                                 if (buttonIndex != -1)
                                                 {
                                                     controllerProfile.ToggleShiftTypeMask[i - 1, 0].ButtonAndFlags = (ushort)(0x0001 + buttonIndex);
-                                                    controllerProfile.ToggleShiftTypeMask[i - 1, 0].ControllerMask = GetAllGamepadsBitmask(controllerTypes: in controllerTypes);
+                                                    controllerProfile.ToggleShiftTypeMask[i - 1, 0].ControllerMask = GetAllGamepadsBitmask(controllerTypes: controllerTypes);
                                                     // Bit 16 is ORed into the flags of layer i, which
                                                     // uses the same index as the pass.
                                                     controllerProfile.FeatureFlags[i] |= 16u;
@@ -1184,11 +1184,11 @@ namespace XBEliteWPF.MacroCompilers
                                                 keyboardIndex: keyboardControllerIndex,
                                                 controllerTypeRecord: controllerInfo,
                                                 ref controllerProfile,
-                                                mainBindingCollection: ref mainBindingCollection,
+                                                bindingCollection: ref mainBindingCollection,
                                                 ref virtual_global_buttons,
                                                 modificator,
                                                 ref macroCounter,
-                                                shiftModificatorIndex: i - 1,
+                                                modeIndex: i - 1,
                                                 needMacroFeature: ref needMacroFeature,
                                                 needRapidFireFeature: ref needRapidFireFeature,
                                                 needAdvancedMappingFeature: ref needAdvancedMappingFeature,
@@ -1198,9 +1198,9 @@ namespace XBEliteWPF.MacroCompilers
                                                 ref isUserMacroExists,
                                                 licenseData: licenseData,
                                                 needAdvancedMapping: ref needAdvancedMappingFeature,
-                                                realGamepadMask: ref realGamepadMask,
-                                                muteMacroIndexes: ref shiftModifiersIndexesUsedInButtonsSample,
-                                                logPrefix: logPrefix))
+                                                macroInfo: ref realGamepadMask,
+                                                clearShiftModifier: ref shiftModifiersIndexesUsedInButtonsSample,
+                                                traceWriteTag: logPrefix))
                                             {
                                                 Tracer.TraceWrite("CompileConfigToControllerProfileSlot: CompilePeripheralShift failed");
 
@@ -1240,13 +1240,13 @@ namespace XBEliteWPF.MacroCompilers
                                             // controller mask is chosen by the key across all
                                             // peripheral positions.
                                             controllerProfile.ShiftTypeMask[i - 1, 0].ButtonAndFlags = (ushort)KeyScanCodeV2.GetIndex(keyScanCode);
-                                            controllerProfile.ShiftTypeMask[i - 1, 0].ControllerMask = GetAllPeripheralDevicesBitmask(key: keyScanCode, controllerTypes: in controllerTypes);
+                                            controllerProfile.ShiftTypeMask[i - 1, 0].ControllerMask = GetAllPeripheralDevicesBitmask(keyScanCode: keyScanCode, controllerTypes: controllerTypes);
                                         }
                                         if (modifiersCollection[(ShiftModificatorNum)(i - 1)].IsToggle
                                             && licenseData.IsToggleFeatureUnlocked)
                                         {
                                             controllerProfile.ToggleShiftTypeMask[i - 1, 0].ButtonAndFlags = (ushort)KeyScanCodeV2.GetIndex(keyScanCode);
-                                            controllerProfile.ToggleShiftTypeMask[i - 1, 0].ControllerMask = GetAllPeripheralDevicesBitmask(key: keyScanCode, controllerTypes: in controllerTypes);
+                                            controllerProfile.ToggleShiftTypeMask[i - 1, 0].ControllerMask = GetAllPeripheralDevicesBitmask(keyScanCode: keyScanCode, controllerTypes: controllerTypes);
                                         }
 
                                     }

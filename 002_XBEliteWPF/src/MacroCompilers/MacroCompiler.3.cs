@@ -135,7 +135,7 @@ namespace XBEliteWPF.MacroCompilers
                     // Gamepad buttons are named through the Xbox 360 layout, whatever controller
                     // is actually in use.
                     string shiftModificatorDescription = shiftModificators[(ShiftModificatorNum)(unmappedShiftNum - 1)].IsGamepad
-                        ? GetGamepadButtonDescriptionForTrace((DISC_SOFT_GAMEPAD_BUTTON) XBUtils.GetGamepadButtonIndex(shiftModificators[(ShiftModificatorNum)(unmappedShiftNum - 1)].GamepadButton, ControllerTypeEnum.Xbox360, false, false), ControllerTypeEnum.Xbox360)
+                        ? GetGamepadButtonDescriptionForTrace((JALRALIA_GAMEPAD_BUTTON) XBUtils.GetGamepadButtonIndex(shiftModificators[(ShiftModificatorNum)(unmappedShiftNum - 1)].GamepadButton, ControllerTypeEnum.Xbox360, false, false), ControllerTypeEnum.Xbox360)
                         : shiftModificators[(ShiftModificatorNum)(unmappedShiftNum - 1)].KeyScanCode.FriendlyName;
 
                     string message;

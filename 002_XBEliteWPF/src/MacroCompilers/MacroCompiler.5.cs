@@ -483,7 +483,7 @@ namespace XBEliteWPF.MacroCompilers
                                     // The limit is checked before adding. Reaching
                                     // REWASD_MAX_MACROS aborts the whole compile rather than
                                     // skipping this binding.
-                                    if (macroCounter < MacroSize.REWASD_MAX_MACROS)
+                                    if (macroCounter < JalraLiaReWASDClientServiceGlobals.REWASD_MAX_MACROS)
                                     {
                                         // A button with no valid index for this controller type
                                         // and mode is skipped without error, even though its macro
@@ -1057,7 +1057,7 @@ namespace XBEliteWPF.MacroCompilers
                                     {
                                         // Same limit, index and flag rules as the mouse-analog
                                         // branch.
-                                        if (macroCounter < MacroSize.REWASD_MAX_MACROS)
+                                        if (macroCounter < JalraLiaReWASDClientServiceGlobals.REWASD_MAX_MACROS)
                                         {
                                             if (XBUtils.IsGamepadButtonIndexValid(
                                                 shiftXBBinding.GamepadButton, controllerType, isTiltMode, false))
@@ -1251,7 +1251,7 @@ namespace XBEliteWPF.MacroCompilers
                                 {
                                     // This re-check of the index is always true here, since the
                                     // enclosing branch already requires a valid index.
-                                    if (macroCounter < MacroSize.REWASD_MAX_MACROS)
+                                    if (macroCounter < JalraLiaReWASDClientServiceGlobals.REWASD_MAX_MACROS)
                                     {
                                         if (XBUtils.IsGamepadButtonIndexValid(
                                             shiftXBBinding.GamepadButton, controllerType, isTiltMode, false))
@@ -1358,7 +1358,7 @@ namespace XBEliteWPF.MacroCompilers
                                 licenseData.IsToggleFeatureUnlocked, false, maskBindings.Count > 0, isStickDirection, (byte) (modeIndex + 1), "", ""))
                                 if (shiftXBBinding.IsCompiledPressMacroBytesNotNull)
                                 {
-                                    if (macroCounter < MacroSize.REWASD_MAX_MACROS)
+                                    if (macroCounter < JalraLiaReWASDClientServiceGlobals.REWASD_MAX_MACROS)
                                     {
                                         if (XBUtils.IsGamepadButtonIndexValid(
                                             shiftXBBinding.GamepadButton, controllerType, isTiltMode, false))

@@ -165,7 +165,7 @@ namespace XBEliteWPF.MacroCompilers
                 if (!String.IsNullOrEmpty(traceWriteTag))
                 {
                     ctrlProfileInfoPart = string.Format("Gamepad [{0} {1}: ", controllerType.GetLetter(), controllerIndex) +
-                                          GetGamepadButtonDescriptionForTrace((DISC_SOFT_GAMEPAD_BUTTON)XBUtils.GetGamepadButtonIndex(binding.Value.GamepadButton, controllerType),
+                                          GetGamepadButtonDescriptionForTrace((JALRALIA_GAMEPAD_BUTTON)XBUtils.GetGamepadButtonIndex(binding.Value.GamepadButton, controllerType),
                                           controllerType) + "] ";
                 }
 
@@ -182,7 +182,7 @@ namespace XBEliteWPF.MacroCompilers
 
                     // The unmap is written as a remap to BTN__UNMAPPED. Only a successful write
                     // marks isHardwareRemap, logs the change or touches the trigger axes.
-                    if (ApplyGamepadHardwareRemap(ref newKernelRemap, binding.Value.GamepadButton, (byte)DISC_SOFT_GAMEPAD_BUTTON.BTN__UNMAPPED, controllerType))
+                    if (ApplyGamepadHardwareRemap(ref newKernelRemap, binding.Value.GamepadButton, (byte)JALRALIA_GAMEPAD_BUTTON.BTN__UNMAPPED, controllerType))
                     {
                         if (controllerType.IsXboxEliteOrOne() || isAdvancedMappingFeatureUnlocked)
                         {
@@ -236,7 +236,7 @@ namespace XBEliteWPF.MacroCompilers
 
                                 if (!String.IsNullOrEmpty(traceWriteTag))
                                 {
-                                    var remappedTo = GetGamepadButtonDescriptionForTrace((DISC_SOFT_GAMEPAD_BUTTON)XBUtils.GetGamepadButtonIndex(binding.Value.RemapedTo.Button, controllerType), controllerType);
+                                    var remappedTo = GetGamepadButtonDescriptionForTrace((JALRALIA_GAMEPAD_BUTTON)XBUtils.GetGamepadButtonIndex(binding.Value.RemapedTo.Button, controllerType), controllerType);
                                     Tracer.TraceWriteTag(traceWriteTag, $"    Remap                             [Main   ]  Remap     -> " +
                                         $"{ctrlProfileInfoPart}to {remappedTo}");
                                 }
@@ -250,8 +250,8 @@ namespace XBEliteWPF.MacroCompilers
                                 {
                                     newKernelRemap.Gamepad.LeftTrigger = (byte)DISC_SOFT_AXIS.XINPUT_AXIS_ANALOG;
                                     isHardwareTriggerRemap = true;
-                                    if ((byte)remapTo == (byte)DISC_SOFT_GAMEPAD_BUTTON.BTN__INTERNAL_TRIGGER_L2 ||
-                                        (byte)remapTo == (byte)DISC_SOFT_GAMEPAD_BUTTON.BTN__INTERNAL_PADDLE_LEFT1)
+                                    if ((byte)remapTo == (byte)JALRALIA_GAMEPAD_BUTTON.BTN__INTERNAL_TRIGGER_L2 ||
+                                        (byte)remapTo == (byte)JALRALIA_GAMEPAD_BUTTON.BTN__INTERNAL_PADDLE_LEFT1)
                                     {
                                         newKernelRemap.Gamepad.LeftTrigger = (byte)DISC_SOFT_AXIS.XINPUT_AXIS_SOFT2;
                                     }
@@ -260,8 +260,8 @@ namespace XBEliteWPF.MacroCompilers
                                 {
                                     newKernelRemap.Gamepad.RightTrigger = (byte)DISC_SOFT_AXIS.XINPUT_AXIS_ANALOG;
                                     isHardwareTriggerRemap = true;
-                                    if ((byte)remapTo == (byte)DISC_SOFT_GAMEPAD_BUTTON.BTN__INTERNAL_TRIGGER_R2 ||
-                                        (byte)remapTo == (byte)DISC_SOFT_GAMEPAD_BUTTON.BTN__INTERNAL_PADDLE_RIGHT1)
+                                    if ((byte)remapTo == (byte)JALRALIA_GAMEPAD_BUTTON.BTN__INTERNAL_TRIGGER_R2 ||
+                                        (byte)remapTo == (byte)JALRALIA_GAMEPAD_BUTTON.BTN__INTERNAL_PADDLE_RIGHT1)
                                     {
                                         newKernelRemap.Gamepad.RightTrigger = (byte)DISC_SOFT_AXIS.XINPUT_AXIS_SOFT1;
                                     }
@@ -271,10 +271,10 @@ namespace XBEliteWPF.MacroCompilers
                                 // source button, sets the trigger flag. This makes
                                 // ChangeRemapFlagTriggers turn the trigger section on even when
                                 // neither trigger was the source.
-                                if ((byte)remapTo == (byte)DISC_SOFT_GAMEPAD_BUTTON.BTN__INTERNAL_TRIGGER_R2 ||
-                                    (byte)remapTo == (byte)DISC_SOFT_GAMEPAD_BUTTON.BTN__INTERNAL_TRIGGER_L2 ||
-                                    (byte)remapTo == (byte)DISC_SOFT_GAMEPAD_BUTTON.BTN__INTERNAL_PADDLE_RIGHT1 ||
-                                    (byte)remapTo == (byte)DISC_SOFT_GAMEPAD_BUTTON.BTN__INTERNAL_PADDLE_LEFT1)
+                                if ((byte)remapTo == (byte)JALRALIA_GAMEPAD_BUTTON.BTN__INTERNAL_TRIGGER_R2 ||
+                                    (byte)remapTo == (byte)JALRALIA_GAMEPAD_BUTTON.BTN__INTERNAL_TRIGGER_L2 ||
+                                    (byte)remapTo == (byte)JALRALIA_GAMEPAD_BUTTON.BTN__INTERNAL_PADDLE_RIGHT1 ||
+                                    (byte)remapTo == (byte)JALRALIA_GAMEPAD_BUTTON.BTN__INTERNAL_PADDLE_LEFT1)
                                 {
                                     isHardwareTriggerRemap = true;
                                 }
@@ -498,7 +498,7 @@ namespace XBEliteWPF.MacroCompilers
             // its default value.
             if (bindings.LeftStickDirectionalGroup.Sensitivity != null)
             {
-                var leftStickCurve = DISC_SOFT_GAMEPAD_STICK_DEFLECTION.CreateBlankInstance();
+                var leftStickCurve = JALRALIA_GAMEPAD_STICK_DEFLECTION.CreateBlankInstance();
                 XBUtils.SetStickCurveDeflectionDefault(ref leftStickCurve);
 
                 XBUtils.CopyStickDeflectionFromBinding(bindings.LeftStickDirectionalGroup.Sensitivity, ref leftStickCurve);
@@ -556,7 +556,7 @@ namespace XBEliteWPF.MacroCompilers
 
             if (bindings.RightStickDirectionalGroup.Sensitivity != null)
             {
-                var rightStickCurve = DISC_SOFT_GAMEPAD_STICK_DEFLECTION.CreateBlankInstance();
+                var rightStickCurve = JALRALIA_GAMEPAD_STICK_DEFLECTION.CreateBlankInstance();
                 XBUtils.SetStickCurveDeflectionDefault(ref rightStickCurve);
 
                 XBUtils.CopyStickDeflectionFromBinding(bindings.RightStickDirectionalGroup.Sensitivity, ref rightStickCurve);
