@@ -31,6 +31,10 @@ namespace System.Windows
         No = 7
     }
 
+    public class StartupEventArgs : EventArgs
+    {
+    }
+
     public class Window
     {
         public event EventHandler ContentRendered;
@@ -65,6 +69,10 @@ namespace System.Windows
         public Window MainWindow { get; set; }
 
         protected virtual void OnActivated(EventArgs e)
+        {
+        }
+
+        protected virtual void OnStartup(StartupEventArgs e)
         {
         }
 

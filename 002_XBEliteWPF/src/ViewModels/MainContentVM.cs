@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Unity;
+using XBEliteWPF.Controls.XBBindingControls.BindingAnnotation;
+using XBEliteWPF.Enums;
+using XBEliteWPF.Infrastructure;
+using XBEliteWPF.Infrastructure.Controller;
+using XBEliteWPF.Infrastructure.KeyBindings.XB;
+using XBEliteWPF.Services.Interfaces;
+using XBEliteWPF.ViewModels.Base;
+
+namespace XBEliteWPF.ViewModels
+{
+    /// <summary>
+    /// The main window's content: the screens of the program, and the key poller that follows the
+    /// current controller's buttons while they are shown.
+    /// </summary>
+    public class MainContentVM : BaseServicesVM, IKeyPressedEventHandler
+    {
+        private readonly IKeyPressedPollerService _keyPressedPollerService;
+        private XBBinding _currentXBBinding;
+        private ObservableCollection<BaseMacroAnnotation> _macroAnnotationsList;
+
+        public MainContentVM(IUnityContainer uc, IKeyPressedPollerService keyPressedPollerService)
+            : base(uc)
+        {
+            InitializeElite2VM = uc.Resolve<InitializeElite2VM>();
+            _keyPressedPollerService = keyPressedPollerService;
+            _keyPressedPollerService.Subscribe(this);
+            _keyPressedPollerService.StartPolling();
+        }
+
+        public InitializeElite2VM InitializeElite2VM { get; }
+
+        /// <summary>
+        /// The binding shown in the binding frame; its macro is shown as combo annotations.
+        /// </summary>
+        public XBBinding CurrentXBBinding
+        {
+            get { return _currentXBBinding; }
+            set
+            {
+                if (SetProperty(ref _currentXBBinding, value))
+                {
+                    MacroAnnotationsList = MacroAnnotationsListBuilder.Build(value?.SingleActivator.MacroSequence, (GamepadService.CurrentGamepad as ControllerVM)?.ControllerType ?? ControllerTypeEnum.Unknown);
+                }
+            }
+        }
+
+        public ObservableCollection<BaseMacroAnnotation> MacroAnnotationsList
+        {
+            get { return _macroAnnotationsList; }
+            set { SetProperty(ref _macroAnnotationsList, value); }
+        }
+
+        /// <summary>
+        /// Polling pauses until StartKeyPoller is called (while a screen that reads the sticks
+        /// itself is shown).
+        /// </summary>
+        public void SuspendKeyPoller()
+        {
+            _keyPressedPollerService.SuspendPollingUntilStarted();
+        }
+
+        public void StartKeyPoller()
+        {
+            _keyPressedPollerService.StartPolling();
+        }
+
+        public void OnControllerKeyDown(List<GamepadButtonDescription> buttons)
+        {
+        }
+
+        public void OnControllerKeyUp(List<GamepadButtonDescription> buttons)
+        {
+        }
+    }
+}
