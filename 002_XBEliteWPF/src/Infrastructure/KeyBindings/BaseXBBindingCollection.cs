@@ -39,8 +39,7 @@ namespace XBEliteWPF.Infrastructure.KeyBindings
             RightStickDirectionalGroup = new BaseDirectionalAnalogGroup(this, GamepadButton.BTN_RIGHT_THUMBSTICK_UP, GamepadButton.BTN_RIGHT_THUMBSTICK_DOWN,
                 GamepadButton.BTN_RIGHT_THUMBSTICK_LEFT, GamepadButton.BTN_RIGHT_THUMBSTICK_RIGHT, 8689, 16384, 29491);
             GyroTiltDirectionalGroup = new GyroTiltDirectionalGroup(this);
-            MouseDirectionalGroup = new BaseDirectionalAnalogGroup(this, GamepadButton.BTN_MOUSE_UP, GamepadButton.BTN_MOUSE_DOWN,
-                GamepadButton.BTN_MOUSE_LEFT, GamepadButton.BTN_MOUSE_RIGHT, 3000, 6000, 9000);
+            MouseDirectionalGroup = new MouseDirectionalGroup(this);
             MaskBindingCollection = new MaskItemCollection(this);
         }
 
@@ -99,7 +98,7 @@ namespace XBEliteWPF.Infrastructure.KeyBindings
 
         public GyroTiltDirectionalGroup GyroTiltDirectionalGroup { get; }
 
-        public BaseDirectionalAnalogGroup MouseDirectionalGroup { get; }
+        public MouseDirectionalGroup MouseDirectionalGroup { get; }
 
         public int LeftStickDirectionalGroupMacroCounter { get; set; } = -1;
 

@@ -71,51 +71,51 @@ namespace XBEliteWPF.Infrastructure.XBEliteService
             _localizedName = localizedName;
             // Set through the property rather than the field, so change notifications fire during
             // construction too.
-            Deflection = new DISC_SOFT_GAMEPAD_STICK_DEFLECTION_NPROPCHANGE(new DISC_SOFT_GAMEPAD_STICK_DEFLECTION()
+            Deflection = new DISC_SOFT_GAMEPAD_STICK_DEFLECTION_NPROPCHANGE(new JALRALIA_GAMEPAD_STICK_DEFLECTION()
             {
-                HorizontalPoint = new DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT[]
+                HorizontalPoint = new JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT[]
                 {
-                    new DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT()
+                    new JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT()
                     {
                         TravelDistance = x1,
                         NewValue = y1
                     },
-                    new DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT()
+                    new JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT()
                     {
                         TravelDistance = x2,
                         NewValue = y2
                     },
-                    new DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT()
+                    new JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT()
                     {
                         TravelDistance = x3,
                         NewValue = y3
                     },
-                    new DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT()
+                    new JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT()
                     {
                         TravelDistance = x4,
                         NewValue = y4
                     },
                 },
-                VerticalPoint = new DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT[]
+                VerticalPoint = new JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT[]
                 {
-                    new DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT()
+                    new JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT()
                     {
                         // The vertical axis gets the same points as the horizontal axis, which is
                         // why X1..Y4 read only HorizontalPoint.
                         TravelDistance = x1,
                         NewValue = y1
                     },
-                    new DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT()
+                    new JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT()
                     {
                         TravelDistance = x2,
                         NewValue = y2
                     },
-                    new DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT()
+                    new JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT()
                     {
                         TravelDistance = x3,
                         NewValue = y3
                     },
-                    new DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT()
+                    new JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT()
                     {
                         TravelDistance = x4,
                         NewValue = y4

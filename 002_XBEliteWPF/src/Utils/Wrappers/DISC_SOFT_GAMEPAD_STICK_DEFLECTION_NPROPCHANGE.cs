@@ -31,7 +31,7 @@ namespace XBEliteWPF.Utils.Wrappers
         /// The source arrays must have no more than 4 points, or the index goes past the fixed
         /// arrays.
         /// </summary>
-        public DISC_SOFT_GAMEPAD_STICK_DEFLECTION_NPROPCHANGE(DISC_SOFT_GAMEPAD_STICK_DEFLECTION wrapItem)
+        public DISC_SOFT_GAMEPAD_STICK_DEFLECTION_NPROPCHANGE(JALRALIA_GAMEPAD_STICK_DEFLECTION wrapItem)
         {
             for (int i = 0; i < wrapItem.HorizontalPoint.Length; i++)
             {
@@ -65,7 +65,7 @@ namespace XBEliteWPF.Utils.Wrappers
         /// </summary>
         public bool IsDefault()
         {
-            DISC_SOFT_GAMEPAD_STICK_DEFLECTION dssd = DISC_SOFT_GAMEPAD_STICK_DEFLECTION.CreateBlankInstance();
+            JALRALIA_GAMEPAD_STICK_DEFLECTION dssd = JALRALIA_GAMEPAD_STICK_DEFLECTION.CreateBlankInstance();
             XBUtils.SetStickCurveDeflectionDefault(ref dssd);
             XBUtils.CopyStickDeflectionFromBinding(this, ref dssd);
             return XBUtils.IsStickCurveDeflectionDefault(ref dssd);
@@ -73,7 +73,7 @@ namespace XBEliteWPF.Utils.Wrappers
 
         public bool IsCustom()
         {
-            DISC_SOFT_GAMEPAD_STICK_DEFLECTION dssd = DISC_SOFT_GAMEPAD_STICK_DEFLECTION.CreateBlankInstance();
+            JALRALIA_GAMEPAD_STICK_DEFLECTION dssd = JALRALIA_GAMEPAD_STICK_DEFLECTION.CreateBlankInstance();
             XBUtils.SetStickCurveDeflectionDefault(ref dssd);
             XBUtils.CopyStickDeflectionFromBinding(this, ref dssd);
             return XBUtils.IsStickCurveDeflectionCustom(ref dssd);
@@ -81,7 +81,7 @@ namespace XBEliteWPF.Utils.Wrappers
 
         public bool IsGyroDefault()
         {
-            DISC_SOFT_GAMEPAD_STICK_DEFLECTION dssd = DISC_SOFT_GAMEPAD_STICK_DEFLECTION.CreateBlankInstance();
+            JALRALIA_GAMEPAD_STICK_DEFLECTION dssd = JALRALIA_GAMEPAD_STICK_DEFLECTION.CreateBlankInstance();
             XBUtils.SetGyroCurveDeflectionDefault(ref dssd);
             XBUtils.CopyStickDeflectionFromBinding(this, ref dssd);
             return XBUtils.IsGyroCurveDeflectionDefault(ref dssd);

@@ -8,10 +8,10 @@ namespace XBEliteWPF.Utils.Wrappers
     /// Keeps a copy of the point struct in sync with two bindable properties.
     /// </summary>
     public class DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT_Wrapper : ZBindableBase,
-        IComparable<DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT>,
+        IComparable<JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT>,
         IEquatable<DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT_Wrapper>
     {
-        public DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT WrappedDeflectionPoint;
+        public JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT WrappedDeflectionPoint;
 
         private ushort _travelDistance;
 
@@ -41,7 +41,7 @@ namespace XBEliteWPF.Utils.Wrappers
 
         public DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT_Wrapper() { }
 
-        public DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT_Wrapper(DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT wrapItem)
+        public DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT_Wrapper(JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT wrapItem)
         {
             // This assignment comes first so the property setters below write into the stored
             // copy.
@@ -57,7 +57,7 @@ namespace XBEliteWPF.Utils.Wrappers
         public DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT_Wrapper Clone()
         {
             DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT_Wrapper ret = new DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT_Wrapper();
-            ret.WrappedDeflectionPoint = default(DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT);
+            ret.WrappedDeflectionPoint = default(JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT);
             ret.TravelDistance = WrappedDeflectionPoint.TravelDistance;
             ret.NewValue = WrappedDeflectionPoint.NewValue;
             return ret;
@@ -67,7 +67,7 @@ namespace XBEliteWPF.Utils.Wrappers
         /// Returns -1 if either field is smaller, so mixed points like (5,9) against (6,3) give -1,
         /// and the order is not total.
         /// </summary>
-        public int CompareTo(DISC_SOFT_GAMEPAD_STICK_DEFLECTION_POINT other)
+        public int CompareTo(JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT other)
         {
             if (TravelDistance < other.TravelDistance || NewValue < other.NewValue)
                 return -1;

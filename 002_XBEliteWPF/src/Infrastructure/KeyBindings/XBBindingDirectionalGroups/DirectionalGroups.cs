@@ -1,7 +1,10 @@
 using System;
+using System.Linq;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure.KeyBindings.XB;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
+using XBEliteWPF.Utils.Extensions;
+using XBEliteWPF.Utils.Wrappers;
 using XBEliteWPF.ViewModels.Base;
 
 namespace XBEliteWPF.Infrastructure.KeyBindings.XBBindingDirectionalGroups
@@ -40,6 +43,16 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XBBindingDirectionalGroups
         public ushort YHigh { get; set; }
 
         public int MouseSensitivity { get; set; }
+
+        /// <summary>
+        /// The mouse sensitivity of the Y axis when the group drives the mouse.
+        /// </summary>
+        public int MouseSensitivityY { get; set; }
+
+        /// <summary>
+        /// The group's response curve; null when the config sets none.
+        /// </summary>
+        public DISC_SOFT_GAMEPAD_STICK_DEFLECTION_NPROPCHANGE Sensitivity { get; set; }
 
         public int XSensitivity { get; set; }
 
@@ -124,6 +137,15 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XBBindingDirectionalGroups
             }
         }
 
+        /// <summary>
+        /// A curve of its own needs the advanced mapping feature; a preset curve the Xbox One and
+        /// Elite controllers take without it.
+        /// </summary>
+        public bool IsSensitivityAllowedForController(ControllerTypeEnum controllerType, bool isAdvancedMappingFeatureUnlocked)
+        {
+            return isAdvancedMappingFeatureUnlocked || Sensitivity == null || (!Sensitivity.IsCustom() && controllerType.IsXboxEliteOrOne());
+        }
+
         public bool IsAnyDirectionVirtualMappingPresent
         {
             get { return Array.Exists(Directions, x => x.IsAnyActivatorVirtualMappingPresent); }
@@ -168,6 +190,48 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XBBindingDirectionalGroups
         public GyroTiltDirectionalGroup(BaseXBBindingCollection hostCollection)
             : base(hostCollection, GamepadButton.BTN_GYRO_TILT_UP, GamepadButton.BTN_GYRO_TILT_DOWN, GamepadButton.BTN_GYRO_TILT_LEFT, GamepadButton.BTN_GYRO_TILT_RIGHT, 3000, 6000, 9000)
         {
+        }
+    }
+
+    /// <summary>
+    /// The mouse's directions, with the mouse-stick settings: spring mode (the stick springs back
+    /// when the mouse stops), the noise filter and the X/Y scale factors of the zone tracking.
+    /// </summary>
+    [Serializable]
+    public class MouseDirectionalGroup : BaseDirectionalAnalogGroup
+    {
+        public bool SpringMode { get; set; } = Constants.MouseStickDefaultSpringMode;
+
+        public ushort NoiseFilter { get; set; } = Constants.MouseStickNoiseFilter;
+
+        public ushort ScaleFactorX { get; set; } = Constants.MouseStickScaleFactor;
+
+        public ushort ScaleFactorY { get; set; } = Constants.MouseStickScaleFactor;
+
+        public MouseDirectionalGroup(BaseXBBindingCollection hostCollection)
+            : base(hostCollection, GamepadButton.BTN_MOUSE_UP, GamepadButton.BTN_MOUSE_DOWN, GamepadButton.BTN_MOUSE_LEFT, GamepadButton.BTN_MOUSE_RIGHT, 3000, 6000, 9000)
+        {
+        }
+
+        private bool IsAnyZoneVirtualMappingPresent(Func<GamepadButton, bool> isZone)
+        {
+            return HostCollection.Any(x => x.Key.IsMouseZone() && isZone(x.Key) && x.Value.IsAnyActivatorVirtualMappingPresent);
+        }
+
+        /// <summary>
+        /// A mouse zone without a direction (low, medium, high) has a virtual mapping.
+        /// </summary>
+        public bool IsAnyZoneAllowedVirtualMappingPresent
+        {
+            get { return IsAnyZoneVirtualMappingPresent(x => !x.IsMouseZoneDirectional()); }
+        }
+
+        /// <summary>
+        /// A mouse zone with a direction (low up ... high right) has a virtual mapping.
+        /// </summary>
+        public bool IsAnyZoneDirectionalVirtualMappingPresent
+        {
+            get { return IsAnyZoneVirtualMappingPresent(x => x.IsMouseZoneDirectional()); }
         }
     }
 }
