@@ -38,6 +38,7 @@ namespace XBEliteWPF
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            UserSettingsService.Load();
 
             IUnityContainer container = new UnityContainer();
             container.RegisterSingleton<IAdminOperations, AdminOperationsDecider>();
@@ -52,6 +53,11 @@ namespace XBEliteWPF
             MainWindow = new Window { Content = new MainContent { DataContext = container.Resolve<MainContentVM>() } };
             MainWindow.Show();
         }
+
+        /// <summary>
+        /// The user's settings (the controller power-down option the compiler writes into a profile).
+        /// </summary>
+        public static IUserSettingsService UserSettingsService { get; set; } = new UserSettingsService();
 
         /// <summary>
         /// The client of the background service's pipe.

@@ -341,6 +341,100 @@ namespace BelsaZo
         JalraLiaGamepadGyroHigh,
         JalraLiaGamepadGyroYZPlus, // 111
         JalraLiaGamepadGyroYZMinus, // 112
+
+        // The hardware remap targets the compiler writes into the kernel remap's button table.
+        // These values are this program's own: the internal triggers and first paddles are the
+        // digital trigger and upper paddle codes above, and the unmapped target is a code past
+        // every button.
+        BTN__INTERNAL_TRIGGER_L2 = JalraLiaGamepadLeftTriggerDigital, // 26
+        BTN__INTERNAL_TRIGGER_R2 = JalraLiaGamepadRightTriggerDigital, // 27
+        BTN__INTERNAL_PADDLE_LEFT1 = JalraLiaXboxButtonLUP, // 12
+        BTN__INTERNAL_PADDLE_RIGHT1 = JalraLiaXboxButtonRUP, // 13
+        BTN__UNMAPPED = 0x7F,
+    }
+
+    /// <summary>
+    /// The positions of the digital trigger buttons in the kernel remap's button table.
+    /// </summary>
+    public enum XInputButton
+    {
+        LT = JALRALIA_GAMEPAD_BUTTON.JalraLiaGamepadLeftTriggerDigital,
+        RT = JALRALIA_GAMEPAD_BUTTON.JalraLiaGamepadRightTriggerDigital,
+    }
+
+    /// <summary>
+    /// What an axis of the kernel remap reads. 0, the value of a blank remap, leaves the axis its
+    /// own; NORMAL names the left stick's axes and ALT2 the right stick's, so a swapped stick
+    /// reads the other's. The values are this program's own.
+    /// </summary>
+    public enum DISC_SOFT_AXIS : byte
+    {
+        XINPUT_AXIS_NONE = 1,
+        XINPUT_AXIS_NORMAL_X = 2,
+        XINPUT_AXIS_NORMAL_Y = 3,
+        XINPUT_AXIS_INV_X = 4,
+        XINPUT_AXIS_INV_Y = 5,
+        XINPUT_AXIS_ALT2_X = 6,
+        XINPUT_AXIS_ALT2_Y = 7,
+        XINPUT_AXIS_INV_ALT2_X = 8,
+        XINPUT_AXIS_INV_ALT2_Y = 9,
+        /// <summary>
+        /// A trigger that stays analog; SOFT1 and SOFT2 make it follow the right and left internal
+        /// trigger.
+        /// </summary>
+        XINPUT_AXIS_ANALOG = 10,
+        XINPUT_AXIS_SOFT1 = 11,
+        XINPUT_AXIS_SOFT2 = 12,
+    }
+
+    /// <summary>
+    /// The virtual trigger variables (MacroCompiler.VarVirtualLeftTrigger / Right) a hardware
+    /// trigger macro works in.
+    /// </summary>
+    public enum DISC_SOFT_GAMEPAD_TRIGGER : byte
+    {
+        DS_GAMEPAD_TRIGGER_LEFT = 4,
+        DS_GAMEPAD_TRIGGER_RIGHT = 5,
+    }
+
+    /// <summary>
+    /// Feature flags of a macro (REWASD_BUTTON_MACRO.FeatureFlags) and of a mode
+    /// (REWASD_CONTROLLER_PROFILE.FeatureFlags), combined with |. The compiler also writes 4 (a
+    /// real remap) as a number. The values are this program's own, save BIND_SHIFTTOUCH, which is
+    /// the 32 the main pass writes as a number in the same place.
+    /// </summary>
+    [Flags]
+    public enum DISC_SOFT_WASD_CONTROLLER_ADDITIONAL_FLAGS : uint
+    {
+        ADVANCED = 1,
+    }
+
+    [Flags]
+    public enum REWASD_PROFILE_FEATURE_FLAGS : uint
+    {
+        REWASD_FLAGS_BIND_SHIFTTOUCH = 32,
+    }
+
+    /// <summary>
+    /// The activator flags of a macro (REWASD_BUTTON_MACRO.ActivatorFlags), combined with |: the
+    /// values the main pass writes as numbers in the same place (4 for a stick or gyro deflection,
+    /// 16 for rumble, 2 for a gyro Y/Z direction outside tilt mode).
+    /// </summary>
+    [Flags]
+    public enum REWASD_MACRO_ACTIVATOR_TYPE_MODIFY : byte
+    {
+        REWASD_MACRO_ACTIVATOR_TYPE_MODIFY_YZ = 2,
+        REWASD_MACRO_ACTIVATOR_TYPE_MODIFY_SET_DEFLECTION = 4,
+        REWASD_MACRO_ACTIVATOR_TYPE_MODIFY_RUMBLE = 16,
+    }
+
+    /// <summary>
+    /// The activator flag a shift layer's stick-to-mouse macro takes where the main layer's takes
+    /// 4: the same value.
+    /// </summary>
+    public enum REWASD_MACRO_ACTIVATOR_SHIFT : byte
+    {
+        REWASD_MACRO_ACTIVATOR_SHIFT_1 = 4,
     }
 
     /// <summary>
@@ -652,6 +746,28 @@ namespace BelsaZo
         REWASD_MACRO_VIRT_LEFT_STICK_Y = 100,
         REWASD_MACRO_VIRT_RIGHT_STICK_X = 101,
         REWASD_MACRO_VIRT_RIGHT_STICK_Y = 102,
+
+        // Hardware triggers and motors relayed to the virtual gamepad, as the trigger and motor
+        // builders (MacroCompiler.12.cs) read their arguments: the hardware trigger reads, the
+        // virtual trigger writes (absolute-axis commands), the virtual motor reads, the hardware
+        // motor writes (the _var form, and the fixed form for off). The LOW/HIGH_THRESHOLD names
+        // are the two variables the motor relay keeps the previous and current value in. The
+        // choice of commands and variables is this program's own; light is the right motor, heavy
+        // the left.
+        REWASD_MACRO_HW_PRESS_TRIGGER_LEFT = m_get_left_trigger,
+        REWASD_MACRO_HW_PRESS_TRIGGER_RIGHT = m_get_right_trigger,
+        REWASD_MACRO_VIRT_LEFT_TRIGGER_SET_DIGITAL = m_virtual_left_trigger_abs,
+        REWASD_MACRO_VIRT_RIGHT_TRIGGER_SET_DIGITAL = m_virtual_right_trigger_abs,
+        REWASD_MACRO_VIRT_GET_GAMEPAD_LIGHT_MOTOR_VALUE = m_get_right_motor,
+        REWASD_MACRO_VIRT_GET_GAMEPAD_HEAVY_MOTOR_VALUE = m_get_left_motor,
+        REWASD_MACRO_HW_SET_GAMEPAD_LIGHT_MOTOR_VALUE = m_right_motor_rumble_var,
+        REWASD_MACRO_HW_SET_GAMEPAD_HEAVY_MOTOR_VALUE = m_left_motor_rumble_var,
+        REWASD_MACRO_HW_SET_GAMEPAD_LIGHT_MOTOR_VALUE_OFF = m_right_motor_rumble,
+        REWASD_MACRO_HW_SET_GAMEPAD_HEAVY_MOTOR_VALUE_OFF = m_left_motor_rumble,
+        REWASD_MACRO_VIRT_GET_GAMEPAD_LIGHT_MOTOR_LOW_THRESHOLD = 162,
+        REWASD_MACRO_VIRT_GET_GAMEPAD_LIGHT_MOTOR_HIGH_THRESHOLD = 163,
+        REWASD_MACRO_VIRT_GET_GAMEPAD_HEAVY_MOTOR_LOW_THRESHOLD = 164,
+        REWASD_MACRO_VIRT_GET_GAMEPAD_HEAVY_MOTOR_HIGH_THRESHOLD = 165,
     }
 
     /// <summary>

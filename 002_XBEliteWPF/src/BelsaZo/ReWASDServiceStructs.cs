@@ -217,13 +217,32 @@ namespace BelsaZo
         public ref REWASD_BUTTON_MASK this[int shiftIndex, int buttonIndex] => ref Items[shiftIndex * 4 + buttonIndex];
     }   /// size: 64
 
+    /// <summary>
+    /// One compiled macro of the profile: where its press and release byte code start in
+    /// REWASD_CONTROLLER_PROFILE.Macros (byte offsets), then the 24-byte header the compiler's
+    /// macro-table writers (MacroCompiler.AddMacrosToList and its twins) fill: the four input codes
+    /// that fire it (a button index + 1, a scan-code index or a virtual button id; 0 for none),
+    /// the controller bitmask of each, the binding type (161 for a binding of its own), a binding
+    /// parameter, the activator flags (REWASD_MACRO_ACTIVATOR_TYPE_MODIFY), the mode it belongs
+    /// to (0 main, 1-4 the shifts) and whether it runs whatever the mode (the always-running
+    /// managers, the zero-rumble macro that stops a rumble).
+    /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct REWASD_BUTTON_MACRO
     {
         public UInt32 PressMacro;
         public UInt32 ReleaseMacro;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 24)]
-        public byte[] Reserved;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
+        public UInt16[] KeyCode;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
+        public UInt16[] ControllerMask;
+        public UInt16 BindingType;
+        public UInt16 BindingParam;
+        public byte ActivatorFlags;
+        public byte Mode;
+        [MarshalAs(UnmanagedType.U1)]
+        public bool IsAnyMode;
+        public byte Reserved;
     }   /// size: 32
 
     /// <summary>
@@ -406,7 +425,7 @@ namespace BelsaZo
                 Reserved = new byte[35],
                 Reserved5 = new byte[4],
                 NumMacroButtons = new UInt16[5],
-                Buttons = Enumerable.Range(0, 2048).Select(i => new REWASD_BUTTON_MACRO() { Reserved = new byte[24] }).ToArray(),
+                Buttons = Enumerable.Range(0, 2048).Select(i => new REWASD_BUTTON_MACRO() { KeyCode = new UInt16[4], ControllerMask = new UInt16[4] }).ToArray(),
                 Macros = new byte[131072],
                 Remap = new JALRALIA_KERNEL_REMAP_TABLE()
                 {

@@ -352,7 +352,7 @@ namespace XBEliteWPF.MacroCompilers
 
             // controllerIndex indexes the Remap table, so 15 and above is rejected before any slot
             // is written.
-            if (bindingCollection == null || type == ControllerTypeEnum.None || controllerIndex >= 15 ||
+            if (bindingCollection == null || type == ControllerTypeEnum.Unknown || controllerIndex >= 15 ||
                 !controllerProfileInfo.ControllerType.IsAnyKeyboardTypesOrMouse())
             {
                 if (!string.IsNullOrEmpty(traceWriteTag))

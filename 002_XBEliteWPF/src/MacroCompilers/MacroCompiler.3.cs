@@ -353,7 +353,7 @@ namespace XBEliteWPF.MacroCompilers
 
             //loop over all profiles and find pair
             var targetControllerProfileInfos = controllerInfos
-                .Where(x => x.ControllerFamily != ControllerFamilyEnum.NONE).ToList();
+                .Where(x => x.ControllerFamily != ControllerFamily.Unknown).ToList();
 
             if (targetControllerProfileInfos.Count == 2)
             {

@@ -9,20 +9,6 @@ namespace XBEliteWPF.MacroCompilers
     public static partial class MacroCompiler
     {
         /// <summary>
-        /// A virtual button the service keeps for the profile (one per controller, type and mode),
-        /// set and read by the mouse-stick and zone managers. MacroCompiler_VirtualGamepad.cs, out
-        /// of the build, holds the same members: this part goes when that file comes in.
-        /// </summary>
-        private partial class VirtualGlobalButton
-        {
-            public uint ButtonIndex { get; }
-
-            public byte ControllerIndex { get; }
-
-            public VirtualGlobalButtonEnum VirtualGlobalButtonType { get; }
-        }
-
-        /// <summary>
         /// The index of the lowest set bit of the bitmask (the first controller of a controller
         /// bitmask); 0 for an empty bitmask.
         /// </summary>

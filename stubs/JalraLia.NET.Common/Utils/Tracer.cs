@@ -11,9 +11,9 @@ namespace JalraLia.NET.Common.Utils
             Trace.WriteLine(addTimestamp ? DateTime.Now.ToString("HH:mm:ss.fff ") + message : message);
         }
 
-        public static void TraceWriteTag(string tag, string message)
+        public static void TraceWriteTag(string tag, string message, bool addTimestamp = true)
         {
-            Trace.WriteLine(tag + ": " + message);
+            Trace.WriteLine((addTimestamp ? DateTime.Now.ToString("HH:mm:ss.fff ") : "") + tag + ": " + message);
         }
 
         public static void TraceException(Exception ex, string message = null)

@@ -95,14 +95,14 @@ namespace XBEliteWPF.Infrastructure.JSON
             if (hardwareDevice.Keyboard != null)
             {
                 bindings.VirtualKeyboardRepeatRate = hardwareDevice.Keyboard.RepeatRate;
-                bindings.VirtualKeyboardRepeatValue = (int)(hardwareDevice.Keyboard.RepeatValue ?? 0);
+                bindings.VirtualKeyboardRepeatValue = (ushort)(hardwareDevice.Keyboard.RepeatValue ?? 0);
             }
             if (hardwareDevice.Mouse != null)
             {
-                bindings.MouseSensitivity = (int)hardwareDevice.Mouse.Sensitivity;
-                bindings.MouseDeflection = (int)hardwareDevice.Mouse.Deflection;
-                bindings.MouseAcceleration = (int)hardwareDevice.Mouse.Acceleration;
-                bindings.WheelDeflection = (int)hardwareDevice.Mouse.WheelDeflection;
+                bindings.MouseSensitivity = (ushort)hardwareDevice.Mouse.Sensitivity;
+                bindings.MouseDeflection = (ushort)hardwareDevice.Mouse.Deflection;
+                bindings.MouseAcceleration = (ushort)hardwareDevice.Mouse.Acceleration;
+                bindings.WheelDeflection = (ushort)hardwareDevice.Mouse.WheelDeflection;
                 var mouseStick = hardwareDevice.Mouse.Stick;
                 GetStickClassZones(bindings.MouseDirectionalGroup, ref mouseStick);
             }

@@ -35,9 +35,9 @@ namespace XBEliteWPF.Infrastructure.KeyBindings
         protected BaseXBBindingCollection()
         {
             LeftStickDirectionalGroup = new BaseDirectionalAnalogGroup(this, GamepadButton.BTN_LEFT_THUMBSTICK_UP, GamepadButton.BTN_LEFT_THUMBSTICK_DOWN,
-                GamepadButton.BTN_LEFT_THUMBSTICK_LEFT, GamepadButton.BTN_LEFT_THUMBSTICK_RIGHT, 7849, 16384, 29491);
+                GamepadButton.BTN_LEFT_THUMBSTICK_LEFT, GamepadButton.BTN_LEFT_THUMBSTICK_RIGHT, Constants.LeftStickLowZone, Constants.LeftStickMedZone, Constants.LeftStickHighZone);
             RightStickDirectionalGroup = new BaseDirectionalAnalogGroup(this, GamepadButton.BTN_RIGHT_THUMBSTICK_UP, GamepadButton.BTN_RIGHT_THUMBSTICK_DOWN,
-                GamepadButton.BTN_RIGHT_THUMBSTICK_LEFT, GamepadButton.BTN_RIGHT_THUMBSTICK_RIGHT, 8689, 16384, 29491);
+                GamepadButton.BTN_RIGHT_THUMBSTICK_LEFT, GamepadButton.BTN_RIGHT_THUMBSTICK_RIGHT, Constants.RightStickLowZone, Constants.RightStickMedZone, Constants.RightStickHighZone);
             GyroTiltDirectionalGroup = new GyroTiltDirectionalGroup(this);
             MouseDirectionalGroup = new MouseDirectionalGroup(this);
             MaskBindingCollection = new MaskItemCollection(this);
@@ -121,14 +121,14 @@ namespace XBEliteWPF.Infrastructure.KeyBindings
         public ushort RightStickYMed { get => RightStickDirectionalGroup.YMed; set => RightStickDirectionalGroup.YMed = value; }
         public ushort RightStickYHigh { get => RightStickDirectionalGroup.YHigh; set => RightStickDirectionalGroup.YHigh = value; }
 
-        public ushort LeftTriggerLow { get; set; } = 11562;
-        public ushort LeftTriggerMed { get; set; } = 22164;
-        public ushort LeftTriggerHigh { get; set; } = 29491;
-        public ushort RightTriggerLow { get; set; } = 11562;
-        public ushort RightTriggerMed { get; set; } = 22164;
-        public ushort RightTriggerHigh { get; set; } = 29491;
-        public ushort LeftTriggerRightDeadZone { get; set; } = 32767;
-        public ushort RightTriggerRightDeadZone { get; set; } = 32767;
+        public ushort LeftTriggerLow { get; set; } = Constants.TriggerLowZone;
+        public ushort LeftTriggerMed { get; set; } = Constants.TriggerMedZone;
+        public ushort LeftTriggerHigh { get; set; } = Constants.TriggerHighZone;
+        public ushort RightTriggerLow { get; set; } = Constants.TriggerLowZone;
+        public ushort RightTriggerMed { get; set; } = Constants.TriggerMedZone;
+        public ushort RightTriggerHigh { get; set; } = Constants.TriggerHighZone;
+        public ushort LeftTriggerRightDeadZone { get; set; } = Constants.TriggerZonesMaxValue;
+        public ushort RightTriggerRightDeadZone { get; set; } = Constants.TriggerZonesMaxValue;
         public bool IsHardwareDeadzoneLeftTrigger { get; set; }
         public bool IsHardwareDeadzoneRightTrigger { get; set; }
 
@@ -139,13 +139,13 @@ namespace XBEliteWPF.Infrastructure.KeyBindings
         public bool IsLeftStickSwapped { get; set; }
         public bool IsRightStickSwapped { get; set; }
 
-        public int MouseSensitivity { get; set; } = 4;
-        public int MouseDeflection { get; set; }
-        public int MouseAcceleration { get; set; }
-        public int WheelDeflection { get; set; } = 13;
+        public ushort MouseSensitivity { get; set; } = 4;
+        public ushort MouseDeflection { get; set; }
+        public ushort MouseAcceleration { get; set; }
+        public ushort WheelDeflection { get; set; } = 13;
 
         public KeyboardRepeatType VirtualKeyboardRepeatRate { get; set; } = KeyboardRepeatType.Native;
-        public int VirtualKeyboardRepeatValue { get; set; }
+        public ushort VirtualKeyboardRepeatValue { get; set; }
 
         private IEnumerable<XBBinding> AllBindings
         {

@@ -16,7 +16,7 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
     /// for it.
     /// </summary>
     [Serializable]
-    public class XBBinding : ZBindable
+    public partial class XBBinding : ZBindable
     {
         private GamepadButtonDescription _remapedTo;
         private KeyScanCodeV2 _keyScanCode = KeyScanCodeV2.NoMap;

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using XBEliteWPF.Enums;
+using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindings.XB;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.Utils.Extensions;
@@ -188,7 +189,7 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XBBindingDirectionalGroups
         public bool IsTiltMode { get; set; }
 
         public GyroTiltDirectionalGroup(BaseXBBindingCollection hostCollection)
-            : base(hostCollection, GamepadButton.BTN_GYRO_TILT_UP, GamepadButton.BTN_GYRO_TILT_DOWN, GamepadButton.BTN_GYRO_TILT_LEFT, GamepadButton.BTN_GYRO_TILT_RIGHT, 3000, 6000, 9000)
+            : base(hostCollection, GamepadButton.BTN_GYRO_TILT_UP, GamepadButton.BTN_GYRO_TILT_DOWN, GamepadButton.BTN_GYRO_TILT_LEFT, GamepadButton.BTN_GYRO_TILT_RIGHT, Constants.GyroLowZone, Constants.GyroMedZone, Constants.GyroHighZone)
         {
         }
     }
@@ -209,7 +210,7 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XBBindingDirectionalGroups
         public ushort ScaleFactorY { get; set; } = Constants.MouseStickScaleFactor;
 
         public MouseDirectionalGroup(BaseXBBindingCollection hostCollection)
-            : base(hostCollection, GamepadButton.BTN_MOUSE_UP, GamepadButton.BTN_MOUSE_DOWN, GamepadButton.BTN_MOUSE_LEFT, GamepadButton.BTN_MOUSE_RIGHT, 3000, 6000, 9000)
+            : base(hostCollection, GamepadButton.BTN_MOUSE_UP, GamepadButton.BTN_MOUSE_DOWN, GamepadButton.BTN_MOUSE_LEFT, GamepadButton.BTN_MOUSE_RIGHT, Constants.MouseLowZone, Constants.MouseMedZone, Constants.MouseHighZone)
         {
         }
 

@@ -1,0 +1,460 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BelsaZo;
+using JalraLia.NET.Common.Utils;
+using XBEliteWPF.Enums;
+using XBEliteWPF.Infrastructure.KeyBindings.ActivatorXB;
+using XBEliteWPF.Infrastructure.KeyBindings.Mask;
+using XBEliteWPF.Infrastructure.KeyBindings.MacroBinding;
+using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
+using XBEliteWPF.MacroCompilers;
+using XBEliteWPF.Utils.Extensions;
+using XBEliteWPF.Utils.XBUtil;
+
+namespace XBEliteWPF.Infrastructure.KeyBindings.XB
+{
+    /// <summary>
+    /// The binding's compile: its activators turned into the press and release byte code
+    /// (CompiledPressMacroBytes / CompiledReleaseMacroBytes) that the macro compiler adds to the
+    /// profile, from the leaf builders of MacroCompilers.
+    /// </summary>
+    public partial class XBBinding
+    {
+        private static byte[] Bytes(params REWASD_MACRO_COMMAND[] commands)
+        {
+            return commands.Select(x => (byte)x).ToArray();
+        }
+
+        private static byte[] Concat(params byte[][] parts)
+        {
+            return parts.Where(x => x != null).SelectMany(x => x).ToArray();
+        }
+
+        /// <summary>
+        /// A pause of durationMs (the macro's pause counts 10 ms units), the long form past 65535
+        /// units.
+        /// </summary>
+        private static byte[] CompilePause(long durationMs)
+        {
+            long units = durationMs / Constants.MacroPauseDurationUnit;
+            if (units <= 0)
+            {
+                return new byte[0];
+            }
+            if (units <= ushort.MaxValue)
+            {
+                return new[] { (byte)REWASD_MACRO_COMMAND.m_pause_ushort, (byte)(units & 0xFF), (byte)(units >> 8 & 0xFF) };
+            }
+            return new[] { (byte)REWASD_MACRO_COMMAND.m_pause_ulong, (byte)(units & 0xFF), (byte)(units >> 8 & 0xFF), (byte)(units >> 16 & 0xFF), (byte)(units >> 24 & 0xFF) };
+        }
+
+        /// <summary>
+        /// A jump back over the length bytes before it (the jump is measured from its own end).
+        /// </summary>
+        private static byte[] CompileJumpBack(int length)
+        {
+            int offset = 0 - (length + 3);
+            return new[] { (byte)REWASD_MACRO_COMMAND.m_goto_rel, (byte)(offset & 0xFF), (byte)(offset >> 8 & 0xFF) };
+        }
+
+        private static short GetMaxDeflection(MaxDeflectionData maxDeflectionData, GamepadButton stickDirection, byte modeIndex)
+        {
+            bool isLeft = stickDirection.IsLeftStickDirection();
+            ushort[] left =
+            {
+                maxDeflectionData.VirtualLeftStickMaxDeflectionMain, maxDeflectionData.VirtualLeftStickMaxDeflectionShift1, maxDeflectionData.VirtualLeftStickMaxDeflectionShift2,
+                maxDeflectionData.VirtualLeftStickMaxDeflectionShift3, maxDeflectionData.VirtualLeftStickMaxDeflectionShift4
+            };
+            ushort[] right =
+            {
+                maxDeflectionData.VirtualRightStickMaxDeflectionMain, maxDeflectionData.VirtualRightStickMaxDeflectionShift1, maxDeflectionData.VirtualRightStickMaxDeflectionShift2,
+                maxDeflectionData.VirtualRightStickMaxDeflectionShift3, maxDeflectionData.VirtualRightStickMaxDeflectionShift4
+            };
+            ushort value = (isLeft ? left : right)[Math.Min((int)modeIndex, 4)];
+            return (short)Math.Min((int)value, short.MaxValue);
+        }
+
+        /// <summary>
+        /// A key, mouse button or virtual gamepad input pressed (isDown) or released, as one step
+        /// of a macro: keyboard and mouse buttons by their scan-code index, gamepad buttons and
+        /// triggers on the virtual gamepad, stick directions fully deflected.
+        /// </summary>
+        private static byte[] CompileKeyStep(KeyScanCodeV2 keyScanCode, bool isDown, MaxDeflectionData maxDeflectionData, byte modeIndex)
+        {
+            if (keyScanCode == null || keyScanCode.IsNotMapped || keyScanCode.IsDoNotInherit)
+            {
+                return null;
+            }
+            int index = KeyScanCodeV2.GetIndex(keyScanCode);
+            if (keyScanCode.IsGamepad)
+            {
+                byte virtualButton = XBUtils.GetVirtualGamepadButton(keyScanCode.GamepadButton, VirtualGamepadType.Xbox360);
+                if (virtualButton == byte.MaxValue)
+                {
+                    return null;
+                }
+                if (keyScanCode.GamepadButton.IsAnyStickDirection())
+                {
+                    short value = GetMaxDeflection(maxDeflectionData, keyScanCode.GamepadButton, modeIndex);
+                    int deflection = MacroCompiler.IsVirtualStickCommandPositive((JALRALIA_GAMEPAD_BUTTON)virtualButton) ? value : -value;
+                    return isDown ? MacroCompiler.CompileVirtualGamepadStickAbsoluteDirection(virtualButton, deflection) : MacroCompiler.ResetVirtualStickAxis();
+                }
+                return isDown ? MacroCompiler.CompileVirtualGamepadButtonDown(virtualButton) : MacroCompiler.CompileVirtualGamepadButtonUp(virtualButton);
+            }
+            if (KeyScanCodeV2.IsMappedKeyByteMouseAnalog(index) || index <= 0 || index > byte.MaxValue)
+            {
+                return null;
+            }
+            return new[] { isDown ? (byte)REWASD_MACRO_COMMAND.m_key_down : (byte)REWASD_MACRO_COMMAND.m_key_up, (byte)index };
+        }
+
+        /// <summary>
+        /// The rumble of an activator or a macro: the chosen motors at their speed (in %, 0 stops
+        /// them), on every controller.
+        /// </summary>
+        private static byte[] CompileRumble(bool leftMotor, bool rightMotor, bool leftTrigger, bool rightTrigger, uint leftMotorSpeed, uint rightMotorSpeed,
+            uint leftTriggerSpeed, uint rightTriggerSpeed, bool controllerTriggerRumbleMotorPresent)
+        {
+            List<byte[]> result = new List<byte[]>();
+            void Motor(bool isOn, REWASD_MACRO_COMMAND command, uint speed)
+            {
+                if (isOn)
+                {
+                    result.Add(new[] { (byte)command, (byte)0xFF, (byte)0x7F, (byte)1, (byte)Math.Min(speed, 100u) });
+                }
+            }
+            Motor(leftMotor, REWASD_MACRO_COMMAND.m_left_motor_rumble, leftMotorSpeed);
+            Motor(rightMotor, REWASD_MACRO_COMMAND.m_right_motor_rumble, rightMotorSpeed);
+            Motor(leftTrigger && controllerTriggerRumbleMotorPresent, REWASD_MACRO_COMMAND.m_left_trigger_rumble, leftTriggerSpeed);
+            Motor(rightTrigger && controllerTriggerRumbleMotorPresent, REWASD_MACRO_COMMAND.m_right_trigger_rumble, rightTriggerSpeed);
+            return result.SelectMany(x => x).ToArray();
+        }
+
+        /// <summary>
+        /// A macro sequence's steps, once: keys and gamepad inputs pressed and released in order,
+        /// pauses, stick moves, rumbles; a break ends the macro.
+        /// </summary>
+        private static byte[] CompileMacroSequenceSteps(MacroSequence macroSequence, MaxDeflectionData maxDeflectionData, bool controllerTriggerRumbleMotorPresent, byte modeIndex)
+        {
+            List<byte[]> steps = new List<byte[]>();
+            foreach (BaseMacro item in macroSequence)
+            {
+                switch (item)
+                {
+                    case MacroKeyBinding key:
+                        steps.Add(CompileKeyStep(key.KeyScanCode, key.MacroKeyType != MacroKeyType.Up, maxDeflectionData, modeIndex));
+                        break;
+                    case MacroGamepadBinding gamepad:
+                        steps.Add(CompileKeyStep(KeyScanCodeV2.FindKeyScanCodeByGamepadButton(gamepad.GamepadButtonDescription.Button), gamepad.MacroKeyType != MacroKeyType.Up,
+                            maxDeflectionData, modeIndex));
+                        break;
+                    case MacroPause pause:
+                        steps.Add(CompilePause(pause.Duration));
+                        break;
+                    case MacroGamepadStick stick:
+                        byte virtualButton = XBUtils.GetVirtualGamepadButton(stick.GamepadButtonDescription.Button, VirtualGamepadType.Xbox360);
+                        int value = stick.DeflectionPercentage * short.MaxValue / 100;
+                        steps.Add(stick.Relative
+                            ? MacroCompiler.CompileVirtualGamepadStickRelativeDirection(virtualButton, value)
+                            : MacroCompiler.CompileVirtualGamepadStickAbsoluteDirection(virtualButton, value));
+                        break;
+                    case MacroRumble rumble:
+                        steps.Add(CompileRumble(rumble.MotorLeft > 0, rumble.MotorRight > 0, rumble.TriggerLeft > 0, rumble.TriggerRight > 0, (uint)rumble.MotorLeft,
+                            (uint)rumble.MotorRight, (uint)rumble.TriggerLeft, (uint)rumble.TriggerRight, controllerTriggerRumbleMotorPresent));
+                        steps.Add(CompilePause(rumble.Duration));
+                        steps.Add(CompileRumble(rumble.MotorLeft > 0, rumble.MotorRight > 0, rumble.TriggerLeft > 0, rumble.TriggerRight > 0, 0, 0, 0, 0,
+                            controllerTriggerRumbleMotorPresent));
+                        break;
+                    case MacroBreak _:
+                        steps.Add(Bytes(REWASD_MACRO_COMMAND.m_reset_and_ret));
+                        break;
+                }
+            }
+            return steps.Where(x => x != null).SelectMany(x => x).ToArray();
+        }
+
+        /// <summary>
+        /// A whole macro: its steps once, RepeatCount times with RepeatInterval between, or for a
+        /// hold-until-release macro over and over (the release stops it).
+        /// </summary>
+        private static byte[] CompileMacroSequence(MacroSequence macroSequence, MaxDeflectionData maxDeflectionData, bool controllerTriggerRumbleMotorPresent, byte modeIndex)
+        {
+            byte[] steps = CompileMacroSequenceSteps(macroSequence, maxDeflectionData, controllerTriggerRumbleMotorPresent, modeIndex);
+            byte[] interval = CompilePause(macroSequence.RepeatInterval);
+            if (macroSequence.IsHoldUntilRelease)
+            {
+                byte[] body = Concat(steps, interval);
+                return Concat(body, CompileJumpBack(body.Length));
+            }
+            List<byte[]> result = new List<byte[]>();
+            for (int i = 0; i < Math.Max(1, macroSequence.RepeatCount); i++)
+            {
+                if (i > 0)
+                {
+                    result.Add(interval);
+                }
+                result.Add(steps);
+            }
+            return result.SelectMany(x => x).ToArray();
+        }
+
+        /// <summary>
+        /// The press and release byte code of one activator's one-key mapping, as its target
+        /// takes it: a key, a mouse move, a virtual gamepad button, stick direction or rumble.
+        /// Turbo repeats the press and release every TurboDelay while the input is held.
+        /// </summary>
+        private bool CompileOneKey(ActivatorXBBinding activator, ref List<MaskItemCondition> maskItemConditions, ref List<ControllerTypeEnum> controllerTypeList,
+            ref List<int> controllerBitmaskList, bool controllerTriggerRumbleMotorPresent, MouseData mouseData, MaxDeflectionData maxDeflectionData,
+            VirtualSticks virtualSticks, bool isMaskItem, bool withDeflection, bool isTurbo, byte modeIndex, out byte[] press, out byte[] release)
+        {
+            press = null;
+            release = null;
+            KeyScanCodeV2 keyScanCode = activator.MappedKey as KeyScanCodeV2;
+            byte[] rumble = activator.IsRumble
+                ? Concat(CompileRumble(activator.IsRumbleLeftMotor, activator.IsRumbleRightMotor, activator.IsRumbleLeftTrigger, activator.IsRumbleRightTrigger,
+                        activator.RumbleLeftMotorSpeed, activator.RumbleRightMotorSpeed, activator.RumbleLeftTriggerSpeed, activator.RumbleRightTriggerSpeed,
+                        controllerTriggerRumbleMotorPresent),
+                    CompilePause(activator.RumbleDuration),
+                    CompileRumble(activator.IsRumbleLeftMotor, activator.IsRumbleRightMotor, activator.IsRumbleLeftTrigger, activator.IsRumbleRightTrigger, 0, 0, 0, 0,
+                        controllerTriggerRumbleMotorPresent))
+                : null;
+
+            if (keyScanCode == null || keyScanCode.IsNotMapped || keyScanCode.IsDoNotInherit)
+            {
+                if (rumble == null)
+                {
+                    return false;
+                }
+                press = rumble;
+                release = Bytes(REWASD_MACRO_COMMAND.m_ret);
+                return true;
+            }
+
+            int index = KeyScanCodeV2.GetIndex(keyScanCode);
+            byte[] stopAndReset = Bytes(REWASD_MACRO_COMMAND.m_stop_press_macro, REWASD_MACRO_COMMAND.m_reset_and_ret);
+            if (KeyScanCodeV2.IsMappedKeyByteMouseAnalog(index))
+            {
+                byte mouseCommand = (byte)((int)REWASD_MACRO_COMMAND.m_mouse_x_left + index - KeyScanCodeV2.MOUSE_ANALOG_FIRST);
+                press = MacroCompilerVirtualMouse.MouseMacroDigitalTemplate(ref maskItemConditions, ref controllerTypeList, ref controllerBitmaskList, mouseCommand,
+                    (byte)mouseData.MouseDeflection, (byte)mouseData.MouseSensitivity, (byte)mouseData.MouseAcceleration, (byte)REWASD_CURVE_TYPE.XBEliteCurveLinear,
+                    (byte)mouseData.WheelDeflection, Constants.CalculateMouseDeltaOffset);
+                release = stopAndReset;
+            }
+            else if (keyScanCode.IsGamepad && keyScanCode.GamepadButton.IsAnyStickDirection())
+            {
+                byte virtualButton = XBUtils.GetVirtualGamepadButton(keyScanCode.GamepadButton, VirtualGamepadType.Xbox360);
+                VirtualStickSettings stickSettings = keyScanCode.GamepadButton.IsLeftStickDirection() ? virtualSticks.VirtualLeftStick : virtualSticks.VirtualRightStick;
+                if (withDeflection)
+                {
+                    press = MacroCompiler.VirtualGamepadStickAnalogDirectionTemplateWithMask(ref maskItemConditions, ref controllerTypeList, ref controllerBitmaskList,
+                        maxDeflectionData, stickSettings, virtualButton, modeIndex > 0, modeIndex, isMaskItem);
+                }
+                else
+                {
+                    short value = GetMaxDeflection(maxDeflectionData, keyScanCode.GamepadButton, modeIndex);
+                    int deflection = MacroCompiler.IsVirtualStickCommandPositive((JALRALIA_GAMEPAD_BUTTON)virtualButton) ? value : -value;
+                    press = MacroCompiler.VirtualGamepadStickDirectionTemplateWithMask(ref maskItemConditions, ref controllerTypeList, ref controllerBitmaskList,
+                        virtualButton, deflection, modeIndex > 0, modeIndex);
+                }
+                release = Concat(Bytes(REWASD_MACRO_COMMAND.m_stop_press_macro), MacroCompiler.ResetVirtualStickAxis(), Bytes(REWASD_MACRO_COMMAND.m_reset_and_ret));
+            }
+            else if (keyScanCode.IsGamepad)
+            {
+                byte virtualButton = XBUtils.GetVirtualGamepadButton(keyScanCode.GamepadButton, VirtualGamepadType.Xbox360);
+                if (virtualButton == byte.MaxValue)
+                {
+                    return false;
+                }
+                press = isTurbo ? MacroCompiler.CompileVirtualGamepadButtonDown(virtualButton)
+                    : MacroCompiler.VirtualDigitalButtonPressTemplateWithMask(ref maskItemConditions, ref controllerTypeList, ref controllerBitmaskList, virtualButton,
+                        isMaskItem, modeIndex > 0, modeIndex);
+                release = MacroCompiler.CompileVirtualGamepadButtonUp(virtualButton);
+            }
+            else
+            {
+                press = CompileKeyStep(keyScanCode, true, maxDeflectionData, modeIndex);
+                release = CompileKeyStep(keyScanCode, false, maxDeflectionData, modeIndex);
+            }
+
+            if (press == null || release == null)
+            {
+                return false;
+            }
+
+            if (isTurbo)
+            {
+                byte[] delay = CompilePause(activator.TurboDelay != 0 ? activator.TurboDelay : Constants.MacroTurboDelayDefaultInMs);
+                byte[] body = Concat(press, delay, release, delay);
+                press = Concat(body, CompileJumpBack(body.Length));
+                release = Concat(Bytes(REWASD_MACRO_COMMAND.m_stop_press_macro), release);
+            }
+            press = Concat(rumble, press);
+            return true;
+        }
+
+        /// <summary>
+        /// Compiles the binding's activators into CompiledPressMacroBytes and
+        /// CompiledReleaseMacroBytes. The single activator holds while the input is held; a start
+        /// activator plays its macro when the input goes down, a release activator when it comes
+        /// up. Long, double and triple presses, which need the press times of earlier presses, are
+        /// not compiled. Macros need the macro feature, turbo and toggle the rapid-fire feature:
+        /// without it the need is reported and the activator is compiled without it (a macro is
+        /// left out). False when nothing could be compiled.
+        /// </summary>
+        public bool CompileActivators(ref List<MaskItemCondition> maskItemConditions, ref List<ControllerTypeEnum> controllerTypeList, ref List<int> controllerBitmaskList,
+            bool controllerAnalogTriggersPresent, bool controllerTriggerRumbleMotorPresent, bool joyconPair, ref bool isCheatsExist, LicenseData licenseData,
+            MouseData mouseData, KeyboardData keyboardData, MaxDeflectionData maxDeflectionData, VirtualSticks virtualSticks, ref bool needMacroFeature,
+            ref bool needRapidFireFeature, ref bool needAdvancedMappingFeature, bool isMaskItem, bool isMaskPresent, bool withDeflection, byte modeIndex,
+            string traceWriteTag = "", string traceMessage = "")
+        {
+            CompiledPressMacroBytes = null;
+            CompiledReleaseMacroBytes = null;
+
+            List<byte[]> press = new List<byte[]>();
+            List<byte[]> release = new List<byte[]>();
+
+            foreach (ActivatorXBBinding activator in ActivatorXBBindingDictionary.Values.Where(x => x.IsVirtualMappingPresent))
+            {
+                if (activator.ActivatorType == ActivatorType.Long || activator.ActivatorType == ActivatorType.Double || activator.ActivatorType == ActivatorType.Triple)
+                {
+                    if (!string.IsNullOrEmpty(traceWriteTag))
+                    {
+                        Tracer.TraceWriteTag(traceWriteTag, traceMessage + $"{activator.ActivatorType} activator not compiled", false);
+                    }
+                    continue;
+                }
+
+                bool isTurbo = activator.IsTurbo || activator.turboFlagForCompiler;
+                if ((isTurbo && !licenseData.IsTurboFeatureUnlocked) || ((activator.IsToggle || activator.toggleFlagForCompiler) && !licenseData.IsToggleFeatureUnlocked))
+                {
+                    needRapidFireFeature = true;
+                    isTurbo = false;
+                }
+
+                byte[] activatorPress;
+                byte[] activatorRelease;
+                if (activator.MacroSequence.Count > 0)
+                {
+                    if (!licenseData.IsMacroFeatureUnlocked)
+                    {
+                        needMacroFeature = true;
+                        continue;
+                    }
+                    isCheatsExist = true;
+                    byte[] macro = CompileMacroSequence(activator.MacroSequence, maxDeflectionData, controllerTriggerRumbleMotorPresent, modeIndex);
+                    activatorPress = macro;
+                    activatorRelease = activator.MacroSequence.IsHoldUntilRelease
+                        ? Bytes(REWASD_MACRO_COMMAND.m_stop_press_macro, REWASD_MACRO_COMMAND.m_reset_and_ret)
+                        : Bytes(REWASD_MACRO_COMMAND.m_ret);
+                }
+                else if (!CompileOneKey(activator, ref maskItemConditions, ref controllerTypeList, ref controllerBitmaskList, controllerTriggerRumbleMotorPresent,
+                             mouseData, maxDeflectionData, virtualSticks, isMaskItem, withDeflection, isTurbo, modeIndex, out activatorPress, out activatorRelease))
+                {
+                    continue;
+                }
+
+                switch (activator.ActivatorType)
+                {
+                    case ActivatorType.Start:
+                        press.Add(activatorPress);
+                        press.Add(activatorRelease.Where(x => x != (byte)REWASD_MACRO_COMMAND.m_stop_press_macro).ToArray());
+                        break;
+                    case ActivatorType.Release:
+                        release.Add(activatorPress);
+                        release.Add(activatorRelease.Where(x => x != (byte)REWASD_MACRO_COMMAND.m_stop_press_macro).ToArray());
+                        break;
+                    default:
+                        press.Add(activatorPress);
+                        release.Add(activatorRelease);
+                        break;
+                }
+
+                if (!string.IsNullOrEmpty(traceWriteTag))
+                {
+                    Tracer.TraceWriteTag(traceWriteTag, traceMessage + $"{activator.ActivatorType}: {(activator.MacroSequence.Count > 0 ? "Macro" : activator.MappedKey?.ToString())}", false);
+                }
+            }
+
+            if (press.Count == 0 && release.Count == 0)
+            {
+                return false;
+            }
+            CompiledPressMacroBytes = press.Count > 0 ? Concat(press.ToArray()) : Bytes(REWASD_MACRO_COMMAND.m_ret);
+            CompiledReleaseMacroBytes = release.Count > 0 ? Concat(release.ToArray()) : Bytes(REWASD_MACRO_COMMAND.m_ret);
+            return true;
+        }
+
+        /// <summary>
+        /// The macro that stops the single activator's rumble (its motors at 0), for the release
+        /// of a rumble binding. Rumble is part of the rapid-fire features: without turbo and toggle
+        /// unlocked the need is reported.
+        /// </summary>
+        public bool CompileZeroRumble(ref List<MaskItemCondition> maskItemConditions, ref List<ControllerTypeEnum> controllerTypeList, ref List<int> controllerBitmaskList,
+            bool controllerTriggerRumbleMotorPresent, VirtualSticks virtualSticks, ref bool needMacroFeature, ref bool needRapidFireFeature,
+            ref bool needAdvancedMappingFeature, bool isTurboFeatureUnlocked, bool isToggleFeatureUnlocked, bool isMaskItem, bool isMaskPresent,
+            bool withDeflection, byte modeIndex, string traceWriteTag = "", string traceMessage = "")
+        {
+            CompiledPressMacroBytes = null;
+            CompiledReleaseMacroBytes = null;
+
+            ActivatorXBBinding activator = SingleActivator;
+            if (!activator.IsRumble)
+            {
+                return false;
+            }
+            if (activator.IsTurbo && !isTurboFeatureUnlocked || activator.IsToggle && !isToggleFeatureUnlocked)
+            {
+                needRapidFireFeature = true;
+            }
+
+            CompiledPressMacroBytes = Concat(CompileRumble(activator.IsRumbleLeftMotor, activator.IsRumbleRightMotor, activator.IsRumbleLeftTrigger, activator.IsRumbleRightTrigger,
+                0, 0, 0, 0, controllerTriggerRumbleMotorPresent), Bytes(REWASD_MACRO_COMMAND.m_ret));
+            CompiledReleaseMacroBytes = Bytes(REWASD_MACRO_COMMAND.m_ret);
+            if (!string.IsNullOrEmpty(traceWriteTag))
+            {
+                Tracer.TraceWriteTag(traceWriteTag, traceMessage + "Zero rumble", false);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// A stick or gyro direction that moves the mouse in proportion (its single activator is
+        /// mapped to a mouse move or the wheel), through the stick's curve.
+        /// </summary>
+        public bool CompileStickMouse(ushort controllerIndexBitmask, bool isTiltMode, JALRALIA_GAMEPAD_STICK_DEFLECTION deflection, byte mouseSensitivity,
+            byte wheelDeflection, string traceWriteTag, string traceMessage, REWASD_CURVE_TYPE curve, byte modeIndex)
+        {
+            CompiledPressMacroBytes = MacroCompilerVirtualMouse.CompileMouseAnalogBytes(controllerIndexBitmask, isTiltMode, (byte)SingleActivator.MappedKeyBytes,
+                GamepadButton, deflection, mouseSensitivity, wheelDeflection, curve, modeIndex);
+            CompiledReleaseMacroBytes = CompiledPressMacroBytes == null ? null : Bytes(REWASD_MACRO_COMMAND.m_stop_press_macro_reset_and_ret);
+            if (!string.IsNullOrEmpty(traceWriteTag) && CompiledPressMacroBytes != null)
+            {
+                Tracer.TraceWriteTag(traceWriteTag, traceMessage + "Mapping   -> Mouse " + SingleActivator.MappedKey, false);
+            }
+            return CompiledPressMacroBytes != null;
+        }
+
+        /// <summary>
+        /// A stick or gyro direction that moves a virtual stick direction or trigger in proportion,
+        /// through the stick's curve.
+        /// </summary>
+        public bool CompileStickDirectionToVirtualDirection(ushort controllerIndexBitmask, bool isTiltMode, JALRALIA_GAMEPAD_STICK_DEFLECTION deflection,
+            string traceWriteTag, string traceMessage, byte modeIndex)
+        {
+            ushort mappedKeyBytes = SingleActivator.MappedKeyBytes;
+            CompiledPressMacroBytes = MacroCompiler.CompileDirectionToVirtualDirectionPressBytes(controllerIndexBitmask, isTiltMode, mappedKeyBytes, GamepadButton, deflection, modeIndex);
+            CompiledReleaseMacroBytes = CompiledPressMacroBytes == null ? null : MacroCompiler.CompileDirectionToVirtualDirectionReleaseBytes(isTiltMode, mappedKeyBytes, GamepadButton);
+            if (CompiledReleaseMacroBytes == null)
+            {
+                CompiledPressMacroBytes = null;
+                return false;
+            }
+            if (!string.IsNullOrEmpty(traceWriteTag))
+            {
+                Tracer.TraceWriteTag(traceWriteTag, traceMessage + "Mapping   -> Virtual " + SingleActivator.MappedKey, false);
+            }
+            return true;
+        }
+    }
+}
