@@ -48,6 +48,8 @@ namespace XBEliteWPF
             XBServiceCommunicator = container.Resolve<IXBServiceCommunicator>();
             container.RegisterSingleton<IGamepadService, GamepadService>();
             container.RegisterSingleton<IKeyPressedPollerService, KeyPressedPollerService>();
+            container.RegisterSingleton<IConfigFileService, ConfigFileService>();
+            container.RegisterSingleton<IGameProfilesService, GameProfilesService>();
 
             MainWindow = new Window { Content = new MainContent { DataContext = container.Resolve<MainContentVM>() } };
             MainWindow.Show();

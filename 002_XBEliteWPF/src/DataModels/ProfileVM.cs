@@ -158,6 +158,7 @@ namespace XBEliteWPF.DataModels
             _bindingsCollections = XBUtils.CreateDefaultCollectionXBBindingWrappers();
             _shiftModificators = XBUtils.CreateDefaultShiftModificatorsCollection();
             BindingCollection = _bindingsCollections.FindGamepadCollection(0, true).MainXBBindingCollection;
+            BindingCollection.ShiftModificators = _shiftModificators;
             BindingCollection.OnMainOrShiftCollectionItemPropertyChangedExtended += (s, e) => { SaveProfileCommand.RaiseCanExecuteChanged(); };
             BindingCollection.IsChangedModifiedEvent += () => { SaveProfileCommand.RaiseCanExecuteChanged(); };
         }
@@ -251,6 +252,10 @@ namespace XBEliteWPF.DataModels
             return isSuccess;
         }
 
+#if OLD_CONFIG_COMPILE
+        // Out of the build: it calls the older IConfigFileService that parsed and compiled a
+        // profile in one call; a profile is now compiled by MacroCompiler.CompileConfigToControllerProfileSlot
+        // (README, "Files out of the build"). Nothing calls it.
         /// <summary>
         /// Parses the profile file into a separate collection for the service, leaving
         /// BindingCollection alone. On an exception every out value is set to an empty or zero
@@ -288,6 +293,8 @@ namespace XBEliteWPF.DataModels
 
             return null;
         }
+
+#endif
 
         /// <summary>
         /// Overwrites the file on disk with the default profile text, then reloads it.

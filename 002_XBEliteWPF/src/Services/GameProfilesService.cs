@@ -50,7 +50,6 @@ namespace XBEliteWPF.Services
                 }
             }
             CurrentGame = GamesCollection.FirstOrDefault();
-            CurrentGame?.CurrentProfile?.ReadProfileFromXML(false);
         }
 
         /// <summary>

@@ -18,10 +18,19 @@ namespace XBEliteWPF.ViewModels
 
         public SortableObservableCollection<ProfileVM> ProfileCollection { get; } = new SortableObservableCollection<ProfileVM>();
 
+        /// <summary>
+        /// A profile is read from its file when it becomes current.
+        /// </summary>
         public ProfileVM CurrentProfile
         {
             get { return _currentProfile; }
-            set { SetProperty(ref _currentProfile, value); }
+            set
+            {
+                if (SetProperty(ref _currentProfile, value))
+                {
+                    _currentProfile?.ReadProfileFromXML();
+                }
+            }
         }
 
         public GameVM(string name, string gameFolderPath)

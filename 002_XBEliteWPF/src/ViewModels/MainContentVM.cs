@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Unity;
 using XBEliteWPF.Controls.XBBindingControls.BindingAnnotation;
+using XBEliteWPF.DataModels;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.Controller;
@@ -21,16 +22,22 @@ namespace XBEliteWPF.ViewModels
         private XBBinding _currentXBBinding;
         private ObservableCollection<BaseMacroAnnotation> _macroAnnotationsList;
 
-        public MainContentVM(IUnityContainer uc, IKeyPressedPollerService keyPressedPollerService)
+        public MainContentVM(IUnityContainer uc, IKeyPressedPollerService keyPressedPollerService, IGameProfilesService gameProfilesService)
             : base(uc)
         {
             InitializeElite2VM = uc.Resolve<InitializeElite2VM>();
+            GameProfilesService = gameProfilesService;
             _keyPressedPollerService = keyPressedPollerService;
             _keyPressedPollerService.Subscribe(this);
             _keyPressedPollerService.StartPolling();
         }
 
         public InitializeElite2VM InitializeElite2VM { get; }
+
+        /// <summary>
+        /// The games and their profiles; the profile selector shows the current game's.
+        /// </summary>
+        public IGameProfilesService GameProfilesService { get; }
 
         /// <summary>
         /// The binding shown in the binding frame; its macro is shown as combo annotations.
@@ -67,8 +74,16 @@ namespace XBEliteWPF.ViewModels
             _keyPressedPollerService.StartPolling();
         }
 
+        /// <summary>
+        /// The first pressed button's binding in the current profile is shown in the binding frame.
+        /// </summary>
         public void OnControllerKeyDown(List<GamepadButtonDescription> buttons)
         {
+            ProfileVM profile = GameProfilesService.CurrentGame?.CurrentProfile;
+            if (profile != null)
+            {
+                CurrentXBBinding = profile.BindingCollection[buttons[0].Button];
+            }
         }
 
         public void OnControllerKeyUp(List<GamepadButtonDescription> buttons)

@@ -9,6 +9,11 @@ namespace XBEliteWPF.Infrastructure.Controller
     /// </summary>
     public abstract class BaseControllerVM : ZBindableBase
     {
+        /// <summary>
+        /// The service id the device is known by in the program's saved settings.
+        /// </summary>
+        public abstract ulong ControllerId { get; }
+
         public ulong[] Ids { get; protected set; }
 
         public ControllerFamily ControllerFamily { get; protected set; }

@@ -9,7 +9,7 @@ namespace XBEliteWPF.Infrastructure.Controller
     /// </summary>
     public class ControllerVM : BaseControllerVM
     {
-        public ulong ControllerId { get; }
+        public override ulong ControllerId { get; }
 
         public ControllerTypeEnum ControllerType { get; }
 

@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
+using System.Windows;
 using JalraLia.NET.Common.Utils.Clases;
+using JalraLia.NET.Common.View.SecondaryWindows.DTMessageBox;
 using XBEliteWPF.Enums;
+using XBEliteWPF.Infrastructure.KeyBindings.ShiftModificators;
 
 namespace XBEliteWPF.Infrastructure.KeyBindings
 {
@@ -28,11 +32,43 @@ namespace XBEliteWPF.Infrastructure.KeyBindings
 
         public SortableObservableCollection<ShiftXBBindingCollection> ShiftXBBindingCollections { get; } = new SortableObservableCollection<ShiftXBBindingCollection>();
 
+        /// <summary>
+        /// The shift modifiers of the config this collection is edited in: the buttons that switch
+        /// to each shift layer.
+        /// </summary>
+        public ShiftModificatorDictionary ShiftModificators { get; set; }
+
+        /// <summary>
+        /// This layer or one of its shift layers changed; the layers' bindings do not announce their
+        /// own changes, so a change is seen when the layer's IsChanged changes.
+        /// </summary>
+        [field: NonSerialized]
+        public event PropertyChangedExtendedEventHandler OnMainOrShiftCollectionItemPropertyChangedExtended;
+
+        /// <summary>
+        /// IsChanged of this layer or of one of its shift layers changed.
+        /// </summary>
+        [field: NonSerialized]
+        public event Action IsChangedModifiedEvent;
+
         public MainXBBindingCollection()
         {
+            PropertyChanged += OnMainOrShiftCollectionPropertyChanged;
             foreach (ShiftModificatorNum shiftModificatorNum in Enum.GetValues(typeof(ShiftModificatorNum)))
             {
-                ShiftXBBindingCollections.Add(new ShiftXBBindingCollection(this, shiftModificatorNum));
+                ShiftXBBindingCollection shiftCollection = new ShiftXBBindingCollection(this, shiftModificatorNum);
+                shiftCollection.PropertyChanged += OnMainOrShiftCollectionPropertyChanged;
+                ShiftXBBindingCollections.Add(shiftCollection);
+            }
+        }
+
+        private void OnMainOrShiftCollectionPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(IsChanged))
+            {
+                bool isChanged = ((BaseXBBindingCollection)sender).IsChanged;
+                OnMainOrShiftCollectionItemPropertyChangedExtended?.Invoke(sender, new PropertyChangedExtendedEventArgs(e.PropertyName, typeof(bool), !isChanged, isChanged));
+                IsChangedModifiedEvent?.Invoke();
             }
         }
 
@@ -47,6 +83,24 @@ namespace XBEliteWPF.Infrastructure.KeyBindings
         public bool CanSave(bool verbose, ref bool isEditStarted)
         {
             return IsChangedIncludingShiftCollections;
+        }
+
+        /// <summary>
+        /// A shift layer that maps something but has no shift modifier set can never be reached:
+        /// when there is one, the user is asked whether to save all the same. True when saving may
+        /// go on.
+        /// </summary>
+        public bool CheckIfAllowedToSaveAnyShiftCollectionWithoutModifier()
+        {
+            bool isAnyShiftCollectionWithoutModifier = ShiftXBBindingCollections.Any(shiftCollection =>
+                (shiftCollection.HasVirtualMapping || shiftCollection.Any(x => x.Value.IsRemapedOrUnmapped)) &&
+                (ShiftModificators == null || !ShiftModificators[shiftCollection.ShiftModificatorNum].IsSet));
+            if (!isAnyShiftCollectionWithoutModifier)
+            {
+                return true;
+            }
+            return DTMessageBox.Show("A shift layer holds mappings but has no shift button, so it can never be used. Save anyway?",
+                MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes;
         }
 
         /// <summary>

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.IO;
 using JalraLia.NET.Common.ViewModel.BindableBase;
+using XBEliteWPF.DataModels.GamepadActiveProfiles;
 using XBEliteWPF.DataModels.InitializedDevicesCollection;
 using XBEliteWPF.Infrastructure.Controller;
 using XBEliteWPF.Services.Interfaces;
@@ -31,6 +33,8 @@ namespace XBEliteWPF.Services
         }
 
         public InitializedDevices InitializedDevices { get; private set; }
+
+        public Dictionary<string, Dictionary<ulong, GamepadProfiles>> AutoGamesDetectionGamepadProfileRelations { get; } = new Dictionary<string, Dictionary<ulong, GamepadProfiles>>();
 
         public GamepadService()
         {

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using XBEliteWPF.DataModels.GamepadActiveProfiles;
 using XBEliteWPF.DataModels.InitializedDevicesCollection;
 using XBEliteWPF.Infrastructure.Controller;
 
@@ -10,5 +12,11 @@ namespace XBEliteWPF.Services.Interfaces
         InitializedDevices InitializedDevices { get; }
 
         bool SaveInitializedDevicesCollection();
+
+        /// <summary>
+        /// For each game (by name), the profiles each controller (by ControllerId) uses for it when
+        /// the game is detected.
+        /// </summary>
+        Dictionary<string, Dictionary<ulong, GamepadProfiles>> AutoGamesDetectionGamepadProfileRelations { get; }
     }
 }
