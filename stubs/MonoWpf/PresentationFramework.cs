@@ -35,6 +35,22 @@ namespace System.Windows
     {
     }
 
+    /// <summary>
+    /// No window is shown in a test run, so nobody answers a message box.
+    /// </summary>
+    public static class MessageBox
+    {
+        public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon)
+        {
+            return MessageBoxResult.None;
+        }
+
+        public static MessageBoxResult Show(Window owner, string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon)
+        {
+            return MessageBoxResult.None;
+        }
+    }
+
     public class Window
     {
         public event EventHandler ContentRendered;
