@@ -19,17 +19,19 @@ namespace XBEliteWPF.ViewModels
         public SortableObservableCollection<ProfileVM> ProfileCollection { get; } = new SortableObservableCollection<ProfileVM>();
 
         /// <summary>
-        /// A profile is read from its file when it becomes current.
+        /// A profile is read from its file when it becomes current, before the change is announced:
+        /// a read replaces its binding collection.
         /// </summary>
         public ProfileVM CurrentProfile
         {
             get { return _currentProfile; }
             set
             {
-                if (SetProperty(ref _currentProfile, value))
+                if (!ReferenceEquals(_currentProfile, value))
                 {
-                    _currentProfile?.ReadProfileFromXML();
+                    value?.ReadProfileFromXML();
                 }
+                SetProperty(ref _currentProfile, value);
             }
         }
 
