@@ -4,4 +4,4 @@ set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build XBElite.slnx -nologo -v q
 runner="$(ls -d "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48)/xunit.console.exe"
-MONO_IOMAP=all mono "$runner" tests/XBEliteWPF.Tests/bin/Debug/net48/XBEliteWPF.Tests.dll -noshadow -parallel none "$@"
+MONO_IOMAP=all timeout 900 mono "$runner" tests/XBEliteWPF.Tests/bin/Debug/net48/XBEliteWPF.Tests.dll -noshadow -parallel none "$@"

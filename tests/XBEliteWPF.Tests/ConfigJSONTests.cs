@@ -20,23 +20,19 @@ using Xunit;
 
 namespace XBEliteWPF.Tests
 {
+    [Collection("ServiceStandIn")]
     public class ConfigJSONTests : IDisposable
     {
         private static readonly KeyScanCodeV2 A = KeyScanCodeV2.FindKeyScanCodeByKey(Key.A);
         private static readonly KeyScanCodeV2 B = KeyScanCodeV2.FindKeyScanCodeByKey(Key.B);
         private static readonly KeyScanCodeV2 C = KeyScanCodeV2.FindKeyScanCodeByKey(Key.C);
-        /// <summary>
-        /// A saved file is handed to the service client to open it to all users; this client is
-        /// never connected, so that request waits on unanswered. It lives as long as the test run.
-        /// </summary>
-        private static readonly XBServiceCommunicator UnconnectedCommunicator = new XBServiceCommunicator(new AdminOperationsDecider(), null);
 
         private readonly IXBServiceCommunicator _communicator = App.XBServiceCommunicator;
         private readonly string _file = Path.Combine(Path.GetTempPath(), "config-" + Guid.NewGuid() + ".json");
 
-        public ConfigJSONTests()
+        public ConfigJSONTests(ServiceStandInFixture standIn)
         {
-            App.XBServiceCommunicator = UnconnectedCommunicator;
+            App.XBServiceCommunicator = standIn.Communicator;
         }
 
         public void Dispose()

@@ -15,23 +15,20 @@ using Xunit;
 
 namespace XBEliteWPF.Tests
 {
+    [Collection("ServiceStandIn")]
     public class ProfileTests : IDisposable
     {
         private static readonly KeyScanCodeV2 A = KeyScanCodeV2.FindKeyScanCodeByKey(Key.A);
 
-        /// <summary>
-        /// A saved file is handed to the service client, which is never connected here.
-        /// </summary>
-        private static readonly XBServiceCommunicator UnconnectedCommunicator = new XBServiceCommunicator(new AdminOperationsDecider(), null);
 
         private readonly IXBServiceCommunicator _communicator = App.XBServiceCommunicator;
         private readonly IConfigFileService _configFileService = new ConfigFileService();
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "ProfileTests-" + Guid.NewGuid().ToString("N"));
         private readonly string _file;
 
-        public ProfileTests()
+        public ProfileTests(ServiceStandInFixture standIn)
         {
-            App.XBServiceCommunicator = UnconnectedCommunicator;
+            App.XBServiceCommunicator = standIn.Communicator;
             Directory.CreateDirectory(_folder);
             _file = Path.Combine(_folder, "Race.rewasd");
         }

@@ -24,14 +24,9 @@ using Xunit;
 
 namespace XBEliteWPF.Tests
 {
+    [Collection("ServiceStandIn")]
     public class SavedDataTests : IDisposable
     {
-        /// <summary>
-        /// Save hands each file to the service client to open it to all users. This client is never
-        /// connected, so that request waits on unanswered, as it does before the program has
-        /// connected. It lives as long as the test run: a client's finalizer closes the shared pipes.
-        /// </summary>
-        private static readonly XBServiceCommunicator UnconnectedCommunicator = new XBServiceCommunicator(new AdminOperationsDecider(), null);
 
         private readonly IXBServiceCommunicator _communicator = App.XBServiceCommunicator;
         private readonly string _savedDataFolder = App.PROGRAMM_DATA_DIRECTORY_PATH;
@@ -40,10 +35,10 @@ namespace XBEliteWPF.Tests
         /// <summary>
         /// Each test saves into a folder of its own, which Save creates.
         /// </summary>
-        public SavedDataTests()
+        public SavedDataTests(ServiceStandInFixture standIn)
         {
             App.PROGRAMM_DATA_DIRECTORY_PATH = _folder;
-            App.XBServiceCommunicator = UnconnectedCommunicator;
+            App.XBServiceCommunicator = standIn.Communicator;
         }
 
         public void Dispose()

@@ -22,10 +22,10 @@ namespace XBEliteWPF.Tests
     /// The main content with the game profiles, as the start joins them; the games folder holds
     /// the game "Race" with the profiles "b" (empty) and "a" (BUTTON_1 mapped to A).
     /// </summary>
+    [Collection("ServiceStandIn")]
     public class ScreensProfileTests : IDisposable
     {
         private static readonly KeyScanCodeV2 A = KeyScanCodeV2.FindKeyScanCodeByKey(Key.A);
-        private static readonly XBServiceCommunicator UnconnectedCommunicator = new XBServiceCommunicator(new AdminOperationsDecider(), null);
 
         private readonly IXBServiceCommunicator _communicator = App.XBServiceCommunicator;
         private readonly string _savedDataFolder = App.PROGRAMM_DATA_DIRECTORY_PATH;
@@ -42,10 +42,10 @@ namespace XBEliteWPF.Tests
             public void SuspendPollingUntilStarted() { }
         }
 
-        public ScreensProfileTests()
+        public ScreensProfileTests(ServiceStandInFixture standIn)
         {
             App.PROGRAMM_DATA_DIRECTORY_PATH = _folder;
-            App.XBServiceCommunicator = UnconnectedCommunicator;
+            App.XBServiceCommunicator = standIn.Communicator;
             string game = Path.Combine(GameProfilesService.GAMES_DIRECTORY_PATH, "Race");
             Directory.CreateDirectory(game);
             IConfigFileService configFileService = new ConfigFileService();

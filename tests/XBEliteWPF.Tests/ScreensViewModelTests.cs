@@ -11,21 +11,18 @@ using Xunit;
 
 namespace XBEliteWPF.Tests
 {
+    [Collection("ServiceStandIn")]
     public class ScreensViewModelTests : IDisposable
     {
-        /// <summary>
-        /// Saving hands the file to the service client, which is never connected here.
-        /// </summary>
-        private static readonly XBServiceCommunicator UnconnectedCommunicator = new XBServiceCommunicator(new AdminOperationsDecider(), null);
 
         private readonly IXBServiceCommunicator _communicator = App.XBServiceCommunicator;
         private readonly string _savedDataFolder = App.PROGRAMM_DATA_DIRECTORY_PATH;
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "ScreensViewModelTests-" + Guid.NewGuid().ToString("N"));
 
-        public ScreensViewModelTests()
+        public ScreensViewModelTests(ServiceStandInFixture standIn)
         {
             App.PROGRAMM_DATA_DIRECTORY_PATH = _folder;
-            App.XBServiceCommunicator = UnconnectedCommunicator;
+            App.XBServiceCommunicator = standIn.Communicator;
         }
 
         public void Dispose()

@@ -56,9 +56,16 @@ namespace XBEliteWPF.Tests
             // closes it.
             LicensingCommunicator = new LicensingCommunicator(new AdminOperationsDecider());
             Task.Run(() => LicensingCommunicator.ReinitService(false)).Wait();
+
+            // One service client for all tests, behind the tests' own licence double, for the
+            // same reason; the tests of other parts hand it to the program as App's client.
+            Communicator = new XBServiceCommunicator(new AdminOperationsDecider(), new ValidLicenceDouble());
+            Task.Run(() => Communicator.ReinitService(false)).Wait();
         }
 
         public LicensingCommunicator LicensingCommunicator { get; }
+
+        public XBServiceCommunicator Communicator { get; }
 
         public string[] Lines
         {
