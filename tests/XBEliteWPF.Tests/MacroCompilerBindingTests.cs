@@ -48,11 +48,27 @@ namespace XBEliteWPF.Tests
             Assert.True(CompileActivators(binding, new LicenseData(isTurboFeatureUnlocked: true), out bool needRapidFire));
             Assert.False(needRapidFire);
             Assert.Equal(new byte[] { 2, IndexA, 4, 5, 0, 3, IndexA, 4, 5, 0, 11, 0xF3, 0xFF }, binding.CompiledPressMacroBytes);
-            Assert.Equal(new byte[] { 7, 3, IndexA }, binding.CompiledReleaseMacroBytes);
+            Assert.Equal(new byte[] { 7, 3, IndexA, 1 }, binding.CompiledReleaseMacroBytes);
 
             Assert.True(CompileActivators(binding, new LicenseData(), out needRapidFire));
             Assert.True(needRapidFire);
             Assert.Equal(new byte[] { 2, IndexA }, binding.CompiledPressMacroBytes);
+        }
+
+        [Fact]
+        public void ALongPressFiresItsKeyAndAShorterOneTapsTheSingleKey()
+        {
+            var c = KeyScanCodeV2.FindKeyScanCodeByKey(Key.C);
+            byte indexC = (byte)KeyScanCodeV2.GetIndex(c);
+            var binding = new MainXBBindingCollection()[GamepadButton.BUTTON_1];
+            binding.SingleActivator.MappedKey = A;
+            binding.ActivatorXBBindingDictionary[ActivatorType.Long] =
+                new Infrastructure.KeyBindings.ActivatorXB.ActivatorXBBinding(GamepadButton.BUTTON_1, ActivatorType.Long, null, c, null);
+
+            Assert.True(CompileActivators(binding, new LicenseData(), out _));
+
+            Assert.Equal(new byte[] { 4, 30, 0, 2, indexC }, binding.CompiledPressMacroBytes);
+            Assert.Equal(new byte[] { 7, 17, 48, 125, 48, 30, 0, 7, 0, 2, IndexA, 4, 10, 0, 3, IndexA, 3, indexC, 1 }, binding.CompiledReleaseMacroBytes);
         }
 
         [Fact]

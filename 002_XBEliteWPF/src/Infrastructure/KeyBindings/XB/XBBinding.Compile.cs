@@ -200,16 +200,18 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
         }
 
         /// <summary>
-        /// The press and release byte code of one activator's one-key mapping, as its target
-        /// takes it: a key, a mouse move, a virtual gamepad button, stick direction or rumble.
-        /// Turbo repeats the press and release every TurboDelay while the input is held.
+        /// The press byte code of one activator's one-key mapping, as its target takes it (a key,
+        /// a mouse move, a virtual gamepad button, stick direction or rumble), and the steps that
+        /// undo it on release. isLooping: the press runs until the release stops it. Turbo repeats
+        /// the press and release every TurboDelay while the input is held.
         /// </summary>
         private bool CompileOneKey(ActivatorXBBinding activator, ref List<MaskItemCondition> maskItemConditions, ref List<ControllerTypeEnum> controllerTypeList,
             ref List<int> controllerBitmaskList, bool controllerTriggerRumbleMotorPresent, MouseData mouseData, MaxDeflectionData maxDeflectionData,
-            VirtualSticks virtualSticks, bool isMaskItem, bool withDeflection, bool isTurbo, byte modeIndex, out byte[] press, out byte[] release)
+            VirtualSticks virtualSticks, bool isMaskItem, bool withDeflection, bool isTurbo, byte modeIndex, out byte[] press, out byte[] release, out bool isLooping)
         {
             press = null;
             release = null;
+            isLooping = true;
             KeyScanCodeV2 keyScanCode = activator.MappedKey as KeyScanCodeV2;
             byte[] rumble = activator.IsRumble
                 ? Concat(CompileRumble(activator.IsRumbleLeftMotor, activator.IsRumbleRightMotor, activator.IsRumbleLeftTrigger, activator.IsRumbleRightTrigger,
@@ -227,19 +229,19 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
                     return false;
                 }
                 press = rumble;
-                release = Bytes(REWASD_MACRO_COMMAND.m_ret);
+                release = new byte[0];
+                isLooping = false;
                 return true;
             }
 
             int index = KeyScanCodeV2.GetIndex(keyScanCode);
-            byte[] stopAndReset = Bytes(REWASD_MACRO_COMMAND.m_stop_press_macro, REWASD_MACRO_COMMAND.m_reset_and_ret);
             if (KeyScanCodeV2.IsMappedKeyByteMouseAnalog(index))
             {
                 byte mouseCommand = (byte)((int)REWASD_MACRO_COMMAND.m_mouse_x_left + index - KeyScanCodeV2.MOUSE_ANALOG_FIRST);
                 press = MacroCompilerVirtualMouse.MouseMacroDigitalTemplate(ref maskItemConditions, ref controllerTypeList, ref controllerBitmaskList, mouseCommand,
                     (byte)mouseData.MouseDeflection, (byte)mouseData.MouseSensitivity, (byte)mouseData.MouseAcceleration, (byte)REWASD_CURVE_TYPE.XBEliteCurveLinear,
                     (byte)mouseData.WheelDeflection, Constants.CalculateMouseDeltaOffset);
-                release = stopAndReset;
+                release = new byte[0];
             }
             else if (keyScanCode.IsGamepad && keyScanCode.GamepadButton.IsAnyStickDirection())
             {
@@ -257,7 +259,7 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
                     press = MacroCompiler.VirtualGamepadStickDirectionTemplateWithMask(ref maskItemConditions, ref controllerTypeList, ref controllerBitmaskList,
                         virtualButton, deflection, modeIndex > 0, modeIndex);
                 }
-                release = Concat(Bytes(REWASD_MACRO_COMMAND.m_stop_press_macro), MacroCompiler.ResetVirtualStickAxis(), Bytes(REWASD_MACRO_COMMAND.m_reset_and_ret));
+                release = MacroCompiler.ResetVirtualStickAxis();
             }
             else if (keyScanCode.IsGamepad)
             {
@@ -275,6 +277,7 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
             {
                 press = CompileKeyStep(keyScanCode, true, maxDeflectionData, modeIndex);
                 release = CompileKeyStep(keyScanCode, false, maxDeflectionData, modeIndex);
+                isLooping = false;
             }
 
             if (press == null || release == null)
@@ -287,7 +290,7 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
                 byte[] delay = CompilePause(activator.TurboDelay != 0 ? activator.TurboDelay : Constants.MacroTurboDelayDefaultInMs);
                 byte[] body = Concat(press, delay, release, delay);
                 press = Concat(body, CompileJumpBack(body.Length));
-                release = Concat(Bytes(REWASD_MACRO_COMMAND.m_stop_press_macro), release);
+                isLooping = true;
             }
             press = Concat(rumble, press);
             return true;
@@ -297,8 +300,9 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
         /// Compiles the binding's activators into CompiledPressMacroBytes and
         /// CompiledReleaseMacroBytes. The single activator holds while the input is held; a start
         /// activator plays its macro when the input goes down, a release activator when it comes
-        /// up. Long, double and triple presses, which need the press times of earlier presses, are
-        /// not compiled. Macros need the macro feature, turbo and toggle the rapid-fire feature:
+        /// up; a long activator fires when the input is held for the long wait, the others then
+        /// tapping on a shorter press. Double and triple presses, which need the times of earlier
+        /// presses, are not compiled. Macros need the macro feature, turbo and toggle the rapid-fire feature:
         /// without it the need is reported and the activator is compiled without it (a macro is
         /// left out). False when nothing could be compiled.
         /// </summary>
@@ -313,10 +317,13 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
 
             List<byte[]> press = new List<byte[]>();
             List<byte[]> release = new List<byte[]>();
+            bool isPressLooping = false;
+            byte[] longPress = null;
+            byte[] longRelease = null;
 
             foreach (ActivatorXBBinding activator in ActivatorXBBindingDictionary.Values.Where(x => x.IsVirtualMappingPresent))
             {
-                if (activator.ActivatorType == ActivatorType.Long || activator.ActivatorType == ActivatorType.Double || activator.ActivatorType == ActivatorType.Triple)
+                if (activator.ActivatorType == ActivatorType.Double || activator.ActivatorType == ActivatorType.Triple)
                 {
                     if (!string.IsNullOrEmpty(traceWriteTag))
                     {
@@ -334,6 +341,7 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
 
                 byte[] activatorPress;
                 byte[] activatorRelease;
+                bool isLooping;
                 if (activator.MacroSequence.Count > 0)
                 {
                     if (!licenseData.IsMacroFeatureUnlocked)
@@ -344,12 +352,11 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
                     isCheatsExist = true;
                     byte[] macro = CompileMacroSequence(activator.MacroSequence, maxDeflectionData, controllerTriggerRumbleMotorPresent, modeIndex);
                     activatorPress = macro;
-                    activatorRelease = activator.MacroSequence.IsHoldUntilRelease
-                        ? Bytes(REWASD_MACRO_COMMAND.m_stop_press_macro, REWASD_MACRO_COMMAND.m_reset_and_ret)
-                        : Bytes(REWASD_MACRO_COMMAND.m_ret);
+                    activatorRelease = new byte[0];
+                    isLooping = activator.MacroSequence.IsHoldUntilRelease;
                 }
                 else if (!CompileOneKey(activator, ref maskItemConditions, ref controllerTypeList, ref controllerBitmaskList, controllerTriggerRumbleMotorPresent,
-                             mouseData, maxDeflectionData, virtualSticks, isMaskItem, withDeflection, isTurbo, modeIndex, out activatorPress, out activatorRelease))
+                             mouseData, maxDeflectionData, virtualSticks, isMaskItem, withDeflection, isTurbo, modeIndex, out activatorPress, out activatorRelease, out isLooping))
                 {
                     continue;
                 }
@@ -358,15 +365,20 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
                 {
                     case ActivatorType.Start:
                         press.Add(activatorPress);
-                        press.Add(activatorRelease.Where(x => x != (byte)REWASD_MACRO_COMMAND.m_stop_press_macro).ToArray());
+                        press.Add(activatorRelease);
                         break;
                     case ActivatorType.Release:
                         release.Add(activatorPress);
-                        release.Add(activatorRelease.Where(x => x != (byte)REWASD_MACRO_COMMAND.m_stop_press_macro).ToArray());
+                        release.Add(activatorRelease);
+                        break;
+                    case ActivatorType.Long:
+                        longPress = activatorPress;
+                        longRelease = activatorRelease;
                         break;
                     default:
                         press.Add(activatorPress);
                         release.Add(activatorRelease);
+                        isPressLooping |= isLooping;
                         break;
                 }
 
@@ -376,12 +388,38 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
                 }
             }
 
+            byte[] stopPress = Bytes(REWASD_MACRO_COMMAND.m_stop_press_macro);
+            byte[] resetAndReturn = Bytes(REWASD_MACRO_COMMAND.m_reset_and_ret);
+            if (longPress != null)
+            {
+                // A long press: the long activator fires once the input is held for the long
+                // wait. The other activators of the press become a tap on a shorter release: the
+                // release reads the press time (10 ms units) and skips them past the long wait.
+                ushort longUnits = Constants.LongWaitTimeDefaultInMs / Constants.WaitTimeUnit;
+                byte[] tap = press.Count > 0
+                    ? Concat(Concat(press.ToArray()), CompilePause(Constants.OneKeyPauseOnRelease * Constants.WaitTimeUnit), Concat(release.ToArray()))
+                    : new byte[0];
+                byte[] shortPressCheck =
+                {
+                    (byte)REWASD_MACRO_COMMAND.m_get_press_time, MacroCompiler.VarTempPressTime,
+                    (byte)REWASD_MACRO_COMMAND.m_if_var_less_ushort, MacroCompiler.VarTempPressTime, (byte)(longUnits & 0xFF), (byte)(longUnits >> 8),
+                    (byte)(tap.Length & 0xFF), (byte)(tap.Length >> 8 & 0xFF)
+                };
+                CompiledPressMacroBytes = Concat(CompilePause(Constants.LongWaitTimeDefaultInMs), longPress);
+                CompiledReleaseMacroBytes = Concat(stopPress, shortPressCheck, tap, longRelease, resetAndReturn);
+                return true;
+            }
+
             if (press.Count == 0 && release.Count == 0)
             {
                 return false;
             }
             CompiledPressMacroBytes = press.Count > 0 ? Concat(press.ToArray()) : Bytes(REWASD_MACRO_COMMAND.m_ret);
-            CompiledReleaseMacroBytes = release.Count > 0 ? Concat(release.ToArray()) : Bytes(REWASD_MACRO_COMMAND.m_ret);
+            CompiledReleaseMacroBytes = isPressLooping ? Concat(stopPress, Concat(release.ToArray()), resetAndReturn) : Concat(release.ToArray());
+            if (CompiledReleaseMacroBytes.Length == 0)
+            {
+                CompiledReleaseMacroBytes = Bytes(REWASD_MACRO_COMMAND.m_ret);
+            }
             return true;
         }
 
