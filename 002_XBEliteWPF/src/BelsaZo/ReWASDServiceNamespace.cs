@@ -398,10 +398,10 @@ namespace BelsaZo
     }
 
     /// <summary>
-    /// Feature flags of a macro (REWASD_BUTTON_MACRO.FeatureFlags) and of a mode
-    /// (REWASD_CONTROLLER_PROFILE.FeatureFlags), combined with |. The compiler also writes 4 (a
-    /// real remap) as a number. The values are this program's own, save BIND_SHIFTTOUCH, which is
-    /// the 32 the main pass writes as a number in the same place.
+    /// Feature flags of a macro and of its mode (REWASD_CONTROLLER_PROFILE.FeatureFlags),
+    /// combined with |; the compiler also writes 4 (a real remap), 16 (a toggle shift) and 32 as
+    /// numbers. ADVANCED, a mapping that needs the advanced mapping feature, is this program's own
+    /// value.
     /// </summary>
     [Flags]
     public enum DISC_SOFT_WASD_CONTROLLER_ADDITIONAL_FLAGS : uint
@@ -409,6 +409,10 @@ namespace BelsaZo
         ADVANCED = 1,
     }
 
+    /// <summary>
+    /// The feature flag of a binding that has none of its own: the 32 the main pass writes as a
+    /// number in the same place.
+    /// </summary>
     [Flags]
     public enum REWASD_PROFILE_FEATURE_FLAGS : uint
     {

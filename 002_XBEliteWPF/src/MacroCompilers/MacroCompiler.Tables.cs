@@ -25,8 +25,9 @@ namespace XBEliteWPF.MacroCompilers
     }
 
     /// <summary>
-    /// Feature flags of a macro (REWASD_BUTTON_MACRO's mode's FeatureFlags) that say when the macro
-    /// runs. The value is this program's own, apart from the other feature flag bits (1, 4, 32).
+    /// A feature flag of a macro (added to its mode's REWASD_CONTROLLER_PROFILE.FeatureFlags)
+    /// that says when the macro runs. The value is this program's own, apart from the other
+    /// feature flag bits (1, 4, 16, 32).
     /// </summary>
     public static class MacroFlag
     {
