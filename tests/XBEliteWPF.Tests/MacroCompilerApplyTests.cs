@@ -9,6 +9,7 @@ using XBEliteWPF.DataModels.ControllerProfileInfo;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindings;
+using XBEliteWPF.Infrastructure.KeyBindings.ControllerBindings;
 using XBEliteWPF.Infrastructure.KeyBindings.MacroBinding;
 using XBEliteWPF.Infrastructure.KeyBindings.ShiftModificators;
 using XBEliteWPF.Infrastructure.KeyBindings.XB;
@@ -30,6 +31,7 @@ namespace XBEliteWPF.Tests
     public class MacroCompilerApplyTests : IDisposable
     {
         private const ulong XBOX_ID = 4660;
+        private const ulong KEYBOARD_ID = 4665;
         private static readonly KeyScanCodeV2 A = KeyScanCodeV2.FindKeyScanCodeByKey(Key.A);
         private static readonly KeyScanCodeV2 B = KeyScanCodeV2.FindKeyScanCodeByKey(Key.B);
         private static readonly KeyScanCodeV2 C = KeyScanCodeV2.FindKeyScanCodeByKey(Key.C);
@@ -42,9 +44,9 @@ namespace XBEliteWPF.Tests
         /// </summary>
         private class ConfigDouble : IConfigFileService
         {
-            private readonly Action<MainXBBindingCollection, ShiftModificatorDictionary> _build;
+            private readonly Action<MainXBBindingCollectionWrapperCollection, ShiftModificatorDictionary> _build;
 
-            public ConfigDouble(Action<MainXBBindingCollection, ShiftModificatorDictionary> build)
+            public ConfigDouble(Action<MainXBBindingCollectionWrapperCollection, ShiftModificatorDictionary> build)
             {
                 _build = build;
             }
@@ -55,7 +57,7 @@ namespace XBEliteWPF.Tests
                 readWasUpdated = false;
                 bindingsCollections = XBUtils.CreateDefaultCollectionXBBindingWrappers();
                 shiftModificators = XBUtils.CreateDefaultShiftModificatorsCollection();
-                _build(bindingsCollections.FindGamepadCollection(0).MainXBBindingCollection, shiftModificators);
+                _build(bindingsCollections, shiftModificators);
                 if (jsonInfo != null)
                 {
                     jsonInfo.IsMappingExist = true;
@@ -91,22 +93,33 @@ namespace XBEliteWPF.Tests
             return XBUtils.GetGamepadButtonIndex(button, ControllerTypeEnum.XboxOne);
         }
 
+        /// <summary>
+        /// The Xbox One controller at position 0, a keyboard at position 1.
+        /// </summary>
         private static ControllerProfileInfoCollection[] Xbox()
         {
             var collection = new ControllerProfileInfoCollection { ControllerFamily = ControllerFamily.Gamepad };
             collection.ControllerProfileInfos[0].ControllerType = ControllerTypeEnum.XboxOne;
             collection.ControllerProfileInfos[0].Id = XBOX_ID;
-            return new[] { collection };
+            var keyboard = new ControllerProfileInfoCollection { ControllerFamily = ControllerFamily.Keyboard };
+            keyboard.ControllerProfileInfos[0].ControllerType = ControllerTypeEnum.Keyboard;
+            keyboard.ControllerProfileInfos[0].Id = KEYBOARD_ID;
+            return new[] { collection, keyboard };
         }
 
         /// <summary>
         /// B remapped to X, A to the key A, Y to a macro (B down, 100 ms, B up), LB as shift 1
-        /// whose A gives C, and the left stick's directions to the mouse.
+        /// whose A gives C, the left stick's directions to the mouse; the keyboard's C gives A.
         /// </summary>
         private void Config()
         {
-            _configFileService = new ConfigDouble((gamepad, shifts) =>
+            _configFileService = new ConfigDouble((wrappers, shifts) =>
             {
+                var gamepad = wrappers.FindGamepadCollection(0).MainXBBindingCollection;
+                var keyboard = wrappers.FindKeyboardCollection(0, true).MainXBBindingCollection;
+                var keyC = new XBBinding(keyboard) { KeyScanCode = C };
+                keyC.SingleActivator.MappedKey = A;
+                keyboard.ControllerBindings.Add(new ControllerBinding(keyC, keyboard.ControllerBindings));
                 gamepad[GamepadButton.BUTTON_2].RemapedTo = GamepadButtonDescription.FindGamepadButtonDescriptionByGamepadButton(GamepadButton.BUTTON_3);
                 gamepad[GamepadButton.BUTTON_1].SingleActivator.MappedKey = A;
                 var macro = gamepad[GamepadButton.BUTTON_4].SingleActivator.MacroSequence;
@@ -182,6 +195,9 @@ namespace XBEliteWPF.Tests
             Assert.Equal(MacroCompilerVirtualMouse.CompileMouseAnalogBytes(1, false, (byte)KeyScanCodeV2.GetIndex(KeyScanCodeV2.MouseXLeft),
                 GamepadButton.BTN_LEFT_THUMBSTICK_LEFT, curve, 4, 13, REWASD_CURVE_TYPE.XBEliteCurveLinear), Press(profile, mouse));
             Assert.Equal(4, mouse.ActivatorFlags);
+
+            REWASD_BUTTON_MACRO keyboardKey = profile.Buttons.First(x => x.KeyCode != null && x.KeyCode[0] == KeyScanCodeV2.GetIndex(C) && x.ControllerMask[0] == 1 << 1);
+            Assert.Equal(Step(REWASD_MACRO_COMMAND.m_key_down, A), Press(profile, keyboardKey));
         }
 
         /// <summary>
