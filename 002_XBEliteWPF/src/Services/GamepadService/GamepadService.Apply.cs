@@ -62,7 +62,8 @@ namespace XBEliteWPF.Services
 
         /// <summary>
         /// The controller profile of the config for the slot: the controllers' types and ids at
-        /// the positions the compiler gives them, the slot in the GUI context, then the compile.
+        /// the positions the compiler gives them, the slot in the GUI context, then the compile,
+        /// whose macros start at MacroStartIndex, after the control entries of the macro table.
         /// </summary>
         private static bool CompileConfigForSlot(IConfigFileService configFileService, string configPath, Slot slot, ControllerProfileInfoCollection[] controllerInfos,
             ILicensingService licensingService, bool showGuiMessages, out REWASD_CONTROLLER_PROFILE profile, out bool needMacroFeature,
@@ -85,7 +86,7 @@ namespace XBEliteWPF.Services
 
             uint macroCounter = 0;
             bool isCompiled = MacroCompiler.CompileConfigToControllerProfileSlot(ref configFileService, ref profile, ref macroCounter, slot, configPath,
-                out needMacroFeature, out needAdvancedMappingFeature, out needRapidFireFeature, out uint totalMacroSizeError, out _, 0, licenseData,
+                out needMacroFeature, out needAdvancedMappingFeature, out needRapidFireFeature, out uint totalMacroSizeError, out _, Constants.MacroStartIndex, licenseData,
                 out bool shouldCancelApply, out _, false, controllerInfos, null, showGuiMessages);
             if (!isCompiled)
             {
