@@ -37,55 +37,24 @@ namespace XBEliteWPF.Tests
         private static readonly KeyScanCodeV2 C = KeyScanCodeV2.FindKeyScanCodeByKey(Key.C);
         private static readonly LicenseData Unlocked = new LicenseData(true, true, true, true, true);
 
-        /// <summary>
-        /// The config the compiler reads: a device set and shift modifiers built anew for each read
-        /// (the compiler frees what it read). A config file would lose the stick-to-mouse mapping:
-        /// the JSON writer names mouse moves by descriptions the scan-code table does not use.
-        /// </summary>
-        private class ConfigDouble : IConfigFileService
-        {
-            private readonly Action<MainXBBindingCollectionWrapperCollection, ShiftModificatorDictionary> _build;
-
-            public ConfigDouble(Action<MainXBBindingCollectionWrapperCollection, ShiftModificatorDictionary> build)
-            {
-                _build = build;
-            }
-
-            public bool ParseConfigFile(string configPath, ref MainXBBindingCollectionWrapperCollection bindingsCollections, ref ShiftModificatorDictionary shiftModificators,
-                out bool readWasUpdated, bool verbose, JsonInfo jsonInfo = null)
-            {
-                readWasUpdated = false;
-                bindingsCollections = XBUtils.CreateDefaultCollectionXBBindingWrappers();
-                shiftModificators = XBUtils.CreateDefaultShiftModificatorsCollection();
-                _build(bindingsCollections, shiftModificators);
-                if (jsonInfo != null)
-                {
-                    jsonInfo.IsMappingExist = true;
-                }
-                return true;
-            }
-
-            public bool SaveConfigFile(string configPath, ref MainXBBindingCollectionWrapperCollection bindingsCollections, ref ShiftModificatorDictionary shiftModificators)
-            {
-                throw new NotSupportedException();
-            }
-
-            public string GetDefaultProfile()
-            {
-                throw new NotSupportedException();
-            }
-        }
-
-        private static XBServiceCommunicator _connectedCommunicator;
+        private readonly XBServiceCommunicator _connectedCommunicator;
 
         private readonly IXBServiceCommunicator _communicator = App.XBServiceCommunicator;
         private readonly ILicensingService _licensingService = App.LicensingService;
-        private IConfigFileService _configFileService;
+        private IConfigFileService _configFileService = new ConfigFileService();
+        private readonly string _configPath = Path.Combine(Path.GetTempPath(), "MacroCompilerApplyTests-" + Guid.NewGuid().ToString("N") + ".rewasd");
+
+        public MacroCompilerApplyTests(ServiceStandInFixture standIn)
+        {
+            _connectedCommunicator = standIn.Communicator;
+            App.XBServiceCommunicator = _connectedCommunicator;
+        }
 
         public void Dispose()
         {
             App.XBServiceCommunicator = _communicator;
             App.LicensingService = _licensingService;
+            File.Delete(_configPath);
         }
 
         private static int Index(GamepadButton button)
@@ -109,37 +78,38 @@ namespace XBEliteWPF.Tests
 
         /// <summary>
         /// B remapped to X, A to the key A, Y to a macro (B down, 100 ms, B up), LB as shift 1
-        /// whose A gives C, the left stick's directions to the mouse; the keyboard's C gives A.
+        /// whose A gives C, the left stick's directions to the mouse; the keyboard's C gives A. It
+        /// is saved as a config file, which the compiler reads.
         /// </summary>
         private void Config()
         {
-            _configFileService = new ConfigDouble((wrappers, shifts) =>
-            {
-                var gamepad = wrappers.FindGamepadCollection(0).MainXBBindingCollection;
-                var keyboard = wrappers.FindKeyboardCollection(0, true).MainXBBindingCollection;
-                var keyC = new XBBinding(keyboard) { KeyScanCode = C };
-                keyC.SingleActivator.MappedKey = A;
-                keyboard.ControllerBindings.Add(new ControllerBinding(keyC, keyboard.ControllerBindings));
-                gamepad[GamepadButton.BUTTON_2].RemapedTo = GamepadButtonDescription.FindGamepadButtonDescriptionByGamepadButton(GamepadButton.BUTTON_3);
-                gamepad[GamepadButton.BUTTON_1].SingleActivator.MappedKey = A;
-                var macro = gamepad[GamepadButton.BUTTON_4].SingleActivator.MacroSequence;
-                macro.Add(new MacroKeyBinding(macro, B, MacroKeyType.Down));
-                macro.Add(new MacroPause(macro, 100));
-                macro.Add(new MacroKeyBinding(macro, B, MacroKeyType.Up));
-                shifts[ShiftModificatorNum.Shift1].GamepadButton = GamepadButton.BUTTON_5;
-                gamepad.ShiftXBBindingCollections[0][GamepadButton.BUTTON_1].SingleActivator.MappedKey = C;
-                gamepad[GamepadButton.BTN_LEFT_THUMBSTICK_LEFT].SingleActivator.MappedKey = KeyScanCodeV2.MouseXLeft;
-                gamepad[GamepadButton.BTN_LEFT_THUMBSTICK_RIGHT].SingleActivator.MappedKey = KeyScanCodeV2.MouseXRight;
-                gamepad[GamepadButton.BTN_LEFT_THUMBSTICK_UP].SingleActivator.MappedKey = KeyScanCodeV2.MouseYUp;
-                gamepad[GamepadButton.BTN_LEFT_THUMBSTICK_DOWN].SingleActivator.MappedKey = KeyScanCodeV2.MouseYDown;
-            });
+            var wrappers = XBUtils.CreateDefaultCollectionXBBindingWrappers();
+            var shifts = XBUtils.CreateDefaultShiftModificatorsCollection();
+            var gamepad = wrappers.FindGamepadCollection(0).MainXBBindingCollection;
+            var keyboard = wrappers.FindKeyboardCollection(0, true).MainXBBindingCollection;
+            var keyC = new XBBinding(keyboard) { KeyScanCode = C };
+            keyC.SingleActivator.MappedKey = A;
+            keyboard.ControllerBindings.Add(new ControllerBinding(keyC, keyboard.ControllerBindings));
+            gamepad[GamepadButton.BUTTON_2].RemapedTo = GamepadButtonDescription.FindGamepadButtonDescriptionByGamepadButton(GamepadButton.BUTTON_3);
+            gamepad[GamepadButton.BUTTON_1].SingleActivator.MappedKey = A;
+            var macro = gamepad[GamepadButton.BUTTON_4].SingleActivator.MacroSequence;
+            macro.Add(new MacroKeyBinding(macro, B, MacroKeyType.Down));
+            macro.Add(new MacroPause(macro, 100));
+            macro.Add(new MacroKeyBinding(macro, B, MacroKeyType.Up));
+            shifts[ShiftModificatorNum.Shift1].GamepadButton = GamepadButton.BUTTON_5;
+            gamepad.ShiftXBBindingCollections[0][GamepadButton.BUTTON_1].SingleActivator.MappedKey = C;
+            gamepad[GamepadButton.BTN_LEFT_THUMBSTICK_LEFT].SingleActivator.MappedKey = KeyScanCodeV2.MouseXLeft;
+            gamepad[GamepadButton.BTN_LEFT_THUMBSTICK_RIGHT].SingleActivator.MappedKey = KeyScanCodeV2.MouseXRight;
+            gamepad[GamepadButton.BTN_LEFT_THUMBSTICK_UP].SingleActivator.MappedKey = KeyScanCodeV2.MouseYUp;
+            gamepad[GamepadButton.BTN_LEFT_THUMBSTICK_DOWN].SingleActivator.MappedKey = KeyScanCodeV2.MouseYDown;
+            Assert.True(_configFileService.SaveConfigFile(_configPath, ref wrappers, ref shifts));
         }
 
         private bool Compile(LicenseData licenseData, out REWASD_CONTROLLER_PROFILE profile, out bool needMacroFeature, out uint totalMacroSizeError)
         {
             profile = REWASD_CONTROLLER_PROFILE.CreateBlankInstance();
             uint macroCounter = 0;
-            return MacroCompiler.CompileConfigToControllerProfileSlot(ref _configFileService, ref profile, ref macroCounter, Slot.Slot1, "config.rewasd",
+            return MacroCompiler.CompileConfigToControllerProfileSlot(ref _configFileService, ref profile, ref macroCounter, Slot.Slot1, _configPath,
                 out needMacroFeature, out _, out _, out totalMacroSizeError, out _, 0, licenseData, out _, out _, false, Xbox(), null, false);
         }
 
@@ -212,14 +182,8 @@ namespace XBEliteWPF.Tests
             Task<bool> ILicensingService.TryActivateFeatureOnApplyConfig(bool needMacroFeature, bool needAdvancedMappingFeature, bool needRapidFireFeature) => Task.FromResult(false);
         }
 
-        private static async Task UseStandIn(ILicensingService licensingService)
+        private static void UseStandIn(ILicensingService licensingService)
         {
-            if (_connectedCommunicator == null)
-            {
-                _connectedCommunicator = new XBServiceCommunicator(new AdminOperationsDecider(), new ValidLicenceDouble());
-                await _connectedCommunicator.ReinitService(false);
-            }
-            App.XBServiceCommunicator = _connectedCommunicator;
             App.LicensingService = licensingService;
         }
 
@@ -227,9 +191,9 @@ namespace XBEliteWPF.Tests
         public async Task AnAppliedConfigIsAddedEnabledAndReadsBack()
         {
             Config();
-            await UseStandIn(new ValidLicenceDouble());
+            UseStandIn(new ValidLicenceDouble());
 
-            ushort id = await new GamepadService().ApplyConfigToSlot(_configFileService, "config.rewasd", Slot.Slot2, Xbox(), false);
+            ushort id = await new GamepadService().ApplyConfigToSlot(_configFileService, _configPath, Slot.Slot2, Xbox(), false);
 
             Assert.NotEqual(0, id);
             var read = await _connectedCommunicator.GetProfile(id);
@@ -253,9 +217,9 @@ namespace XBEliteWPF.Tests
             Assert.Equal(Step(REWASD_MACRO_COMMAND.m_key_down, A), Press(profile, Entry(profile, GamepadButton.BUTTON_1, 0)));
             Assert.DoesNotContain(profile.Buttons, x => x.KeyCode != null && (x.KeyCode[0] & 0x7FFF) == Index(GamepadButton.BUTTON_4) + 1);
 
-            await UseStandIn(new LockedLicenceDouble());
+            UseStandIn(new LockedLicenceDouble());
             int profiles = (await _connectedCommunicator.GetProfilesList()).Count;
-            Assert.Equal(0, await new GamepadService().ApplyConfigToSlot(_configFileService, "config.rewasd", Slot.Slot1, Xbox(), false));
+            Assert.Equal(0, await new GamepadService().ApplyConfigToSlot(_configFileService, _configPath, Slot.Slot1, Xbox(), false));
             Assert.Equal(profiles, (await _connectedCommunicator.GetProfilesList()).Count);
         }
 
@@ -266,7 +230,7 @@ namespace XBEliteWPF.Tests
             var profile = REWASD_CONTROLLER_PROFILE.CreateBlankInstance();
             uint macroCounter = 0;
 
-            Assert.False(MacroCompiler.CompileConfigToControllerProfileSlot(ref _configFileService, ref profile, ref macroCounter, Slot.Slot1, "config.rewasd",
+            Assert.False(MacroCompiler.CompileConfigToControllerProfileSlot(ref _configFileService, ref profile, ref macroCounter, Slot.Slot1, _configPath,
                 out _, out _, out _, out uint totalMacroSizeError, out _, (uint)Constants.MaxRewasdMacroTableSize - 20, Unlocked, out _, out _, false, Xbox(), null, false));
             Assert.True(totalMacroSizeError > 20);
             Assert.Equal(0u, macroCounter);
