@@ -68,7 +68,41 @@ namespace XBEliteWPF.Tests
             Assert.True(CompileActivators(binding, new LicenseData(), out _));
 
             Assert.Equal(new byte[] { 4, 30, 0, 2, indexC }, binding.CompiledPressMacroBytes);
-            Assert.Equal(new byte[] { 7, 17, 48, 125, 48, 30, 0, 7, 0, 2, IndexA, 4, 10, 0, 3, IndexA, 3, indexC, 1 }, binding.CompiledReleaseMacroBytes);
+            Assert.Equal(new byte[] { 7, 17, 48, 123, 48, 30, 0, 7, 0, 2, IndexA, 4, 10, 0, 3, IndexA, 3, indexC, 1 }, binding.CompiledReleaseMacroBytes);
+        }
+
+        [Fact]
+        public void AToggleAlternatesPressAndReleaseAndWithoutTheLicenceHolds()
+        {
+            var binding = new MainXBBindingCollection()[GamepadButton.BUTTON_1];
+            binding.SingleActivator.MappedKey = A;
+            binding.SingleActivator.SetIsToggleLocal(true);
+
+            Assert.True(CompileActivators(binding, new LicenseData(isToggleFeatureUnlocked: true), out bool needRapidFire));
+            Assert.False(needRapidFire);
+            Assert.Equal(new byte[] { 127, 30, 1, 0, 9, 0, 113, 30, 1, 0, 2, IndexA, 11, 6, 0, 113, 30, 0, 0, 3, IndexA }, binding.CompiledPressMacroBytes);
+            Assert.Equal(new byte[] { 0 }, binding.CompiledReleaseMacroBytes);
+
+            Assert.True(CompileActivators(binding, new LicenseData(), out needRapidFire));
+            Assert.True(needRapidFire);
+            Assert.Equal(new byte[] { 2, IndexA }, binding.CompiledPressMacroBytes);
+        }
+
+        [Fact]
+        public void ASecondPressWithinTheWaitFiresTheDoubleKeyAndOnePressTapsTheSingleKey()
+        {
+            var c = KeyScanCodeV2.FindKeyScanCodeByKey(Key.C);
+            byte indexC = (byte)KeyScanCodeV2.GetIndex(c);
+            var binding = new MainXBBindingCollection()[GamepadButton.BUTTON_1];
+            binding.SingleActivator.MappedKey = A;
+            binding.ActivatorXBBindingDictionary[ActivatorType.Double] =
+                new Infrastructure.KeyBindings.ActivatorXB.ActivatorXBBinding(GamepadButton.BUTTON_1, ActivatorType.Double, null, c, null);
+
+            Assert.True(CompileActivators(binding, new LicenseData(), out _));
+
+            Assert.Equal(new byte[] { 10, 18, 2, 125, 2, 30, 0, 4, 0, 113, 0, 0, 0, 115, 0, 1, 0, 125, 0, 2, 0, 2, 0, 2, indexC }, binding.CompiledPressMacroBytes);
+            Assert.Equal(new byte[] { 125, 0, 2, 0, 7, 0, 3, indexC, 113, 0, 0, 0, 0, 4, 30, 0, 113, 0, 0, 0, 2, IndexA, 4, 10, 0, 3, IndexA, 0 },
+                binding.CompiledReleaseMacroBytes);
         }
 
         [Fact]

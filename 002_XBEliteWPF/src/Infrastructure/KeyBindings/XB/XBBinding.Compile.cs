@@ -58,6 +58,55 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
             return new[] { (byte)REWASD_MACRO_COMMAND.m_goto_rel, (byte)(offset & 0xFF), (byte)(offset >> 8 & 0xFF) };
         }
 
+        /// <summary>
+        /// A variable test of the macro's own variables: when it holds, the length bytes after it
+        /// are skipped.
+        /// </summary>
+        private static byte[] CompileIfVar(REWASD_MACRO_COMMAND condition, byte variable, ushort value, int length)
+        {
+            return new[] { (byte)condition, variable, (byte)(value & 0xFF), (byte)(value >> 8), (byte)(length & 0xFF), (byte)(length >> 8 & 0xFF) };
+        }
+
+        private static byte[] CompileSetVar(REWASD_MACRO_COMMAND command, byte variable, ushort value)
+        {
+            return new[] { (byte)command, variable, (byte)(value & 0xFF), (byte)(value >> 8) };
+        }
+
+        /// <summary>
+        /// A toggle: successive presses alternate the press and the release steps. The state is
+        /// kept in the macro's variable between presses; the release of the input does nothing.
+        /// </summary>
+        private static byte[] CompileToggle(byte stateVariable, byte[] press, byte[] release)
+        {
+            byte[] off = Concat(CompileSetVar(REWASD_MACRO_COMMAND.m_var_set_ushort, stateVariable, 0), release);
+            byte[] on = Concat(CompileSetVar(REWASD_MACRO_COMMAND.m_var_set_ushort, stateVariable, 1), press,
+                new[] { (byte)REWASD_MACRO_COMMAND.m_goto_rel, (byte)(off.Length & 0xFF), (byte)(off.Length >> 8 & 0xFF) });
+            return Concat(CompileIfVar(REWASD_MACRO_COMMAND.m_if_var_equal_ushort, stateVariable, 1, on.Length), on, off);
+        }
+
+        /// <summary>
+        /// The variable an activator's toggle state is kept in: the single, long and double
+        /// activators have one; false for the others.
+        /// </summary>
+        private static bool TryGetToggleVariable(ActivatorType activatorType, out byte stateVariable)
+        {
+            switch (activatorType)
+            {
+                case ActivatorType.Single:
+                    stateVariable = MacroCompiler.VarHoldRunningSingle;
+                    return true;
+                case ActivatorType.Long:
+                    stateVariable = MacroCompiler.VarHoldRunningLong;
+                    return true;
+                case ActivatorType.Double:
+                    stateVariable = MacroCompiler.VarHoldRunningDouble;
+                    return true;
+                default:
+                    stateVariable = 0;
+                    return false;
+            }
+        }
+
         private static short GetMaxDeflection(MaxDeflectionData maxDeflectionData, GamepadButton stickDirection, byte modeIndex)
         {
             bool isLeft = stickDirection.IsLeftStickDirection();
@@ -301,10 +350,11 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
         /// CompiledReleaseMacroBytes. The single activator holds while the input is held; a start
         /// activator plays its macro when the input goes down, a release activator when it comes
         /// up; a long activator fires when the input is held for the long wait, the others then
-        /// tapping on a shorter press. Double and triple presses, which need the times of earlier
-        /// presses, are not compiled. Macros need the macro feature, turbo and toggle the rapid-fire feature:
-        /// without it the need is reported and the activator is compiled without it (a macro is
-        /// left out). False when nothing could be compiled.
+        /// tapping on a shorter press; a double (triple) activator fires on two (three) presses
+        /// within the long wait, the others then tapping on fewer. A toggle alternates the press
+        /// and release steps on successive presses. Macros need the macro feature, turbo and
+        /// toggle the rapid-fire feature: without it the need is reported and the activator is
+        /// compiled without it (a macro is left out). False when nothing could be compiled.
         /// </summary>
         public bool CompileActivators(ref List<MaskItemCondition> maskItemConditions, ref List<ControllerTypeEnum> controllerTypeList, ref List<int> controllerBitmaskList,
             bool controllerAnalogTriggersPresent, bool controllerTriggerRumbleMotorPresent, bool joyconPair, ref bool isCheatsExist, LicenseData licenseData,
@@ -321,22 +371,22 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
             byte[] longPress = null;
             byte[] longRelease = null;
 
+            byte[] doublePress = null;
+            byte[] doubleRelease = null;
+            bool isDoubleLooping = false;
+            byte[] triplePress = null;
+            byte[] tripleRelease = null;
+            bool isTripleLooping = false;
+
             foreach (ActivatorXBBinding activator in ActivatorXBBindingDictionary.Values.Where(x => x.IsVirtualMappingPresent))
             {
-                if (activator.ActivatorType == ActivatorType.Double || activator.ActivatorType == ActivatorType.Triple)
-                {
-                    if (!string.IsNullOrEmpty(traceWriteTag))
-                    {
-                        Tracer.TraceWriteTag(traceWriteTag, traceMessage + $"{activator.ActivatorType} activator not compiled", false);
-                    }
-                    continue;
-                }
-
                 bool isTurbo = activator.IsTurbo || activator.turboFlagForCompiler;
-                if ((isTurbo && !licenseData.IsTurboFeatureUnlocked) || ((activator.IsToggle || activator.toggleFlagForCompiler) && !licenseData.IsToggleFeatureUnlocked))
+                bool isToggle = activator.IsToggle || activator.toggleFlagForCompiler;
+                if ((isTurbo && !licenseData.IsTurboFeatureUnlocked) || (isToggle && !licenseData.IsToggleFeatureUnlocked))
                 {
                     needRapidFireFeature = true;
                     isTurbo = false;
+                    isToggle = false;
                 }
 
                 byte[] activatorPress;
@@ -361,8 +411,25 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
                     continue;
                 }
 
+                if (isToggle && TryGetToggleVariable(activator.ActivatorType, out byte toggleVariable))
+                {
+                    activatorPress = CompileToggle(toggleVariable, activatorPress, activatorRelease);
+                    activatorRelease = new byte[0];
+                    isLooping = false;
+                }
+
                 switch (activator.ActivatorType)
                 {
+                    case ActivatorType.Double:
+                        doublePress = activatorPress;
+                        doubleRelease = activatorRelease;
+                        isDoubleLooping = isLooping;
+                        break;
+                    case ActivatorType.Triple:
+                        triplePress = activatorPress;
+                        tripleRelease = activatorRelease;
+                        isTripleLooping = isLooping;
+                        break;
                     case ActivatorType.Start:
                         press.Add(activatorPress);
                         press.Add(activatorRelease);
@@ -390,23 +457,57 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
 
             byte[] stopPress = Bytes(REWASD_MACRO_COMMAND.m_stop_press_macro);
             byte[] resetAndReturn = Bytes(REWASD_MACRO_COMMAND.m_reset_and_ret);
+            ushort longUnits = Constants.LongWaitTimeDefaultInMs / Constants.WaitTimeUnit;
+            byte[] tap = press.Count > 0
+                ? Concat(Concat(press.ToArray()), CompilePause(Constants.OneKeyPauseOnRelease * Constants.WaitTimeUnit), Concat(release.ToArray()))
+                : new byte[0];
             if (longPress != null)
             {
                 // A long press: the long activator fires once the input is held for the long
                 // wait. The other activators of the press become a tap on a shorter release: the
                 // release reads the press time (10 ms units) and skips them past the long wait.
-                ushort longUnits = Constants.LongWaitTimeDefaultInMs / Constants.WaitTimeUnit;
-                byte[] tap = press.Count > 0
-                    ? Concat(Concat(press.ToArray()), CompilePause(Constants.OneKeyPauseOnRelease * Constants.WaitTimeUnit), Concat(release.ToArray()))
-                    : new byte[0];
-                byte[] shortPressCheck =
-                {
-                    (byte)REWASD_MACRO_COMMAND.m_get_press_time, MacroCompiler.VarTempPressTime,
-                    (byte)REWASD_MACRO_COMMAND.m_if_var_less_ushort, MacroCompiler.VarTempPressTime, (byte)(longUnits & 0xFF), (byte)(longUnits >> 8),
-                    (byte)(tap.Length & 0xFF), (byte)(tap.Length >> 8 & 0xFF)
-                };
+                byte[] shortPressCheck = Concat(new[] { (byte)REWASD_MACRO_COMMAND.m_get_press_time, MacroCompiler.VarTempPressTime },
+                    CompileIfVar(REWASD_MACRO_COMMAND.m_if_var_ge_ushort, MacroCompiler.VarTempPressTime, longUnits, tap.Length));
                 CompiledPressMacroBytes = Concat(CompilePause(Constants.LongWaitTimeDefaultInMs), longPress);
                 CompiledReleaseMacroBytes = Concat(stopPress, shortPressCheck, tap, longRelease, resetAndReturn);
+                if ((doublePress != null || triplePress != null) && !string.IsNullOrEmpty(traceWriteTag))
+                {
+                    Tracer.TraceWriteTag(traceWriteTag, traceMessage + "Double and triple activators not compiled beside a long one", false);
+                }
+                return true;
+            }
+
+            if (doublePress != null || triplePress != null)
+            {
+                // A double or triple press: the press count is kept in the macro's counter
+                // between presses. A press within the long wait after the last release counts on
+                // (and stops the release macro's pending activator), a later one counts from 1.
+                // The highest count's activator holds while that press is held; a lower count
+                // fires, as a tap, once the long wait passes after its release with no further
+                // press: the double activator on two presses below a triple, else the single.
+                ushort topCount = triplePress != null ? (ushort)3 : (ushort)2;
+                byte[] topPress = triplePress ?? doublePress;
+                bool isTopLooping = triplePress != null ? isTripleLooping : isDoubleLooping;
+                byte[] topRelease = Concat(isTopLooping ? stopPress : null, triplePress != null ? tripleRelease : doubleRelease);
+                byte[] resetCounter = CompileSetVar(REWASD_MACRO_COMMAND.m_var_set_ushort, MacroCompiler.VarCounter, 0);
+                byte[] ret = Bytes(REWASD_MACRO_COMMAND.m_ret);
+
+                CompiledPressMacroBytes = Concat(Bytes(REWASD_MACRO_COMMAND.m_stop_release_macro),
+                    new[] { (byte)REWASD_MACRO_COMMAND.m_get_release_time, MacroCompiler.VarReleaseTime },
+                    CompileIfVar(REWASD_MACRO_COMMAND.m_if_var_less_ushort, MacroCompiler.VarReleaseTime, longUnits, resetCounter.Length),
+                    resetCounter,
+                    CompileSetVar(REWASD_MACRO_COMMAND.m_var_add_ushort, MacroCompiler.VarCounter, 1),
+                    CompileIfVar(REWASD_MACRO_COMMAND.m_if_var_less_ushort, MacroCompiler.VarCounter, topCount, topPress.Length),
+                    topPress);
+
+                byte[] top = Concat(topRelease, resetCounter, ret);
+                byte[] doubleTap = triplePress != null && doublePress != null
+                    ? Concat(doublePress, CompilePause(Constants.OneKeyPauseOnRelease * Constants.WaitTimeUnit), doubleRelease, resetCounter, ret)
+                    : null;
+                CompiledReleaseMacroBytes = Concat(CompileIfVar(REWASD_MACRO_COMMAND.m_if_var_less_ushort, MacroCompiler.VarCounter, topCount, top.Length), top,
+                    CompilePause(Constants.LongWaitTimeDefaultInMs),
+                    doubleTap != null ? CompileIfVar(REWASD_MACRO_COMMAND.m_if_var_less_ushort, MacroCompiler.VarCounter, 2, doubleTap.Length) : null, doubleTap,
+                    resetCounter, tap, ret);
                 return true;
             }
 
