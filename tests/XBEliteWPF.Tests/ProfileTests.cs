@@ -5,6 +5,7 @@ using XBEliteWPF.DataModels;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindings;
+using XBEliteWPF.Infrastructure.KeyBindings.MacroBinding;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.Services;
 using XBEliteWPF.Services.Interfaces;
@@ -96,6 +97,26 @@ namespace XBEliteWPF.Tests
         }
 
         [Fact]
+        public void EditingABindingOfAReadProfileEnablesItsSaveAgainAfterASave()
+        {
+            SaveMappedConfig(_file);
+            ProfileVM profile = NewProfile(_file);
+            Assert.True(profile.ReadProfileFromXML(false));
+            bool canExecuteChanged = false;
+            profile.SaveProfileCommand.CanExecuteChanged += (s, e) => canExecuteChanged = true;
+
+            var activator = profile.BindingCollection[GamepadButton.BUTTON_1].SingleActivator;
+            activator.MappedKey = KeyScanCodeV2.FindKeyScanCodeByKey(Key.B);
+            Assert.True(canExecuteChanged);
+            Assert.True(profile.SaveProfileCommand.CanExecute());
+
+            Assert.True(profile.SaveProfileToXML());
+            Assert.False(profile.SaveProfileCommand.CanExecute());
+            activator.MacroSequence.Add(new MacroKeyBinding(activator.MacroSequence, A, MacroKeyType.Down));
+            Assert.True(profile.SaveProfileCommand.CanExecute());
+        }
+
+        [Fact]
         public void AProfileThatCannotBeReadReadsFalse()
         {
             File.WriteAllText(_file, "not a config");
@@ -116,7 +137,6 @@ namespace XBEliteWPF.Tests
 
             profile.BindingCollection.ShiftModificators[ShiftModificatorNum.Shift1].GamepadButton = GamepadButton.BUTTON_5;
             profile.BindingCollection.ShiftXBBindingCollections[0][GamepadButton.BUTTON_1].SingleActivator.MappedKey = A;
-            profile.BindingCollection.ShiftXBBindingCollections[0].IsChanged = true;
             Assert.True(canExecuteChanged);
             Assert.True(profile.SaveProfileCommand.CanExecute());
 
@@ -150,7 +170,6 @@ namespace XBEliteWPF.Tests
             string path = Path.Combine(_folder, "missing", "Race.rewasd");
             ProfileVM profile = NewProfile(path);
             profile.BindingCollection[GamepadButton.BUTTON_1].SingleActivator.MappedKey = A;
-            profile.BindingCollection.IsChanged = true;
 
             Assert.False(profile.SaveProfileToXML());
             Assert.False(File.Exists(path));

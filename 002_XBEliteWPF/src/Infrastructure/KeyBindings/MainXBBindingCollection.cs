@@ -39,8 +39,8 @@ namespace XBEliteWPF.Infrastructure.KeyBindings
         public ShiftModificatorDictionary ShiftModificators { get; set; }
 
         /// <summary>
-        /// This layer or one of its shift layers changed; the layers' bindings do not announce their
-        /// own changes, so a change is seen when the layer's IsChanged changes.
+        /// This layer or one of its shift layers changed; an edit of a binding marks its layer
+        /// changed, so a change is seen when the layer's IsChanged changes.
         /// </summary>
         [field: NonSerialized]
         public event PropertyChangedExtendedEventHandler OnMainOrShiftCollectionItemPropertyChangedExtended;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure.KeyBindings.MacroBinding;
+using XBEliteWPF.Infrastructure.KeyBindings.XB;
 using XBEliteWPF.Infrastructure.reWASDMapping;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.ViewModels.Base;
@@ -18,12 +19,42 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.ActivatorXB
     {
         private BaseRewasdMapping _mappedKey;
         private string _description;
+        private MacroSequence _macroSequence;
 
         public GamepadButton GamepadButton { get; }
 
         public ActivatorType ActivatorType { get; }
 
-        public MacroSequence MacroSequence { get; set; }
+        /// <summary>
+        /// The binding whose activators this is one of: an edit of the activator marks it changed.
+        /// </summary>
+        public XBBinding HostXBBinding { get; set; }
+
+        public override bool IsChanged
+        {
+            get { return base.IsChanged; }
+            set
+            {
+                base.IsChanged = value;
+                if (value && HostXBBinding != null)
+                {
+                    HostXBBinding.IsChanged = true;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Adding, removing or moving its items is an edit of the activator.
+        /// </summary>
+        public MacroSequence MacroSequence
+        {
+            get { return _macroSequence; }
+            set
+            {
+                _macroSequence = value;
+                _macroSequence.CollectionChanged += (s, e) => IsChanged = true;
+            }
+        }
 
         public BaseRewasdMapping MappedKey
         {
@@ -138,6 +169,7 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.ActivatorXB
             {
                 IsToggle = false;
             }
+            IsChanged = true;
         }
 
         public void SetIsToggleLocal(bool isToggle)
@@ -147,6 +179,7 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.ActivatorXB
             {
                 IsTurbo = false;
             }
+            IsChanged = true;
         }
 
         public void SetIsRumbleLocal(bool leftMotor, bool rightMotor, bool leftTrigger, bool rightTrigger)
@@ -155,6 +188,7 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.ActivatorXB
             IsRumbleRightMotor = rightMotor;
             IsRumbleLeftTrigger = leftTrigger;
             IsRumbleRightTrigger = rightTrigger;
+            IsChanged = true;
         }
 
         public ActivatorXBBinding Clone()
@@ -177,14 +211,34 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.ActivatorXB
     }
 
     /// <summary>
-    /// A button's activators by type. It always holds the Single activator.
+    /// A button's activators by type. It always holds the Single activator. An activator put in
+    /// it belongs to its binding.
     /// </summary>
     [Serializable]
     public class ActivatorXBBindingDictionary : Dictionary<ActivatorType, ActivatorXBBinding>
     {
-        public ActivatorXBBindingDictionary(GamepadButton gamepadButton)
+        private readonly XBBinding _hostXBBinding;
+
+        public ActivatorXBBindingDictionary(XBBinding hostXBBinding)
         {
-            Add(ActivatorType.Single, new ActivatorXBBinding(gamepadButton, ActivatorType.Single, null, KeyScanCodeV2.NoMap, null));
+            _hostXBBinding = hostXBBinding;
+            Add(ActivatorType.Single, new ActivatorXBBinding(hostXBBinding.GamepadButton, ActivatorType.Single, null, KeyScanCodeV2.NoMap, null));
+        }
+
+        public new ActivatorXBBinding this[ActivatorType activatorType]
+        {
+            get { return base[activatorType]; }
+            set
+            {
+                value.HostXBBinding = _hostXBBinding;
+                base[activatorType] = value;
+            }
+        }
+
+        public new void Add(ActivatorType activatorType, ActivatorXBBinding activator)
+        {
+            activator.HostXBBinding = _hostXBBinding;
+            base.Add(activatorType, activator);
         }
 
         protected ActivatorXBBindingDictionary(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context)

@@ -71,7 +71,23 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
             HostCollection = hostCollection;
             GamepadButtonDescription = gamepadButtonDescription;
             _remapedTo = remapedTo ?? gamepadButtonDescription;
-            ActivatorXBBindingDictionary = new ActivatorXBBindingDictionary(GamepadButton);
+            ActivatorXBBindingDictionary = new ActivatorXBBindingDictionary(this);
+        }
+
+        /// <summary>
+        /// An edit of the binding (its remap, key or an activator) marks its collection changed.
+        /// </summary>
+        public override bool IsChanged
+        {
+            get { return base.IsChanged; }
+            set
+            {
+                base.IsChanged = value;
+                if (value && HostCollection != null)
+                {
+                    HostCollection.IsChanged = true;
+                }
+            }
         }
 
         public bool IsUnmapped
