@@ -146,6 +146,10 @@ namespace XBEliteWPF.Tests
 
             Assert.Equal(Index(GamepadButton.BUTTON_3) + 1, profile.Remap[0, 0].Gamepad.Buttons[Index(GamepadButton.BUTTON_2)]);
             Assert.Equal(Index(GamepadButton.BUTTON_5) + 1, profile.ShiftTypeMask[0, 0].ButtonAndFlags);
+            // Shift 1's mode bit stays set while shift 1 is on: the mode test skips the reset.
+            byte[] shift1Bit = { (byte)REWASD_MACRO_COMMAND.m_profile_bit_set, 1, 1, (byte)REWASD_MACRO_COMMAND.m_if_shift_mode_1, 3, 0,
+                (byte)REWASD_MACRO_COMMAND.m_profile_bit_reset, 1, 1 };
+            Assert.Contains("," + string.Join(",", shift1Bit) + ",", "," + string.Join(",", profile.Macros) + ",");
 
             REWASD_BUTTON_MACRO key = Entry(profile, GamepadButton.BUTTON_1, 0);
             Assert.Equal(Step(REWASD_MACRO_COMMAND.m_key_down, A), Press(profile, key));

@@ -26,7 +26,8 @@ namespace XBEliteWPF.MacroCompilers
     {
         /// <summary>
         /// The macro that keeps profile variable 1's bits in step with the shift mode: bit n is set
-        /// while mode n (0 main, 1-4 the shifts) is on. The mode checks of every other macro
+        /// while mode n (0 main, 1-4 the shifts) is on (an m_if_* test skips the bytes it names when
+        /// it holds, so the reset is skipped while the mode is on). The mode checks of every other macro
         /// (CompileModeCheck) read these bits. It runs all the time, every ModeTimerPeriod ticks.
         /// </summary>
         private static bool CompileModeManager(ref REWASD_CONTROLLER_PROFILE controllerProfile, ref uint macroCounter, ref uint totalMacroSizeError,
@@ -37,9 +38,9 @@ namespace XBEliteWPF.MacroCompilers
             {
                 macroBytes.Add(new byte[]
                 {
-                    (byte)REWASD_MACRO_COMMAND.m_profile_bit_reset, 1, mode,
+                    (byte)REWASD_MACRO_COMMAND.m_profile_bit_set, 1, mode,
                     (byte)(REWASD_MACRO_COMMAND.m_if_shift_mode_0 + mode), 3, 0,
-                    (byte)REWASD_MACRO_COMMAND.m_profile_bit_set, 1, mode
+                    (byte)REWASD_MACRO_COMMAND.m_profile_bit_reset, 1, mode
                 });
             }
             macroBytes.Add(new byte[] { (byte)REWASD_MACRO_COMMAND.m_pause_ushort, (byte)(ModeTimerPeriod % 256), (byte)(ModeTimerPeriod / 256) });
