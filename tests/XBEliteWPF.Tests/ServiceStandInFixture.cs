@@ -23,7 +23,7 @@ namespace XBEliteWPF.Tests
 
         public ServiceStandInFixture()
         {
-            string root = AppDomain.CurrentDomain.BaseDirectory;
+            string root = Path.GetDirectoryName(typeof(ServiceStandInFixture).Assembly.Location);
             while (!File.Exists(Path.Combine(root, "XBElite.slnx")))
             {
                 root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
