@@ -21,7 +21,6 @@ namespace XBEliteWPF.Tests
     {
         private static readonly KeyScanCodeV2 A = KeyScanCodeV2.FindKeyScanCodeByKey(Key.A);
 
-
         private readonly IXBServiceCommunicator _communicator = App.XBServiceCommunicator;
         private readonly IConfigFileService _configFileService = new ConfigFileService();
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "ProfileTests-" + Guid.NewGuid().ToString("N"));

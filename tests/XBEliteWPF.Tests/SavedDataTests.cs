@@ -27,7 +27,6 @@ namespace XBEliteWPF.Tests
     [Collection("ServiceStandIn")]
     public class SavedDataTests : IDisposable
     {
-
         private readonly IXBServiceCommunicator _communicator = App.XBServiceCommunicator;
         private readonly string _savedDataFolder = App.PROGRAMM_DATA_DIRECTORY_PATH;
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "SavedDataTests-" + Guid.NewGuid().ToString("N"));

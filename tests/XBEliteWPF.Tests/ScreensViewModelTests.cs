@@ -14,7 +14,6 @@ namespace XBEliteWPF.Tests
     [Collection("ServiceStandIn")]
     public class ScreensViewModelTests : IDisposable
     {
-
         private readonly IXBServiceCommunicator _communicator = App.XBServiceCommunicator;
         private readonly string _savedDataFolder = App.PROGRAMM_DATA_DIRECTORY_PATH;
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "ScreensViewModelTests-" + Guid.NewGuid().ToString("N"));
