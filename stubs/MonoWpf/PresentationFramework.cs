@@ -84,10 +84,6 @@ namespace System.Windows
 
         public Window MainWindow { get; set; }
 
-        protected virtual void OnActivated(EventArgs e)
-        {
-        }
-
         protected virtual void OnStartup(StartupEventArgs e)
         {
         }

@@ -11,14 +11,20 @@ namespace JalraLia.NET.Common.DSBaseApp
 
         public event EventHandler OnMainWindowContentRendered;
 
-        protected override void OnActivated(EventArgs e)
+        /// <summary>
+        /// The main window is watched once the subclass's start has made it: the queued call runs
+        /// before the window first draws.
+        /// </summary>
+        protected override void OnStartup(StartupEventArgs e)
         {
-            base.OnActivated(e);
-            if (MainWindow != null)
+            base.OnStartup(e);
+            Dispatcher.BeginInvoke(new Action(() =>
             {
-                MainWindow.ContentRendered -= MainWindowContentRendered;
-                MainWindow.ContentRendered += MainWindowContentRendered;
-            }
+                if (MainWindow != null)
+                {
+                    MainWindow.ContentRendered += MainWindowContentRendered;
+                }
+            }));
         }
 
         private void MainWindowContentRendered(object sender, EventArgs e)
