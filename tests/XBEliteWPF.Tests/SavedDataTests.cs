@@ -8,6 +8,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using JalraLia.NET.Common.Utils;
 using JalraLia.NET.Common.Utils.Clases;
 using Microsoft.Win32;
+using Unity;
 using XBEliteWPF.DataModels.ControllerProfileInfo;
 using XBEliteWPF.DataModels.GamepadSlotHotkeyCollection;
 using XBEliteWPF.DataModels.InitializedDevicesCollection;
@@ -20,6 +21,7 @@ using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.Services;
 using XBEliteWPF.Services.Interfaces;
 using XBEliteWPF.Utils;
+using XBEliteWPF.ViewModels;
 using Xunit;
 
 namespace XBEliteWPF.Tests
@@ -288,6 +290,25 @@ namespace XBEliteWPF.Tests
             Assert.False(read["pad"].IsChanged);
             Assert.Equal(new[] { 0x1D, 0x2A, 0x3D }, read["keys"].Slot3AssociatedButtonCollection.Select(b => KeyScanCodeV2.GetIndex(b.KeyScanCode)));
             Assert.Equal(1, messages);
+        }
+
+        /// <summary>
+        /// The Elite 2 screen's Submit, as the start joins it, saves through the gamepad service.
+        /// </summary>
+        [Fact]
+        public void SubmitInitializesAndSavesOnlyAnElite2()
+        {
+            IUnityContainer container = new UnityContainer();
+            container.RegisterSingleton<IGamepadService, GamepadService>();
+            InitializeElite2VM vm = container.Resolve<InitializeElite2VM>();
+
+            vm.GamepadService.CurrentGamepad = new ControllerVM(1234567, ControllerTypeEnum.XboxOne, 0x045E, 0x02EA);
+            vm.SubmitCommand.Execute();
+            Assert.Empty(vm.GamepadService.InitializedDevices);
+
+            vm.GamepadService.CurrentGamepad = new ControllerVM(7654321, ControllerTypeEnum.XboxElite2, 0x045E, 0x0B00);
+            vm.SubmitCommand.Execute();
+            Assert.Equal("7654321", Assert.Single(new GamepadService().InitializedDevices).ID);
         }
     }
 }
