@@ -21,23 +21,22 @@ using Xunit;
 namespace XBEliteWPF.Tests
 {
     [Collection("ServiceStandIn")]
-    public class ConfigJSONTests : IDisposable
+    public class ConfigJSONTests : ConnectedAppTest
     {
         private static readonly KeyScanCodeV2 A = KeyScanCodeV2.FindKeyScanCodeByKey(Key.A);
         private static readonly KeyScanCodeV2 B = KeyScanCodeV2.FindKeyScanCodeByKey(Key.B);
         private static readonly KeyScanCodeV2 C = KeyScanCodeV2.FindKeyScanCodeByKey(Key.C);
 
-        private readonly IXBServiceCommunicator _communicator = App.XBServiceCommunicator;
         private readonly string _file = Path.Combine(Path.GetTempPath(), "config-" + Guid.NewGuid() + ".json");
 
         public ConfigJSONTests(ServiceStandInFixture standIn)
+            : base(standIn)
         {
-            App.XBServiceCommunicator = standIn.Communicator;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            App.XBServiceCommunicator = _communicator;
+            base.Dispose();
             File.Delete(_file);
         }
 

@@ -28,7 +28,7 @@ namespace XBEliteWPF.Tests
     /// applied to the service stand-in.
     /// </summary>
     [Collection("ServiceStandIn")]
-    public class MacroCompilerApplyTests : IDisposable
+    public class MacroCompilerApplyTests : ConnectedAppTest
     {
         private const ulong XBOX_ID = 4660;
         private const ulong KEYBOARD_ID = 4665;
@@ -39,20 +39,19 @@ namespace XBEliteWPF.Tests
 
         private readonly XBServiceCommunicator _connectedCommunicator;
 
-        private readonly IXBServiceCommunicator _communicator = App.XBServiceCommunicator;
         private readonly ILicensingService _licensingService = App.LicensingService;
         private IConfigFileService _configFileService = new ConfigFileService();
         private readonly string _configPath = Path.Combine(Path.GetTempPath(), "MacroCompilerApplyTests-" + Guid.NewGuid().ToString("N") + ".rewasd");
 
         public MacroCompilerApplyTests(ServiceStandInFixture standIn)
+            : base(standIn)
         {
             _connectedCommunicator = standIn.Communicator;
-            App.XBServiceCommunicator = _connectedCommunicator;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            App.XBServiceCommunicator = _communicator;
+            base.Dispose();
             App.LicensingService = _licensingService;
             File.Delete(_configPath);
         }

@@ -14,7 +14,10 @@ namespace XBEliteWPF.Tests
         private static readonly KeyScanCodeV2 A = KeyScanCodeV2.FindKeyScanCodeByKey(Key.A);
         private static readonly KeyScanCodeV2 B = KeyScanCodeV2.FindKeyScanCodeByKey(Key.B);
 
-        private static MacroSequence Sequence(params BaseMacro[] items)
+        /// <summary>
+        /// A one-time sequence of BUTTON_1 holding the items.
+        /// </summary>
+        internal static MacroSequence Sequence(params BaseMacro[] items)
         {
             MacroSequence sequence = new MacroSequence(GamepadButton.BUTTON_1, MacroSequenceType.Onetime, ActivatorType.Single);
             foreach (BaseMacro item in items)

@@ -17,25 +17,24 @@ using Xunit;
 namespace XBEliteWPF.Tests
 {
     [Collection("ServiceStandIn")]
-    public class ProfileTests : IDisposable
+    public class ProfileTests : ConnectedAppTest
     {
         private static readonly KeyScanCodeV2 A = KeyScanCodeV2.FindKeyScanCodeByKey(Key.A);
 
-        private readonly IXBServiceCommunicator _communicator = App.XBServiceCommunicator;
         private readonly IConfigFileService _configFileService = new ConfigFileService();
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "ProfileTests-" + Guid.NewGuid().ToString("N"));
         private readonly string _file;
 
         public ProfileTests(ServiceStandInFixture standIn)
+            : base(standIn)
         {
-            App.XBServiceCommunicator = standIn.Communicator;
             Directory.CreateDirectory(_folder);
             _file = Path.Combine(_folder, "Race.rewasd");
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            App.XBServiceCommunicator = _communicator;
+            base.Dispose();
             Directory.Delete(_folder, true);
         }
 

@@ -27,9 +27,8 @@ using Xunit;
 namespace XBEliteWPF.Tests
 {
     [Collection("ServiceStandIn")]
-    public class SavedDataTests : IDisposable
+    public class SavedDataTests : ConnectedAppTest
     {
-        private readonly IXBServiceCommunicator _communicator = App.XBServiceCommunicator;
         private readonly string _savedDataFolder = App.PROGRAMM_DATA_DIRECTORY_PATH;
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "SavedDataTests-" + Guid.NewGuid().ToString("N"));
 
@@ -37,15 +36,15 @@ namespace XBEliteWPF.Tests
         /// Each test saves into a folder of its own, which Save creates.
         /// </summary>
         public SavedDataTests(ServiceStandInFixture standIn)
+            : base(standIn)
         {
             App.PROGRAMM_DATA_DIRECTORY_PATH = _folder;
-            App.XBServiceCommunicator = standIn.Communicator;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             App.PROGRAMM_DATA_DIRECTORY_PATH = _savedDataFolder;
-            App.XBServiceCommunicator = _communicator;
+            base.Dispose();
             if (Directory.Exists(_folder))
             {
                 Directory.Delete(_folder, true);

@@ -5,6 +5,7 @@ using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure.KeyBindings.MacroBinding;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using Xunit;
+using static XBEliteWPF.Tests.MacroSequenceTests;
 
 namespace XBEliteWPF.Tests
 {
@@ -13,17 +14,6 @@ namespace XBEliteWPF.Tests
         private static readonly KeyScanCodeV2 Ctrl = KeyScanCodeV2.FindKeyScanCodeByKey(Key.LeftCtrl);
         private static readonly KeyScanCodeV2 Alt = KeyScanCodeV2.FindKeyScanCodeByKey(Key.LeftAlt);
         private static readonly KeyScanCodeV2 A = KeyScanCodeV2.FindKeyScanCodeByKey(Key.A);
-
-        private static MacroSequence Sequence(params BaseMacro[] items)
-        {
-            MacroSequence sequence = new MacroSequence(GamepadButton.BUTTON_1, MacroSequenceType.Onetime, ActivatorType.Single);
-            foreach (BaseMacro item in items)
-            {
-                item.HostMacroSequence = sequence;
-                sequence.Add(item);
-            }
-            return sequence;
-        }
 
         private static MacroKeyBinding Press(KeyScanCodeV2 key, MacroKeyType type)
         {

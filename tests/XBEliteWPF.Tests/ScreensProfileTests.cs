@@ -23,11 +23,10 @@ namespace XBEliteWPF.Tests
     /// the game "Race" with the profiles "b" (empty) and "a" (BUTTON_1 mapped to A).
     /// </summary>
     [Collection("ServiceStandIn")]
-    public class ScreensProfileTests : IDisposable
+    public class ScreensProfileTests : ConnectedAppTest
     {
         private static readonly KeyScanCodeV2 A = KeyScanCodeV2.FindKeyScanCodeByKey(Key.A);
 
-        private readonly IXBServiceCommunicator _communicator = App.XBServiceCommunicator;
         private readonly string _savedDataFolder = App.PROGRAMM_DATA_DIRECTORY_PATH;
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "ScreensProfileTests-" + Guid.NewGuid().ToString("N"));
         private readonly MainContentVM _vm;
@@ -43,9 +42,9 @@ namespace XBEliteWPF.Tests
         }
 
         public ScreensProfileTests(ServiceStandInFixture standIn)
+            : base(standIn)
         {
             App.PROGRAMM_DATA_DIRECTORY_PATH = _folder;
-            App.XBServiceCommunicator = standIn.Communicator;
             string game = Path.Combine(GameProfilesService.GAMES_DIRECTORY_PATH, "Race");
             Directory.CreateDirectory(game);
             IConfigFileService configFileService = new ConfigFileService();
@@ -65,10 +64,10 @@ namespace XBEliteWPF.Tests
             _vm = container.Resolve<MainContentVM>();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             App.PROGRAMM_DATA_DIRECTORY_PATH = _savedDataFolder;
-            App.XBServiceCommunicator = _communicator;
+            base.Dispose();
             Directory.Delete(_folder, true);
         }
 

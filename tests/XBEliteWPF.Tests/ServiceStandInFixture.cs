@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using XBEliteWPF.Services;
+using XBEliteWPF.Services.Interfaces;
 using XBEliteWPF.Utils;
 using Xunit;
 
@@ -100,6 +101,25 @@ namespace XBEliteWPF.Tests
                 _process.WaitForExit(5000);
             }
             _process.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// A test that hands the program the fixture's connected client as App's client, and gives
+    /// the one before back after it.
+    /// </summary>
+    public abstract class ConnectedAppTest : IDisposable
+    {
+        private readonly IXBServiceCommunicator _communicator = App.XBServiceCommunicator;
+
+        protected ConnectedAppTest(ServiceStandInFixture standIn)
+        {
+            App.XBServiceCommunicator = standIn.Communicator;
+        }
+
+        public virtual void Dispose()
+        {
+            App.XBServiceCommunicator = _communicator;
         }
     }
 
