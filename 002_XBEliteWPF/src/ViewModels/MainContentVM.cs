@@ -6,6 +6,7 @@ using XBEliteWPF.DataModels;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.Controller;
+using XBEliteWPF.Infrastructure.KeyBindings;
 using XBEliteWPF.Infrastructure.KeyBindings.XB;
 using XBEliteWPF.Services.Interfaces;
 using XBEliteWPF.ViewModels.Base;
@@ -75,13 +76,22 @@ namespace XBEliteWPF.ViewModels
         }
 
         /// <summary>
-        /// The first pressed button's binding in the current profile is shown in the binding frame.
+        /// While a shift modifier of the current profile is edited, the first pressed button becomes
+        /// its button and the edit ends; otherwise that button's binding in the current profile is
+        /// shown in the binding frame.
         /// </summary>
         public void OnControllerKeyDown(List<GamepadButtonDescription> buttons)
         {
             ProfileVM profile = GameProfilesService.CurrentGame?.CurrentProfile;
             if (profile != null)
             {
+                ShiftModificator editedShift = profile.BindingCollection.ShiftModificators.CurrentEditItem;
+                if (editedShift != null)
+                {
+                    editedShift.GamepadButton = buttons[0].Button;
+                    profile.BindingCollection.ShiftModificators.CurrentEditItem = null;
+                    return;
+                }
                 CurrentXBBinding = profile.BindingCollection[buttons[0].Button];
             }
         }
