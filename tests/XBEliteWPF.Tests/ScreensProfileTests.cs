@@ -8,6 +8,8 @@ using XBEliteWPF.DataModels.GamepadActiveProfiles;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.Controller;
+using XBEliteWPF.Infrastructure.KeyBindings;
+using XBEliteWPF.Infrastructure.KeyBindings.ShiftModificators;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.Services;
 using XBEliteWPF.Services.Interfaces;
@@ -90,6 +92,21 @@ namespace XBEliteWPF.Tests
 
             Assert.Same(_vm.GameProfilesService.CurrentGame.CurrentProfile.BindingCollection[GamepadButton.BUTTON_1], _vm.CurrentXBBinding);
             Assert.Same(A, _vm.CurrentXBBinding.SingleActivator.MappedKey);
+        }
+
+        [Fact]
+        public void WhileAShiftIsEditedThePressedButtonBecomesItsButtonAndTheEditEnds()
+        {
+            ShiftModificatorDictionary shifts = _vm.GameProfilesService.CurrentGame.CurrentProfile.BindingCollection.ShiftModificators;
+            ShiftModificator shift = shifts[ShiftModificatorNum.Shift2];
+            shift.EditCommand.Execute();
+
+            _vm.OnControllerKeyDown(new List<GamepadButtonDescription> { GamepadButtonDescription.FindGamepadButtonDescriptionByGamepadButton(GamepadButton.BUTTON_6) });
+
+            Assert.Equal(GamepadButton.BUTTON_6, shift.GamepadButton);
+            Assert.Null(shifts.CurrentEditItem);
+            Assert.False(shift.IsEditMode);
+            Assert.Null(_vm.CurrentXBBinding);
         }
 
         [Fact]
