@@ -8,6 +8,8 @@ using XBEliteWPF.Infrastructure.KeyBindings.ActivatorXB;
 using XBEliteWPF.Infrastructure.KeyBindings.Mask;
 using XBEliteWPF.Infrastructure.KeyBindings.MacroBinding;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
+using XBEliteWPF.Infrastructure.reWASDMapping.RewasduserCommands;
+using XBEliteWPF.Infrastructure.reWASDMapping.RewasduserCommands.RewasdCommands;
 using XBEliteWPF.MacroCompilers;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtil;
@@ -249,10 +251,30 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
         }
 
         /// <summary>
+        /// A user command, once: a macro command plays its own key macro, turning the wireless
+        /// gamepad off powers the controller down, and any other command is broadcast to the
+        /// program, which carries it out by its id (the service's macro command message).
+        /// </summary>
+        private static byte[] CompileUserCommand(BaseRewasdUserCommand userCommand, MaxDeflectionData maxDeflectionData, bool controllerTriggerRumbleMotorPresent, byte modeIndex)
+        {
+            if (userCommand is MacroUserCommand macroUserCommand)
+            {
+                return CompileMacroSequence(macroUserCommand.MacroSequence, maxDeflectionData, controllerTriggerRumbleMotorPresent, modeIndex);
+            }
+            if (userCommand is SimpleServiceUserCommand serviceCommand && serviceCommand.RewasdUserServiceCommand == RewasdUserServiceCommand.TurnWirelessGamepadOff)
+            {
+                // No operand: the controller whose macro runs is powered down (this program's own).
+                return Bytes(REWASD_MACRO_COMMAND.m_power_down);
+            }
+            // The operand is the command id, two bytes low first: the layout is this program's own.
+            return new[] { (byte)REWASD_MACRO_COMMAND.m_broadcast, (byte)(userCommand.CommandId & 0xFF), (byte)(userCommand.CommandId >> 8 & 0xFF) };
+        }
+
+        /// <summary>
         /// The press byte code of one activator's one-key mapping, as its target takes it (a key,
-        /// a mouse move, a virtual gamepad button, stick direction or rumble), and the steps that
-        /// undo it on release. isLooping: the press runs until the release stops it. Turbo repeats
-        /// the press and release every TurboDelay while the input is held.
+        /// a mouse move, a virtual gamepad button, stick direction, rumble or user command), and
+        /// the steps that undo it on release. isLooping: the press runs until the release stops
+        /// it. Turbo repeats the press and release every TurboDelay while the input is held.
         /// </summary>
         private bool CompileOneKey(ActivatorXBBinding activator, ref List<MaskItemCondition> maskItemConditions, ref List<ControllerTypeEnum> controllerTypeList,
             ref List<int> controllerBitmaskList, bool controllerTriggerRumbleMotorPresent, MouseData mouseData, MaxDeflectionData maxDeflectionData,
@@ -271,6 +293,13 @@ namespace XBEliteWPF.Infrastructure.KeyBindings.XB
                         controllerTriggerRumbleMotorPresent))
                 : null;
 
+            if (activator.MappedKey is BaseRewasdUserCommand userCommand)
+            {
+                press = Concat(rumble, CompileUserCommand(userCommand, maxDeflectionData, controllerTriggerRumbleMotorPresent, modeIndex));
+                release = new byte[0];
+                isLooping = false;
+                return true;
+            }
             if (keyScanCode == null || keyScanCode.IsNotMapped || keyScanCode.IsDoNotInherit)
             {
                 if (rumble == null)
