@@ -53,6 +53,8 @@ namespace XBEliteWPF
             container.RegisterSingleton<IGameProfilesService, GameProfilesService>();
 
             MainWindow = new Window { Content = new MainContent { DataContext = container.Resolve<MainContentVM>() } };
+            container.RegisterSingleton<IWindowsMessageProcessor, WindowsMessageProcessor>();
+            container.Resolve<IWindowsMessageProcessor>().Attach(MainWindow);
             MainWindow.Show();
         }
 

@@ -89,5 +89,53 @@ namespace XBEliteWPF.Tests
             Assert.Equal(new[] { (byte)REWASD_MACRO_COMMAND.m_power_down }, Press(profile, GamepadButton.BUTTON_2));
             Assert.Equal(new byte[] { (byte)REWASD_MACRO_COMMAND.m_broadcast, 11, 0 }, Press(profile, GamepadButton.BUTTON_3));
         }
+
+        /// <summary>
+        /// The tests' own executable command, which only counts its runs.
+        /// </summary>
+        private class CountingCommand : BaseExecutableRewasdUserCommand
+        {
+            public int Runs;
+
+            public CountingCommand(int id)
+                : base(id, "", 0, "")
+            {
+            }
+
+            public override bool Execute()
+            {
+                Runs++;
+                return true;
+            }
+        }
+
+        [Fact]
+        public void TheMacroCommandMessageRunsTheCommandWithItsIdAndIgnoresAnUnknownId()
+        {
+            BaseRewasdUserCommand[] table = BaseRewasdUserCommand.REWASD_USER_COMMAND_TABLE;
+            BaseRewasdUserCommand[] saved = (BaseRewasdUserCommand[])table.Clone();
+            try
+            {
+                // Every command that acts on the machine gives way to a counting one with its id.
+                for (int i = 0; i < table.Length; i++)
+                {
+                    if (table[i] is BaseExecutableRewasdUserCommand)
+                    {
+                        table[i] = new CountingCommand(table[i].CommandId);
+                    }
+                }
+                CountingCommand hibernate = (CountingCommand)table.Single(x => x.CommandId == 13);
+
+                Assert.Same(hibernate, WindowsMessageProcessor.ExecuteUserCommand(13));
+                Assert.Null(WindowsMessageProcessor.ExecuteUserCommand(99));
+
+                Assert.Equal(1, hibernate.Runs);
+                Assert.Equal(1, table.OfType<CountingCommand>().Sum(x => x.Runs));
+            }
+            finally
+            {
+                Array.Copy(saved, table, table.Length);
+            }
+        }
     }
 }
