@@ -95,7 +95,7 @@ namespace XBEliteWPF.Tests
         }
 
         [Fact]
-        public void WhileAShiftIsEditedThePressedButtonBecomesItsButtonAndTheEditEnds()
+        public void WhileAShiftIsEditedThePressedButtonBecomesItsButtonTheEditEndsAndTheProfileCanBeSaved()
         {
             ShiftModificatorDictionary shifts = _vm.GameProfilesService.CurrentGame.CurrentProfile.BindingCollection.ShiftModificators;
             ShiftModificator shift = shifts[ShiftModificatorNum.Shift2];
@@ -107,6 +107,7 @@ namespace XBEliteWPF.Tests
             Assert.Null(shifts.CurrentEditItem);
             Assert.False(shift.IsEditMode);
             Assert.Null(_vm.CurrentXBBinding);
+            Assert.True(_vm.GameProfilesService.CurrentGame.CurrentProfile.SaveProfileCommand.CanExecute());
         }
 
         [Fact]

@@ -150,8 +150,8 @@ namespace XBEliteWPF.DataModels
 
         /// <summary>
         /// Replaces the collection on every call: the profile edits the first gamepad's bindings of
-        /// a new device set, which a read fills. The handlers are attached to the new instance so
-        /// the Save command's enabled state follows edits made to it.
+        /// a new device set, which a read fills. The handlers are attached to the new instance and
+        /// its shift modifiers so the Save command's enabled state follows edits made to them.
         /// </summary>
         private void CreateBindingCollection()
         {
@@ -159,6 +159,11 @@ namespace XBEliteWPF.DataModels
             _shiftModificators = XBUtils.CreateDefaultShiftModificatorsCollection();
             BindingCollection = _bindingsCollections.FindGamepadCollection(0, true).MainXBBindingCollection;
             BindingCollection.ShiftModificators = _shiftModificators;
+            // A shift modifier's button or toggle is part of the config: its change is one to save.
+            foreach (ShiftModificator shift in _shiftModificators.Values)
+            {
+                shift.ControllerButtonChanged += (s, e) => { BindingCollection.IsChanged = true; };
+            }
             BindingCollection.OnMainOrShiftCollectionItemPropertyChangedExtended += (s, e) => { SaveProfileCommand.RaiseCanExecuteChanged(); };
             BindingCollection.IsChangedModifiedEvent += () => { SaveProfileCommand.RaiseCanExecuteChanged(); };
         }
