@@ -42,8 +42,7 @@ namespace XBEliteWPF.Tests
             Assert.False(response.IsResponseValid);
             Assert.True((await communicator.GetVersion()).IsResponseValid);
             _standIn.WaitForLine(l => l == "GET_VERSION" && _standIn.Lines.Skip(before).Contains(l));
-            // Files saved by other tests may still be handed to the service (sub-code 0x0A).
-            Assert.DoesNotContain(_standIn.Lines.Skip(before), l => l.StartsWith("LICENSE_CONTROL") && !l.EndsWith("(sub-code 0x0A)"));
+            Assert.DoesNotContain(_standIn.Lines.Skip(before), l => l.StartsWith("LICENSE_CONTROL"));
         }
     }
 }
