@@ -1,6 +1,10 @@
 using System.Linq;
 using System.Threading.Tasks;
+using BelsaZo;
+using XBEliteWPF.License.Licensing.ComStructures;
+using XBEliteWPF.License.Licensing.Enums;
 using XBEliteWPF.Services;
+using XBEliteWPF.Services.Interfaces;
 using Xunit;
 
 namespace XBEliteWPF.Tests
@@ -20,10 +24,13 @@ namespace XBEliteWPF.Tests
         {
             var communicator = _standIn.LicensingCommunicator;
             var licensing = new LicensingService(communicator);
+            var announced = new TaskCompletionSource<LicenseCheckResult>();
+            licensing.OnLicenseChangedCompleted += result => announced.TrySetResult(result);
 
             await communicator.ReinitService(false);
             await licensing.WaitForLicenseChecked();
 
+            Assert.Equal(LicenseCheckingResultEnum.lcrFailed, (await announced.Task).Result);
             Assert.False(licensing.IsValidLicense);
             Assert.False(licensing.IsMacroFeatureUnlocked);
             Assert.False(await licensing.TryActivateFeatureOnApplyConfig(true, false, false));
@@ -43,6 +50,32 @@ namespace XBEliteWPF.Tests
             Assert.True((await communicator.GetVersion()).IsResponseValid);
             _standIn.WaitForLine(l => l == "GET_VERSION" && _standIn.Lines.Skip(before).Contains(l));
             Assert.DoesNotContain(_standIn.Lines.Skip(before), l => l.StartsWith("LICENSE_CONTROL"));
+        }
+
+        /// <summary>
+        /// A service that never answers, as the licensing client gives it when its pipe is not
+        /// connected.
+        /// </summary>
+        private class SilentCommunicator : ILicensingCommunicator
+        {
+            public event LicensingCommunicator.LicensingCommunicatorInitedDelegate LicensingCommunicatorInited { add { } remove { } }
+            public Task<ServiceResponseWrapper<REWASD_GET_VERSION_RESPONSE>> GetVersion() => null;
+            public Task ReinitService(bool checkServices = true) => Task.CompletedTask;
+            public Task<ServiceLicensingResponseWrapper<REWASD_LICENSE_CONTROL_RESPONSE>> LicenseControl(byte[] buffer, uint inputBufferSize, uint outputBufferSize)
+                => Task.FromResult(new ServiceLicensingResponseWrapper<REWASD_LICENSE_CONTROL_RESPONSE>(default(REWASD_LICENSE_CONTROL_RESPONSE), false));
+        }
+
+        [Fact]
+        public async Task AnUnansweredCheckIsAConnectionError()
+        {
+            var licensing = new LicensingService(new SilentCommunicator());
+            LicenseCheckResult announced = default(LicenseCheckResult);
+            licensing.OnLicenseChangedCompleted += result => announced = result;
+
+            await licensing.CheckLicenseAsync();
+
+            Assert.Equal(LicenseCheckingResultEnum.lcrConnectionError, announced.Result);
+            Assert.False(licensing.IsValidLicense);
         }
     }
 }

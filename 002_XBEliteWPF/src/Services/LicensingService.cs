@@ -36,6 +36,7 @@ namespace XBEliteWPF.Services
         private readonly ILicensingCommunicator _licensingCommunicator;
         private readonly TaskCompletionSource<bool> _licenseChecked = new TaskCompletionSource<bool>();
         private LicenseCheckResult _lastCheckResult;
+        private bool _lastRequestAnswered;
         private LicenseInfo _licenseInfo;
 
         public event LicenseChangedDelegate OnLicenseChangedCompleted;
@@ -76,9 +77,9 @@ namespace XBEliteWPF.Services
             try
             {
                 LicenseCheckResult? result = await LicenseRequest<LicenseCheckResult>(LICENSE_CONTROL_CHECK_LICENSE, force ? "1" : "0");
-                _lastCheckResult = result ?? default(LicenseCheckResult);
+                _lastCheckResult = result ?? new LicenseCheckResult { Result = _lastRequestAnswered ? LicenseCheckingResultEnum.lcrFailed : LicenseCheckingResultEnum.lcrConnectionError };
                 IsValidLicense = result.HasValue && result.Value.IsSuccessResult != 0 && result.Value.Result == LicenseCheckingResultEnum.lcrSuccess;
-                Tracer.TraceWrite("LicensingService: licence check " + (result.HasValue ? result.Value.Result.ToString() : "not answered"));
+                Tracer.TraceWrite("LicensingService: licence check " + _lastCheckResult.Result);
                 await RefreshLicensingPropertiesAsync();
             }
             finally
@@ -190,7 +191,8 @@ namespace XBEliteWPF.Services
 
         /// <summary>
         /// Sends one license-control request and reads its reply buffer as T; null when the service
-        /// refuses or does not answer.
+        /// refuses or does not answer. Whether any reply came (one with a header) is kept for the
+        /// licence check's result.
         /// </summary>
         private async Task<T?> LicenseRequest<T>(byte subCode, string argument) where T : struct
         {
@@ -200,6 +202,7 @@ namespace XBEliteWPF.Services
                 payload = payload.Concat(Encoding.Unicode.GetBytes(argument + '\0')).ToArray();
             }
             var response = await _licensingCommunicator.LicenseControl(payload, (uint)payload.Length, (uint)Marshal.SizeOf<T>());
+            _lastRequestAnswered = response.ServiceResponse.Header.Size != 0;
             if (!response.IsResponseValid)
             {
                 return null;
