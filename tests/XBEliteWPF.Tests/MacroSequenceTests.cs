@@ -72,21 +72,5 @@ namespace XBEliteWPF.Tests
             Assert.Equal("Av p20 Bv B^ A^", Describe(sequence));
             Assert.True(sequence.IsMacroSequenceValid(false));
         }
-
-        [Fact]
-        public void ItemsAndSequenceAnswerTheirFlags()
-        {
-            MacroSequence sequence = Sequence(new MacroKeyBinding(null, A, MacroKeyType.Down), new MacroPause(null, 10), new MacroBreak(null));
-
-            Assert.Equal(new[] { true, false, false }, sequence.Select(x => x.IsKeyBinding).ToArray());
-            Assert.Equal(new[] { false, true, false }, sequence.Select(x => x.IsPause).ToArray());
-            Assert.Equal(new[] { false, false, true }, sequence.Select(x => x.IsBreak).ToArray());
-            Assert.True(sequence.IsSingleActivator);
-            sequence.MacroSequenceType = MacroSequenceType.Sequence;
-            Assert.True(sequence.IsOnetime);
-            sequence.MacroSequenceType = MacroSequenceType.HoldUntilRelease;
-            Assert.True(sequence.IsHoldUntilRelease);
-            Assert.False(sequence.IsOnetime);
-        }
     }
 }

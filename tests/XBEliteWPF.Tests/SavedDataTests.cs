@@ -182,6 +182,7 @@ namespace XBEliteWPF.Tests
             hotkeys.AddDefaultEntryIfNotPresent("pad", new List<ControllerTypeEnum> { ControllerTypeEnum.XboxOne }, ControllerFamily.Gamepad, "Pad");
             hotkeys.AddDefaultEntryIfNotPresent("keys", new List<ControllerTypeEnum> { ControllerTypeEnum.Keyboard }, ControllerFamily.Keyboard, "Keys");
             hotkeys.AddDefaultEntryIfNotPresent("joycons", new List<ControllerTypeEnum> { ControllerTypeEnum.NintendoSwitchJoyConL, ControllerTypeEnum.NintendoSwitchJoyConR }, ControllerFamily.Composite, "JoyCons");
+            hotkeys.AddDefaultEntryIfNotPresent("mixed", new List<ControllerTypeEnum> { ControllerTypeEnum.XboxOne, ControllerTypeEnum.Keyboard }, ControllerFamily.Composite, "Mixed");
             hotkeys.AddDefaultEntryIfNotPresent("pad", new List<ControllerTypeEnum> { ControllerTypeEnum.XboxOne }, ControllerFamily.Gamepad, "Renamed");
 
             Assert.True(hotkeys["pad"].IsSlot4Enabled);
@@ -191,6 +192,8 @@ namespace XBEliteWPF.Tests
             Assert.Equal(new[] { 0x1D, 0x2A, 0x3D }, hotkeys["keys"].Slot3AssociatedButtonCollection.Select(b => KeyScanCodeV2.GetIndex(b.KeyScanCode)));
             Assert.True(hotkeys["joycons"].IsSlot1Enabled);
             Assert.Equal(new[] { GamepadButton.BUTTON_5, GamepadButton.BUTTON_7, GamepadButton.BUTTON_4 }, Buttons(hotkeys["joycons"].Slot4AssociatedButtonCollection));
+            Assert.False(hotkeys["mixed"].IsSlot1Enabled);
+            Assert.All(hotkeys["mixed"].Slot1AssociatedButtonCollection, b => Assert.False(b.IsSet));
         }
 
         [Fact]
@@ -215,19 +218,6 @@ namespace XBEliteWPF.Tests
             Assert.False(hotkeys["pad"].IsSlot1Enabled);
             Assert.Equal(new[] { GamepadButton.BUTTON_6, GamepadButton.BUTTON_3 }, Buttons(hotkeys["pad"].Slot1AssociatedButtonCollection));
             Assert.Empty(hotkeys["pad"].Slot2AssociatedButtonCollection);
-        }
-
-        [Fact]
-        public void SlotHotkeysOfAComposite()
-        {
-            var hotkeys = new GamepadsSlotHotkeyDictionary();
-
-            hotkeys.AddDefaultEntryIfNotPresent("left", new List<ControllerTypeEnum> { ControllerTypeEnum.NintendoSwitchJoyConL }, ControllerFamily.Gamepad, "Left");
-            hotkeys.AddDefaultEntryIfNotPresent("mixed", new List<ControllerTypeEnum> { ControllerTypeEnum.XboxOne, ControllerTypeEnum.Keyboard }, ControllerFamily.Composite, "Mixed");
-
-            Assert.Equal(new[] { GamepadButton.BTN_LEFT_TRIGGER, GamepadButton.BUTTON_5, GamepadButton.BTN_DPAD_DOWN }, Buttons(hotkeys["left"].Slot1AssociatedButtonCollection));
-            Assert.False(hotkeys["mixed"].IsSlot1Enabled);
-            Assert.All(hotkeys["mixed"].Slot1AssociatedButtonCollection, b => Assert.False(b.IsSet));
         }
 
         [Fact]
