@@ -155,5 +155,16 @@ namespace XBEliteWPF.Tests
             Assert.Equal("", config.GetAppNameFromFile(_file));
             Assert.Throws<FileNotFoundException>(() => config.ReadBindingsFromFile(_file, ref wrappers, ref shifts, false));
         }
+
+        [Fact]
+        public void AFileWithNoDeviceIsNoConfigToTheFileService()
+        {
+            IConfigFileService service = new ConfigFileService();
+            var wrappers = XBUtils.CreateDefaultCollectionXBBindingWrappers();
+            var shifts = XBUtils.CreateDefaultShiftModificatorsCollection();
+            File.WriteAllText(_file, "{ \"schemaVersion\": 3.0, \"appVersion\": \"5.4.0\" }");
+
+            Assert.False(service.ParseConfigFile(_file, ref wrappers, ref shifts, out _, false));
+        }
     }
 }

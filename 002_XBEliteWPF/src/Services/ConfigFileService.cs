@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using JalraLia.NET.Common.Localization;
@@ -20,8 +21,8 @@ namespace XBEliteWPF.Services
     public class ConfigFileService : IConfigFileService
     {
         /// <summary>
-        /// True once the file is read, whether or not it maps anything. A file that cannot be read
-        /// gives false, with the error shown when verbose. A JSON 3.0 file is never upgraded on
+        /// The reader's result: true once a device of the file is read, whether or not it maps
+        /// anything. A file that cannot be read gives false, with the error shown when verbose. A JSON 3.0 file is never upgraded on
         /// reading, so readWasUpdated is always false.
         /// </summary>
         public bool ParseConfigFile(string configPath, ref MainXBBindingCollectionWrapperCollection bindingsCollections, ref ShiftModificatorDictionary shiftModificators,
@@ -30,8 +31,7 @@ namespace XBEliteWPF.Services
             readWasUpdated = false;
             try
             {
-                new ConfigJSON_3_0().ReadBindingsFromFile(configPath, ref bindingsCollections, ref shiftModificators, false, jsonInfo);
-                return true;
+                return new ConfigJSON_3_0().ReadBindingsFromFile(configPath, ref bindingsCollections, ref shiftModificators, false, jsonInfo);
             }
             catch (Exception ex)
             {
@@ -62,11 +62,15 @@ namespace XBEliteWPF.Services
         }
 
         /// <summary>
-        /// A config of this format and program version that holds nothing yet.
+        /// A config of this format and program version that holds one gamepad and nothing mapped.
         /// </summary>
         public string GetDefaultProfile()
         {
-            return new RewasdJson { SchemaVersion = 3.0, AppVersion = "5.4.0" }.ToJson();
+            return new RewasdJson
+            {
+                SchemaVersion = 3.0, AppVersion = "5.4.0",
+                Devices = new Devices { Hardware = new List<HardwareDevice> { new HardwareDevice { Id = 1, Name = "gamepad" } } }
+            }.ToJson();
         }
     }
 }

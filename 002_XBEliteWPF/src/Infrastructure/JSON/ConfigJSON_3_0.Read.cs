@@ -170,12 +170,10 @@ namespace XBEliteWPF.Infrastructure.JSON
         }
 
         /// <summary>
-        /// Reads one gamepad's mappings into its layers. Returns true when a binding read has a
-        /// virtual mapping.
+        /// Reads one gamepad's mappings into its layers. Returns true once the device is read.
         /// </summary>
         private bool ReadGamepadBindingsFromFile(ref RewasdJson rewasdJson, byte deviceIndex, ref MainXBBindingCollection bindings, ref ShiftModificatorDictionary shiftModificators)
         {
-            bool someUnitHasVirtualMapping = false;
             var mappingList = JsonGetMappingList(ref rewasdJson) ?? new List<Mapping>();
             var buttonMasks = GetDeviceSingleButtonMasks(ref rewasdJson, deviceIndex);
 
@@ -196,7 +194,6 @@ namespace XBEliteWPF.Infrastructure.JSON
                     ReadActivatorRumble(layer[button].SingleActivator, singleMapping);
                 }
                 ReadGamepadButtonOtherActivators(ref rewasdJson, ref layer, buttonMappings.ToList(), button, buttonDescription);
-                someUnitHasVirtualMapping |= layer[button].IsAnyActivatorVirtualMappingPresent;
             }
 
             foreach (var hardwareMapping in mappingList.Where(x => x.Condition?.Hardware?.DeviceId == deviceIndex + 1 && x.Hardware != null))
@@ -227,7 +224,7 @@ namespace XBEliteWPF.Infrastructure.JSON
                     layer[(GamepadButton)buttonMasks[maskId]].SingleActivator.MappedKey = KeyScanCodeV2.NoInheritance;
                 }
             }
-            return someUnitHasVirtualMapping;
+            return true;
         }
 
         /// <summary>
@@ -255,11 +252,10 @@ namespace XBEliteWPF.Infrastructure.JSON
 
         /// <summary>
         /// Reads one keyboard or mouse device's mappings, unmaps and uninherited keys into the
-        /// bindings of its layers. Returns true when a binding read has a virtual mapping.
+        /// bindings of its layers. Returns true once the device is read.
         /// </summary>
         private bool ReadPeripheralBindingsFromFile(ref RewasdJson rewasdJson, byte groupId, byte deviceIndex, bool isMouse, ref MainXBBindingCollection bindings, ref ShiftModificatorDictionary shiftModificators)
         {
-            bool someUnitHasVirtualMapping = false;
             var mappingList = JsonGetMappingList(ref rewasdJson) ?? new List<Mapping>();
             var buttonMasks = GetDeviceSingleButtonMasks(ref rewasdJson, deviceIndex);
 
@@ -314,7 +310,6 @@ namespace XBEliteWPF.Infrastructure.JSON
                         ReadActivatorRumble(activator, mapping);
                     }
                 }
-                someUnitHasVirtualMapping |= xbBinding.IsAnyActivatorVirtualMappingPresent;
             }
 
             foreach (var hardwareMapping in mappingList.Where(x => x.Condition?.Hardware?.DeviceId == deviceIndex + 1 && x.Hardware?.Unmap == true))
@@ -343,7 +338,7 @@ namespace XBEliteWPF.Infrastructure.JSON
                     }
                 }
             }
-            return someUnitHasVirtualMapping;
+            return true;
         }
 
         /// <summary>
