@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using JalraLia.NET.Common.Utils;
 using XBEliteWPF.Services;
 using XBEliteWPF.Services.Interfaces;
 using XBEliteWPF.Utils;
@@ -13,9 +14,11 @@ using Xunit;
 namespace XBEliteWPF.Tests
 {
     /// <summary>
-    /// Starts the service stand-in under Mono with its sample controllers file for the tests of
-    /// the service clients, and stops it after them. Its output lines (one per command handled)
-    /// are kept.
+    /// Starts the service stand-in under Mono with a copy of its sample controllers file (which a
+    /// test may rewrite: the stand-in reads it again) for the tests of the service clients, and
+    /// stops it after them. Its output lines (one per command handled) are kept. The program's
+    /// usage statistics are turned off through its own setting (AllowAnonymousReport) and left
+    /// off: test runs share Mono's registry, and under Mono there is no urlmon.dll to send them.
     /// </summary>
     public class ServiceStandInFixture : IDisposable
     {
@@ -31,9 +34,12 @@ namespace XBEliteWPF.Tests
             }
             string folder = Path.Combine(root, "stubs", "ServiceStandIn");
             string exe = Path.Combine(folder, "bin", "Debug", "net48", "ServiceStandIn.exe");
+            ControllersFile = Path.Combine(Path.GetTempPath(), "ServiceStandIn-" + Guid.NewGuid().ToString("N") + ".json");
+            File.Copy(Path.Combine(folder, "controllers.sample.json"), ControllersFile);
+            RegistryHelper.SetString("", "AllowAnonymousReport", "0");
             _process = new Process
             {
-                StartInfo = new ProcessStartInfo("mono", $"\"{exe}\" \"{Path.Combine(folder, "controllers.sample.json")}\"")
+                StartInfo = new ProcessStartInfo("mono", $"\"{exe}\" \"{ControllersFile}\"")
                 {
                     UseShellExecute = false,
                     RedirectStandardOutput = true
@@ -68,6 +74,8 @@ namespace XBEliteWPF.Tests
 
         public XBServiceCommunicator Communicator { get; }
 
+        public string ControllersFile { get; }
+
         public string[] Lines
         {
             get
@@ -101,6 +109,7 @@ namespace XBEliteWPF.Tests
                 _process.WaitForExit(5000);
             }
             _process.Dispose();
+            File.Delete(ControllersFile);
         }
     }
 
