@@ -9,8 +9,8 @@ using XBEliteWPF.Services.Interfaces;
 namespace XBEliteWPF.Services
 {
     /// <summary>
-    /// The controllers the program works with: the one chosen in the GUI, and the saved list of
-    /// initialized devices, kept in the program's data folder.
+    /// The controllers the program works with: the current one, the first the service lists, and
+    /// the saved list of initialized devices, kept in the program's data folder.
     /// </summary>
     public partial class GamepadService : ZBindableBase, IGamepadService
     {
@@ -39,6 +39,7 @@ namespace XBEliteWPF.Services
         public GamepadService()
         {
             InitializedDevices = InitializedDevices.Load();
+            StartReadingControllers();
         }
 
         public bool SaveInitializedDevicesCollection()

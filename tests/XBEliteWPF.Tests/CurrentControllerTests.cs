@@ -1,0 +1,135 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using JalraLia.NET.Common.Utils;
+using JalraLia.NET.Common.Utils.Clases;
+using Microsoft.Win32;
+using Unity;
+using XBEliteWPF.DataModels.InitializedDevicesCollection;
+using XBEliteWPF.Enums;
+using XBEliteWPF.Infrastructure;
+using XBEliteWPF.Infrastructure.Controller;
+using XBEliteWPF.Services;
+using XBEliteWPF.Services.Interfaces;
+using XBEliteWPF.ViewModels;
+using Xunit;
+
+namespace XBEliteWPF.Tests
+{
+    /// <summary>
+    /// The current controller, read by the gamepad service from the service stand-in, as the start
+    /// joins it; the games folder holds the game "Race" with the profile "a".
+    /// </summary>
+    [Collection("ServiceStandIn")]
+    public class CurrentControllerTests : ConnectedAppTest
+    {
+        private const ulong XBOX_ID = 4660;
+        private const ulong ELITE2_ID = 4670;
+
+        private readonly ServiceStandInFixture _standIn;
+        private readonly string _controllers;
+        private readonly string _savedDataFolder = App.PROGRAMM_DATA_DIRECTORY_PATH;
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "CurrentControllerTests-" + Guid.NewGuid().ToString("N"));
+        private readonly MainContentVM _vm;
+
+        private class KeyPollerDouble : IKeyPressedPollerService
+        {
+            public bool IsPollingAllowedViaSettings { get; set; }
+            public void Subscribe(IKeyPressedEventHandler listener) { }
+            public void Unsubscribe(IKeyPressedEventHandler listener) { }
+            public void StartPolling(bool onlyInCurrentApp = true) { }
+            public void StopPolling() { }
+            public void SuspendPollingUntilStarted() { }
+        }
+
+        public CurrentControllerTests(ServiceStandInFixture standIn)
+            : base(standIn)
+        {
+            _standIn = standIn;
+            _controllers = File.ReadAllText(standIn.ControllersFile);
+            App.PROGRAMM_DATA_DIRECTORY_PATH = _folder;
+            string game = Path.Combine(GameProfilesService.GAMES_DIRECTORY_PATH, "Race");
+            Directory.CreateDirectory(game);
+            File.WriteAllText(Path.Combine(game, "a.rewasd"), new ConfigFileService().GetDefaultProfile());
+            // The first controller's statistics marker is cleared, so that its report is seen.
+            Registry.CurrentUser.DeleteSubKeyTree(RegistryHelper.RootKeyPath + "\\Controllers\\" + XBOX_ID, false);
+
+            IUnityContainer container = new UnityContainer();
+            container.RegisterInstance<ILicensingService>(new ValidLicenceDouble());
+            container.RegisterSingleton<IGamepadService, GamepadService>();
+            container.RegisterInstance<IKeyPressedPollerService>(new KeyPollerDouble());
+            container.RegisterSingleton<IConfigFileService, ConfigFileService>();
+            container.RegisterSingleton<IGameProfilesService, GameProfilesService>();
+            _vm = container.Resolve<MainContentVM>();
+        }
+
+        public override void Dispose()
+        {
+            WriteControllers(_controllers);
+            App.PROGRAMM_DATA_DIRECTORY_PATH = _savedDataFolder;
+            base.Dispose();
+            Directory.Delete(_folder, true);
+        }
+
+        /// <summary>
+        /// The stand-in's controllers file takes the text at once (a rename), never half written.
+        /// </summary>
+        private void WriteControllers(string text)
+        {
+            File.WriteAllText(_standIn.ControllersFile + ".next", text);
+            File.Replace(_standIn.ControllersFile + ".next", _standIn.ControllersFile, null);
+        }
+
+        /// <summary>
+        /// The value once it holds, within 10 s: the program reads and applies in the background.
+        /// </summary>
+        private static T Eventually<T>(Func<T> value, Func<T, bool> holds)
+        {
+            for (int i = 0; i < 200; i++)
+            {
+                T v = value();
+                if (holds(v))
+                {
+                    return v;
+                }
+                Thread.Sleep(50);
+            }
+            throw new TimeoutException("The value never came");
+        }
+
+        private ControllerVM Current(ulong id)
+        {
+            return Eventually(() => _vm.GamepadService.CurrentGamepad as ControllerVM, x => x?.ControllerId == id);
+        }
+
+        [Fact]
+        public void TheFirstControllerTheServiceListsIsCurrentAndReported()
+        {
+            ControllerVM current = Current(XBOX_ID);
+
+            Assert.Equal(ControllerTypeEnum.XboxOne, current.ControllerType);
+            Assert.Equal(0x045E, current.VendorId);
+            Assert.Equal(0x02E0, current.ProductId);
+            Assert.True(RegistryHelper.KeyExists("Controllers", XBOX_ID.ToString()));
+        }
+
+        /// <summary>
+        /// The list is read again when GamepadChanged is published (here with an Elite 2 first).
+        /// </summary>
+        [Fact]
+        public void SubmitSavesTheCurrentControllerOnlyWhenItIsAnElite2()
+        {
+            Current(XBOX_ID);
+            _vm.InitializeElite2VM.SubmitCommand.Execute();
+            Assert.Empty(InitializedDevices.Load());
+
+            WriteControllers("{ \"Controllers\": [ { \"Id\": " + ELITE2_ID + ", \"Type\": 4, \"VendorId\": 1118, \"ProductId\": 2816 } ] }");
+            App.EventAggregator.GetEvent<GamepadChanged>().Publish(new WindowMessageEvent());
+            Assert.True(Current(ELITE2_ID).IsXboxElite2);
+            _vm.InitializeElite2VM.SubmitCommand.Execute();
+
+            Assert.Equal(ELITE2_ID.ToString(), Assert.Single(InitializedDevices.Load()).ID);
+        }
+    }
+}
