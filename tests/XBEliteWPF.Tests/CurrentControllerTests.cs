@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
+using BelsaZo;
 using JalraLia.NET.Common.Utils;
 using JalraLia.NET.Common.Utils.Clases;
 using Microsoft.Win32;
@@ -12,14 +14,16 @@ using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.Controller;
 using XBEliteWPF.Services;
 using XBEliteWPF.Services.Interfaces;
+using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.ViewModels;
 using Xunit;
 
 namespace XBEliteWPF.Tests
 {
     /// <summary>
-    /// The current controller, read by the gamepad service from the service stand-in, as the start
-    /// joins it; the games folder holds the game "Race" with the profile "a".
+    /// The current controller, read by the gamepad service from the service stand-in, and the
+    /// main content's Apply, as the start joins them; the games folder holds the game "Race" with
+    /// the profile "a".
     /// </summary>
     [Collection("ServiceStandIn")]
     public class CurrentControllerTests : ConnectedAppTest
@@ -30,6 +34,7 @@ namespace XBEliteWPF.Tests
         private readonly ServiceStandInFixture _standIn;
         private readonly string _controllers;
         private readonly string _savedDataFolder = App.PROGRAMM_DATA_DIRECTORY_PATH;
+        private readonly ILicensingService _licensingService = App.LicensingService;
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "CurrentControllerTests-" + Guid.NewGuid().ToString("N"));
         private readonly MainContentVM _vm;
 
@@ -49,6 +54,7 @@ namespace XBEliteWPF.Tests
             _standIn = standIn;
             _controllers = File.ReadAllText(standIn.ControllersFile);
             App.PROGRAMM_DATA_DIRECTORY_PATH = _folder;
+            App.LicensingService = new ValidLicenceDouble();
             string game = Path.Combine(GameProfilesService.GAMES_DIRECTORY_PATH, "Race");
             Directory.CreateDirectory(game);
             File.WriteAllText(Path.Combine(game, "a.rewasd"), new ConfigFileService().GetDefaultProfile());
@@ -68,6 +74,7 @@ namespace XBEliteWPF.Tests
         {
             WriteControllers(_controllers);
             App.PROGRAMM_DATA_DIRECTORY_PATH = _savedDataFolder;
+            App.LicensingService = _licensingService;
             base.Dispose();
             Directory.Delete(_folder, true);
         }
@@ -103,6 +110,11 @@ namespace XBEliteWPF.Tests
             return Eventually(() => _vm.GamepadService.CurrentGamepad as ControllerVM, x => x?.ControllerId == id);
         }
 
+        private REWASD_CONTROLLER_PROFILE_INFO[] Profiles()
+        {
+            return _standIn.Communicator.GetProfileInfo().Result.ServiceResponse.Info;
+        }
+
         [Fact]
         public void TheFirstControllerTheServiceListsIsCurrentAndReported()
         {
@@ -130,6 +142,33 @@ namespace XBEliteWPF.Tests
             _vm.InitializeElite2VM.SubmitCommand.Execute();
 
             Assert.Equal(ELITE2_ID.ToString(), Assert.Single(InitializedDevices.Load()).ID);
+        }
+
+        /// <summary>
+        /// Without a controller, Apply cannot run, and it is told when that changes.
+        /// </summary>
+        [Fact]
+        public async Task ApplyLeavesTheCurrentProfileEnabledOnTheCurrentControllersFirstSlot()
+        {
+            Current(XBOX_ID);
+            ushort last = Profiles().Max(x => x.ProfileId);
+            Assert.True(_vm.ApplyCommand.CanExecute());
+
+            _vm.ApplyCommand.Execute();
+
+            REWASD_CONTROLLER_PROFILE_INFO applied = Eventually(() => Profiles().FirstOrDefault(x => x.ProfileId > last && x.Enabled), x => x.ProfileId != 0);
+            Assert.Equal(XBOX_ID, applied.Id[0]);
+            Assert.Equal(ControllerTypeEnum.XboxOne.ConvertEnumToPhysicalType(), applied.Type[0]);
+            Assert.Equal(Slot.Slot1, await _standIn.Communicator.GetProfileSlot(applied.ProfileId));
+            await _standIn.Communicator.DeleteProfile(applied.ProfileId);
+
+            bool changed = false;
+            _vm.ApplyCommand.CanExecuteChanged += (s, e) => changed = true;
+            WriteControllers("{ \"Controllers\": [] }");
+            App.EventAggregator.GetEvent<GamepadChanged>().Publish(new WindowMessageEvent());
+            Eventually(() => _vm.GamepadService.CurrentGamepad, x => x == null);
+            Assert.True(changed);
+            Assert.False(_vm.ApplyCommand.CanExecute());
         }
     }
 }

@@ -1,8 +1,11 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
+using Prism.Commands;
 using Unity;
 using XBEliteWPF.Controls.XBBindingControls.BindingAnnotation;
 using XBEliteWPF.DataModels;
+using XBEliteWPF.DataModels.ControllerProfileInfo;
 using XBEliteWPF.Enums;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.Controller;
@@ -33,6 +36,41 @@ namespace XBEliteWPF.ViewModels
         }
 
         public InitializeElite2VM InitializeElite2VM { get; }
+
+        private DelegateCommand _apply;
+
+        /// <summary>
+        /// Applies the current game's current profile (its file) to the current controller's first
+        /// slot. It can run while there are both: their changes are followed.
+        /// </summary>
+        public DelegateCommand ApplyCommand
+        {
+            get
+            {
+                if (_apply == null)
+                {
+                    _apply = new DelegateCommand(Apply, () => GameProfilesService.CurrentGame?.CurrentProfile != null && GamepadService.CurrentGamepad is ControllerVM);
+                    ((INotifyPropertyChanged)GamepadService).PropertyChanged += (s, e) => _apply.RaiseCanExecuteChanged();
+                    if (GameProfilesService.CurrentGame != null)
+                    {
+                        GameProfilesService.CurrentGame.PropertyChanged += (s, e) => _apply.RaiseCanExecuteChanged();
+                    }
+                }
+                return _apply;
+            }
+        }
+
+        private async void Apply()
+        {
+            ControllerVM controller = (ControllerVM)GamepadService.CurrentGamepad;
+            ControllerProfileInfoCollection controllerInfo = new ControllerProfileInfoCollection { ControllerFamily = controller.ControllerFamily };
+            controllerInfo.ControllerProfileInfos[0].ControllerType = controller.ControllerType;
+            controllerInfo.ControllerProfileInfos[0].Id = controller.ControllerId;
+            controllerInfo.ControllerProfileInfos[0].VendorId = controller.VendorId;
+            controllerInfo.ControllerProfileInfos[0].ProductId = controller.ProductId;
+            await GamepadService.ApplyConfigToSlot(UnityContainer.Resolve<IConfigFileService>(), GameProfilesService.CurrentGame.CurrentProfile.ProfilePath,
+                Slot.Slot1, new[] { controllerInfo });
+        }
 
         /// <summary>
         /// The games and their profiles; the profile selector shows the current game's.

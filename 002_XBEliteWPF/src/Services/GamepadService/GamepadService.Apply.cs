@@ -16,7 +16,8 @@ namespace XBEliteWPF.Services
     {
         /// <summary>
         /// Applies a config to a slot of the given controllers: compiles it into a controller
-        /// profile with the features the licence unlocks, hands the profile to the service and
+        /// profile with the features the licence unlocks (its first compile sends the usage
+        /// statistics, when the user's setting allows them), hands the profile to the service and
         /// enables it. A config that needs a locked feature is applied only when the licence
         /// service activates it. The service's profile id, or 0 when the config is not applied.
         /// </summary>
@@ -25,7 +26,7 @@ namespace XBEliteWPF.Services
         {
             ILicensingService licensingService = App.LicensingService;
             REWASD_CONTROLLER_PROFILE profile;
-            if (!CompileConfigForSlot(configFileService, configPath, slot, controllerInfos, licensingService, showGuiMessages, out profile,
+            if (!CompileConfigForSlot(configFileService, configPath, slot, controllerInfos, licensingService, showGuiMessages, true, out profile,
                     out bool needMacroFeature, out bool needAdvancedMappingFeature, out bool needRapidFireFeature))
             {
                 return 0;
@@ -38,7 +39,7 @@ namespace XBEliteWPF.Services
                     Tracer.TraceWrite("GamepadService: ApplyConfigToSlot: the config needs features the licence does not unlock");
                     return 0;
                 }
-                if (!CompileConfigForSlot(configFileService, configPath, slot, controllerInfos, licensingService, false, out profile, out _, out _, out _))
+                if (!CompileConfigForSlot(configFileService, configPath, slot, controllerInfos, licensingService, false, false, out profile, out _, out _, out _))
                 {
                     return 0;
                 }
@@ -66,7 +67,7 @@ namespace XBEliteWPF.Services
         /// whose macros start at MacroStartIndex, after the control entries of the macro table.
         /// </summary>
         private static bool CompileConfigForSlot(IConfigFileService configFileService, string configPath, Slot slot, ControllerProfileInfoCollection[] controllerInfos,
-            ILicensingService licensingService, bool showGuiMessages, out REWASD_CONTROLLER_PROFILE profile, out bool needMacroFeature,
+            ILicensingService licensingService, bool showGuiMessages, bool sendStatistics, out REWASD_CONTROLLER_PROFILE profile, out bool needMacroFeature,
             out bool needAdvancedMappingFeature, out bool needRapidFireFeature)
         {
             profile = REWASD_CONTROLLER_PROFILE.CreateBlankInstance();
@@ -87,7 +88,7 @@ namespace XBEliteWPF.Services
             uint macroCounter = 0;
             bool isCompiled = MacroCompiler.CompileConfigToControllerProfileSlot(ref configFileService, ref profile, ref macroCounter, slot, configPath,
                 out needMacroFeature, out needAdvancedMappingFeature, out needRapidFireFeature, out uint totalMacroSizeError, out _, Constants.MacroStartIndex, licenseData,
-                out bool shouldCancelApply, out _, false, controllerInfos, null, showGuiMessages);
+                out bool shouldCancelApply, out _, sendStatistics, controllerInfos, null, showGuiMessages);
             if (!isCompiled)
             {
                 Tracer.TraceWrite($"GamepadService: the config did not compile (macro size error {totalMacroSizeError}, cancelled {shouldCancelApply})");
