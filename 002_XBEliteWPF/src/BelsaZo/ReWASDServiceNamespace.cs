@@ -315,7 +315,7 @@ namespace BelsaZo
         JalraLiaGamepadAccelYMinus,	// 93	
 
         JalraLiaGamepadAccelZ, // 94	
-        JalraLiaGamepadAccelZLow = 96,
+        JalraLiaGamepadAccelZLow,
         JalraLiaGamepadAccelZMed = 96,
         JalraLiaGamepadAccelZHigh,
         JalraLiaGamepadAccelZPlus,	// 98	
