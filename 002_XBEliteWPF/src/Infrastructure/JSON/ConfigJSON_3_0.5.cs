@@ -25,7 +25,7 @@ namespace XBEliteWPF.Infrastructure.JSON
 			    if (ShiftJSONList == null)
 				    return;
 			    // Shift ids in JSON start at 1, one above the shift enum value.
-			    shiftShift = ShiftJSONList.Find(x => x.ShiftShift.Id == (int) shiftNum + 1).ShiftShift;
+			    shiftShift = ShiftJSONList.Find(x => x.ShiftShift.Id == (int) shiftNum + 1)?.ShiftShift;
 			    if (shiftShift == null)
 				    return;
 		    }
@@ -782,13 +782,13 @@ namespace XBEliteWPF.Infrastructure.JSON
 
 						    // A pause whose duration is below 10 yields a time of 0 and is still
 						    // written as its own entry, or is still added to the previous pause.
-						    if (lsI > 0 && activatorXbBinding.Value.MacroSequence[lsI - 1].IsPause)
+						    if (lsI > 0 && activatorXbBinding.Value.MacroSequence[lsI - 1].IsPause && mapping.Macros.Count > 0 && mapping.Macros[mapping.Macros.Count - 1].Pause != null)
 						    {
 							    // Consecutive pause entries in the sequence are merged into one
 							    // JSON pause by adding to the last emitted entry. For example, 300
 							    // then 450 become a single value of 30 + 45 = 75. The merge
-							    // happens only when the previous sequence item was also a pause,
-							    // so that item's pause is expected to be the last macro added.
+							    // happens only when the previous sequence item was also a pause
+							    // and was written as the last macro (a zero pause is not).
 							    var lastPause = mapping.Macros[mapping.Macros.Count - 1].Pause;
 							    if (lastPause != null)
 							    {
