@@ -45,7 +45,7 @@ namespace XBEliteWPF.Infrastructure.JSON
 				// Shift ids in the JSON are the enum value plus one. The same offset is used for
 				// Condition.ShiftId below, so the two must change together.
 				var jsonShiftElement = jsonShiftList.Find(x => x.ShiftShift.Id == ((int)shiftNum + 1));
-				shiftSchema = jsonShiftElement.ShiftShift;
+				shiftSchema = jsonShiftElement?.ShiftShift;
 				if (shiftSchema == null)
 					return;
 			}
@@ -630,13 +630,17 @@ namespace XBEliteWPF.Infrastructure.JSON
 							{
 								// The previous step may have been a dropped zero pause. The merge
 								// only happens when the last written entry really is a pause;
-								// otherwise this pause is lost.
-								if (mapping.Macros[mapping.Macros.Count - 1].Pause != null)
+								// otherwise this pause is added as a new entry.
+								if (mapping.Macros.Count > 0 && mapping.Macros[mapping.Macros.Count - 1].Pause != null)
 								{
 									var p = mapping.Macros[mapping.Macros.Count - 1].Pause;
 									var c = Convert.ToUInt32(p.Value);
 									c = c + value;
 									p.Value = c;
+								}
+								else
+								{
+									mapping.Macros.Add(rewasdJson);
 								}
 							}
 							else
