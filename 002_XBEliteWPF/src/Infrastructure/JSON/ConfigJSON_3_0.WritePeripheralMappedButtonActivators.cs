@@ -43,9 +43,8 @@ namespace XBEliteWPF.Infrastructure.JSON {
 
                 // Shift ids in the JSON are one-based while ShiftModificatorNum is zero-based, so
                 // Shift1 maps to id 1 when the enum starts at zero. Find returns null when no
-                // layer has that id, and reading ShiftShift from it then throws before the null
-                // check below.
-                shiftShift = shiftList.Find((Shift x) => x.ShiftShift.Id == ((int)shiftNum + 1)).ShiftShift;
+                // layer has that id, and the null check below then ends the method.
+                shiftShift = shiftList.Find((Shift x) => x.ShiftShift.Id == ((int)shiftNum + 1))?.ShiftShift;
                 if (shiftShift==null)
                     return;
             }
@@ -666,9 +665,9 @@ namespace XBEliteWPF.Infrastructure.JSON {
 								rewasdJso26.Pause.Value = num12;
 								// Back-to-back pauses merge into the last step, so 100 ms then 200
 								// ms become one pause of 30. If the earlier pause was skipped for
-								// zero duration, the last step may not be a pause, and the
-								// duration is then lost.
-								if (index > 0 && keyValuePair.Value.MacroSequence[index - 1].IsPause) {
+								// zero duration, the last step may not be a pause, and this one is
+								// then written as its own step.
+								if (index > 0 && keyValuePair.Value.MacroSequence[index - 1].IsPause && mapping.Macros.Count > 0 && mapping.Macros[mapping.Macros.Count - 1].Pause != null) {
 									var pause = mapping.Macros[mapping.Macros.Count - 1].Pause;
 									if (pause != null) {
 										var num13 = Convert.ToUInt32(pause.Value);
