@@ -42,9 +42,9 @@ namespace XBEliteWPF.Infrastructure.JSON
                     return;
 
                 // Shift ids in the JSON are one-based, so Shift1 in the enum maps to id 1 and so
-                // on. Find returns null when no entry matches, and reading .ShiftShift on that
-                // null would throw before the null check below is reached.
-                shift = shifts.Find(x => x.ShiftShift.Id == (long)shiftNum + 1).ShiftShift;
+                // on. Find returns null when no entry matches, and that case is caught by the
+                // null check below.
+                shift = shifts.Find(x => x.ShiftShift.Id == (long)shiftNum + 1)?.ShiftShift;
                 if (shift == null)
                     return;
             }
@@ -639,7 +639,7 @@ namespace XBEliteWPF.Infrastructure.JSON
 
 
                             // increase duration of the previous pause command
-                            if (i > 0 && activator.MacroSequence[i - 1].IsPause)
+                            if (i > 0 && activator.MacroSequence[i - 1].IsPause && mapping.Macros.Count > 0 && mapping.Macros[mapping.Macros.Count - 1].Pause != null)
                             {
                                 var json_Pause = mapping.Macros[mapping.Macros.Count - 1].Pause;
                                 if (json_Pause != null)
