@@ -104,6 +104,7 @@ namespace XBEliteWPF.Infrastructure.XML
                         if(!string.IsNullOrEmpty(xmlButton?.mapping.activators?.single?.description))
                         {
                             bindings[button] = new XBBinding(bindings, curButtonDescription, currHardwareRemap);
+                            bindingSetFlag = true;
                             bindings[button].SingleActivator.Description = xmlButton.mapping.activators?.single?.description;
                         }
                     }
