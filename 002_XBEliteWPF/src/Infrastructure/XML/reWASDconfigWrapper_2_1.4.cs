@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.ExceptionServices;
 using JalraLia.NET.Common.Utils;
 using JalraLia.NET.Common.Utils.Clases;
 using XBEliteWPF.Enums;
@@ -205,11 +206,14 @@ namespace XBEliteWPF.Infrastructure.XML
                 }
             }
 
-            // Save errors are only traced. The caller gets no exception and no result.
+            // Save errors are traced and then rethrown to the caller.
             _reWASDconfig.SaveToFile(fileName, out Exception ex);
 
             if (ex != null)
+            {
                 Tracer.TraceException(ex, "WriteBindingsToFile");
+                ExceptionDispatchInfo.Capture(ex).Throw();
+            }
         }
         #endregion
 
