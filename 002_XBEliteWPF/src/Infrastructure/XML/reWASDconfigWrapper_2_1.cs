@@ -198,8 +198,8 @@ namespace XBEliteWPF.Infrastructure.XML
 
             if (verticalPoint1 != null)
             {
-                verticalPoint1.value = stickDeflection.HorizontalPoint[0].NewValue.ToString();
-                verticalPoint1.travel = stickDeflection.HorizontalPoint[0].TravelDistance.ToString();
+                verticalPoint1.value = stickDeflection.VerticalPoint[0].NewValue.ToString();
+                verticalPoint1.travel = stickDeflection.VerticalPoint[0].TravelDistance.ToString();
             }
 
             if (horizontalPoint2 != null)
@@ -210,8 +210,8 @@ namespace XBEliteWPF.Infrastructure.XML
 
             if (verticalPoint2 != null)
             {
-                verticalPoint2.value = stickDeflection.HorizontalPoint[1].NewValue.ToString();
-                verticalPoint2.travel = stickDeflection.HorizontalPoint[1].TravelDistance.ToString();
+                verticalPoint2.value = stickDeflection.VerticalPoint[1].NewValue.ToString();
+                verticalPoint2.travel = stickDeflection.VerticalPoint[1].TravelDistance.ToString();
             }
 
             if (horizontalPoint3 != null)
@@ -222,8 +222,8 @@ namespace XBEliteWPF.Infrastructure.XML
 
             if (verticalPoint3 != null)
             {
-                verticalPoint3.value = stickDeflection.HorizontalPoint[2].NewValue.ToString();
-                verticalPoint3.travel = stickDeflection.HorizontalPoint[2].TravelDistance.ToString();
+                verticalPoint3.value = stickDeflection.VerticalPoint[2].NewValue.ToString();
+                verticalPoint3.travel = stickDeflection.VerticalPoint[2].TravelDistance.ToString();
             }
 
             if (horizontalPoint4 != null)
@@ -234,8 +234,8 @@ namespace XBEliteWPF.Infrastructure.XML
 
             if (verticalPoint4 != null)
             {
-                verticalPoint4.value = stickDeflection.HorizontalPoint[3].NewValue.ToString();
-                verticalPoint4.travel = stickDeflection.HorizontalPoint[3].TravelDistance.ToString();
+                verticalPoint4.value = stickDeflection.VerticalPoint[3].NewValue.ToString();
+                verticalPoint4.travel = stickDeflection.VerticalPoint[3].TravelDistance.ToString();
             }
         }
 
@@ -261,15 +261,27 @@ namespace XBEliteWPF.Infrastructure.XML
             {
                 currZoneLow.y_value = thresholds[12].ToString();
             }
+            else
+            {
+                currZoneLow.y_value = null;
+            }
 
             if (thresholds[1] != thresholds[13])
             {
                 currZoneMed.y_value = thresholds[13].ToString();
             }
+            else
+            {
+                currZoneMed.y_value = null;
+            }
 
             if (thresholds[2] != thresholds[14])
             {
                 currZonHigh.y_value = thresholds[14].ToString();
+            }
+            else
+            {
+                currZonHigh.y_value = null;
             }
         }
 
@@ -287,15 +299,27 @@ namespace XBEliteWPF.Infrastructure.XML
             {
                 currZoneLow.y_value = thresholds[15].ToString();
             }
+            else
+            {
+                currZoneLow.y_value = null;
+            }
 
             if (thresholds[4] != thresholds[16])
             {
                 currZoneMed.y_value = thresholds[16].ToString();
             }
+            else
+            {
+                currZoneMed.y_value = null;
+            }
 
             if (thresholds[5] != thresholds[17])
             {
                 currZonHigh.y_value = thresholds[17].ToString();
+            }
+            else
+            {
+                currZonHigh.y_value = null;
             }
         }
 
