@@ -526,14 +526,16 @@ namespace XBEliteWPF.MacroCompilers
                     // Profile-wide shift mapping only if there is no setting-wide shift mapping
                     if (shiftBinding == null || !shiftBinding.XBBinding.IsAnyActivatorVirtualMappingPresent)
                     {
-                        // With a null VirtualSticks the comparison is true, and the dereference
-                        // below throws. Only non-default values override the main value.
-                        if (bindingCollection.ShiftXBBindingCollections[shiftIndex - 1].VirtualSticks?.VirtualLeftStick.MaxDeflection != 32768)
+                        // A null VirtualSticks keeps the main value. Only non-default values
+                        // override the main value.
+                        if (bindingCollection.ShiftXBBindingCollections[shiftIndex - 1].VirtualSticks != null &&
+                            bindingCollection.ShiftXBBindingCollections[shiftIndex - 1].VirtualSticks.VirtualLeftStick.MaxDeflection != 32768)
                         {
                             maxDeflectionLeft = (ushort)bindingCollection.ShiftXBBindingCollections[shiftIndex - 1].VirtualSticks.VirtualLeftStick.MaxDeflection;
                         }
 
-                        if (bindingCollection.ShiftXBBindingCollections[shiftIndex - 1].VirtualSticks?.VirtualRightStick.MaxDeflection != 32768)
+                        if (bindingCollection.ShiftXBBindingCollections[shiftIndex - 1].VirtualSticks != null &&
+                            bindingCollection.ShiftXBBindingCollections[shiftIndex - 1].VirtualSticks.VirtualRightStick.MaxDeflection != 32768)
                         {
                             maxDeflectionRight = (ushort)bindingCollection.ShiftXBBindingCollections[shiftIndex - 1].VirtualSticks.VirtualRightStick.MaxDeflection;
                         }
