@@ -390,7 +390,7 @@ namespace XBEliteWPF.MacroCompilers
             byte fingerUp = 0;
             // The duration is counted in 4 ms steps. The default 250 ms gives 62 steps, written
             // below as the low byte then the high byte (0x3E, 0x00).
-            ushort swipeDuration = (ushort)(swipeDurationInMs / 4);
+            ushort swipeDuration = (ushort)Math.Max(1UL, swipeDurationInMs / 4);
 
             Direction swipeDirection = Direction.Right;
 
@@ -636,7 +636,7 @@ namespace XBEliteWPF.MacroCompilers
             byte fingerThreeDown = 0;
             // Steps use 4 ms units as in the one-finger swipe. 250 ms gives 62 steps, and the
             // per-step travel is 9 vertically and 18 horizontally.
-            ushort swipeDuration = (ushort)(swipeDurationInMs / 4);
+            ushort swipeDuration = (ushort)Math.Max(1UL, swipeDurationInMs / 4);
 
             Direction swipeDirection = Direction.Right;
 
