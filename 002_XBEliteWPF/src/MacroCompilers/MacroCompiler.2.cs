@@ -1330,9 +1330,9 @@ namespace XBEliteWPF.MacroCompilers
                 }
 
                 var applyType = "Unknown";
-                var mouseCount = controllerInfos.Count(x => x.ControllerFamily == ControllerFamily.Mouse);
-                var keyboardCount = controllerInfos.Count(x => x.ControllerFamily == ControllerFamily.Keyboard);
-                var gamepadCount = controllerInfos.Count(x => x.ControllerFamily == ControllerFamily.Gamepad);
+                var mouseCount = controllerInfos?.Count(x => x.ControllerFamily == ControllerFamily.Mouse) ?? 0;
+                var keyboardCount = controllerInfos?.Count(x => x.ControllerFamily == ControllerFamily.Keyboard) ?? 0;
+                var gamepadCount = controllerInfos?.Count(x => x.ControllerFamily == ControllerFamily.Gamepad) ?? 0;
 
                 // Two or more devices of any family count as Composite. Example: one keyboard and
                 // one gamepad give Composite. A single device reports its own family. No devices
