@@ -85,8 +85,7 @@ namespace XBEliteWPF.MacroCompilers
                 if (KeyScanCodeV2.IsMappedKeyByteMouseAnalog(curMainButton.SingleActivator.MappedKeyBytes))
                 {
                     // Each override resets divideDeflection to the default curve before copying.
-                    // The last branch that matches wins, so right stick replaces left stick and
-                    // gyro tilt replaces both.
+                    // Only the branch of the shift button's own group matches.
                     if (curShiftButton.GamepadButton.IsLeftStickDirection() && bindingCollection.ShiftXBBindingCollections[modeIndex].LeftStickDirectionalGroup.Sensitivity != null &&
                         !bindingCollection.ShiftXBBindingCollections[modeIndex].LeftStickDirectionalGroup.Sensitivity.IsDefault())
                     {
@@ -137,12 +136,11 @@ namespace XBEliteWPF.MacroCompilers
                         }
                         withDeflection = true;
                     }
-                    // This gyro-tilt check does not test curShiftButton for a tilt direction,
-                    // unlike the stick branches and the virtual branch. Whenever the main button
-                    // is mouse-analog and the shift tilt group is not gyro-default, it overrides
-                    // resSensFinal and divideDeflection, even if a stick branch above already set
-                    // them.
-                    if (bindingCollection.ShiftXBBindingCollections[modeIndex].GyroTiltDirectionalGroup.Sensitivity != null &&
+                    // This gyro-tilt check tests curShiftButton for a tilt direction, like the
+                    // stick branches and the virtual branch. When the main button is mouse-analog,
+                    // the shift button is a tilt direction and the shift tilt group is not
+                    // gyro-default, it overrides resSensFinal and divideDeflection.
+                    if (curShiftButton.GamepadButton.IsAnyGyroTiltDirection() && bindingCollection.ShiftXBBindingCollections[modeIndex].GyroTiltDirectionalGroup.Sensitivity != null &&
                         !bindingCollection.ShiftXBBindingCollections[modeIndex].GyroTiltDirectionalGroup.Sensitivity.IsGyroDefault())
                     {
                         resSensFinal = resSensGyroTilt;
