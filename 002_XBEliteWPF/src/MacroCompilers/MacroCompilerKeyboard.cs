@@ -216,7 +216,7 @@ namespace XBEliteWPF.MacroCompilers
             compiledMacro.Add(ctrlSettingsTemplate);
             int macroTotalSize = compiledMacro.SelectMany(x => x).ToArray().Length;
             // Identical to the unshifted body except the tail, where the shift-mode tag and its
-            // operands take the place of the final 0x0 byte.
+            // operands follow the final 0x0 byte.
             byte[] ctrlSettingsTemplateStick =
             {
                 (byte)stickAction, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 0x85,
@@ -233,7 +233,7 @@ namespace XBEliteWPF.MacroCompilers
                 0x77, 0x8C, 0x0A, 0x00, 0x85, 0x8C, 0x8A, 0x73, 0x8C, 0x01, 0x00, 0x86, 0x8B, 0x87, 0x14, 0x00,
                 0x7F, 0x8D, 0, 0, 0x02, 0x00,
                 0x03, keyScanCode, 0x06, 0x8C, 0x02, keyScanCode, 0x71, 0x8D, 0x01, 0x0, 0x71, 0x87, 0, 0, 0x04, 0x0A,
-                0x00, 0x73, 0x87, 0x0A, (byte)shiftModeTag, 0x01, 0x00, 0x00
+                0x00, 0x73, 0x87, 0x0A, 0x0, (byte)shiftModeTag, 0x01, 0x00, 0x00
             };
 
             // Same index patches as the unshifted body; the shared prefix keeps indexes 4 and 6 in
