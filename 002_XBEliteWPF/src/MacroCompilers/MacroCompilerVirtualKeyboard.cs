@@ -486,6 +486,7 @@ namespace XBEliteWPF.MacroCompilers
                 10,
 
 
+                0,
                 179,
                 1,
                 modeIndex,
