@@ -35,8 +35,8 @@ namespace XBEliteWPF.MacroCompilers
             List<byte[]> macroByteList = new List<byte[]>();
 
             // The swipe is split into 4 steps. With the default of 250 ms, each step is 62 ms. A
-            // duration below 4 makes this zero, and the division by it at 60 then throws.
-            UInt16 durationPerStepMs = (UInt16)(swipeDurationInMs / 4);
+            // duration below 4 still gives one step.
+            UInt16 durationPerStepMs = (UInt16)Math.Max(1UL, swipeDurationInMs / 4);
 
             //touch begin / move / release
 
