@@ -135,6 +135,32 @@ namespace XBEliteWPF.Tests
         }
 
         [Fact]
+        public void APauseAfterAZeroPauseIsSavedOnSingleAndLongPress()
+        {
+            var wrappers = XBUtils.CreateDefaultCollectionXBBindingWrappers();
+            var shifts = XBUtils.CreateDefaultShiftModificatorsCollection();
+            var gamepad = wrappers.FindGamepadCollection(0).MainXBBindingCollection;
+            var longPress = new Infrastructure.KeyBindings.ActivatorXB.ActivatorXBBinding(GamepadButton.BUTTON_2, ActivatorType.Long, null, null, "");
+            gamepad[GamepadButton.BUTTON_2].ActivatorXBBindingDictionary[ActivatorType.Long] = longPress;
+            foreach (var macro in new[] { gamepad[GamepadButton.BUTTON_1].SingleActivator.MacroSequence, longPress.MacroSequence })
+            {
+                macro.Add(new MacroPause(macro, 0));
+                macro.Add(new MacroPause(macro, 100));
+                macro.Add(new MacroKeyBinding(macro, B, MacroKeyType.Down));
+                macro.Add(new MacroKeyBinding(macro, B, MacroKeyType.Up));
+            }
+
+            Write(wrappers, shifts);
+            var read = new MainXBBindingCollectionWrapperCollection();
+            var readShifts = new ShiftModificatorDictionary();
+            Assert.True(new ConfigJSON_3_0().ReadBindingsFromFile(_file, ref read, ref readShifts, false));
+
+            var readGamepad = read.FindGamepadCollection(0).MainXBBindingCollection;
+            Assert.Equal(100u, ((MacroPause)readGamepad[GamepadButton.BUTTON_1].SingleActivator.MacroSequence[0]).Duration);
+            Assert.Equal(100u, ((MacroPause)readGamepad[GamepadButton.BUTTON_2].ActivatorXBBindingDictionary[ActivatorType.Long].MacroSequence[0]).Duration);
+        }
+
+        [Fact]
         public void ABrokenConfigIsInvalid()
         {
             File.WriteAllText(_file, "{ \"schemaVersion\": \"3.0\", \"mappings\": [ { \"macros\": [] } ] }");

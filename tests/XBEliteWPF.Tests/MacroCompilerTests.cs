@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using BelsaZo;
 using XBEliteWPF.Enums;
+using XBEliteWPF.Infrastructure;
+using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.MacroCompilers;
 using Xunit;
 
@@ -52,6 +54,17 @@ namespace XBEliteWPF.Tests
             Assert.Equal(new byte[] { (byte)REWASD_MACRO_COMMAND.m_is_profile_bit_set, 1, 2, 1, 0, (byte)REWASD_MACRO_COMMAND.m_ret },
                 program.Skip(program.Length - 9).Take(6).ToArray());
             Assert.Null(MacroCompilerVirtualMouse.CompileMouseAnalogBytes(1, false, 0x10, GamepadButton.BTN_LEFT_THUMBSTICK_RIGHT, Curve()));
+        }
+
+        [Fact]
+        public void StickToKeyboardInAShiftModeAddsItsFullOperandBeforeTheModeTest()
+        {
+            byte a = (byte)Array.IndexOf(KeyScanCodeV2.SCAN_CODE_TABLE, KeyScanCodeV2.FindKeyScanCodeByKey(System.Windows.Input.Key.A));
+            byte[] program = MacroCompilerVirtualKeyboard.CompileKeyboardAnalogBytes(1, new KeyboardData(), a, GamepadButton.BTN_LEFT_THUMBSTICK_RIGHT, Curve(), 2);
+
+            // Variable 135 += 10, then: in shift mode 2 skip the one-byte return, else return.
+            Assert.Equal(new byte[] { (byte)REWASD_MACRO_COMMAND.m_var_add_ushort, 135, 10, 0, (byte)REWASD_MACRO_COMMAND.m_is_profile_bit_set, 1, 2, 1, 0, (byte)REWASD_MACRO_COMMAND.m_ret },
+                program.Skip(program.Length - 13).Take(10).ToArray());
         }
 
         [Fact]
