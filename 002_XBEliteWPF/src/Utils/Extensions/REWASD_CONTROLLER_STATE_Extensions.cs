@@ -11,24 +11,24 @@ namespace XBEliteWPF.Utils.Extensions
         /// </summary>
         public static byte[] GetBytes(this REWASD_CONTROLLER_STATE instance, uint type)
         {
-            byte[] array = new byte[64];
-            byte[] array2;
+            byte[] bytes = new byte[64];
+            byte[] view;
             if (type != 2147483648u && type != 2147483649u && type != 2147483650u && type != 2147483651u)
             {
-                array2 = XBUtils.ObjectToByteArray(instance.Gamepad, -1);
-                System.Buffer.BlockCopy(array2, 0, array, 0, array2.Length);
+                view = XBUtils.ObjectToByteArray(instance.Gamepad, -1);
+                System.Buffer.BlockCopy(view, 0, bytes, 0, view.Length);
             }
             else if (type == 2147483650u || type == 2147483651u)
             {
-                array2 = XBUtils.ObjectToByteArray(instance.Consumer, -1);
-                System.Buffer.BlockCopy(array2, 0, array, 0, array2.Length);
+                view = XBUtils.ObjectToByteArray(instance.Consumer, -1);
+                System.Buffer.BlockCopy(view, 0, bytes, 0, view.Length);
             }
             else
             {
-                array2 = XBUtils.ObjectToByteArray(instance.KeyboardOrMouse, -1);
-                System.Buffer.BlockCopy(array2, 0, array, 0, array2.Length);
+                view = XBUtils.ObjectToByteArray(instance.KeyboardOrMouse, -1);
+                System.Buffer.BlockCopy(view, 0, bytes, 0, view.Length);
             }
-            return array;
+            return bytes;
         }
 
         /// <summary>
