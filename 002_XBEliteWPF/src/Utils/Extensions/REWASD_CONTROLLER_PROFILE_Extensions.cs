@@ -94,7 +94,7 @@ namespace XBEliteWPF.Utils.Extensions
         /// </summary>
         public static byte[] GetBytes(this JALRALIA_KERNEL_REMAP instance, uint type)
         {
-            byte[] array = new byte[KERNEL_REMAP_SIZE];
+            byte[] bytes = new byte[KERNEL_REMAP_SIZE];
             byte[] view;
             if (type != 2147483648u && type != 2147483649u && type != 2147483650u && type != 2147483651u)
             {
@@ -108,8 +108,8 @@ namespace XBEliteWPF.Utils.Extensions
             {
                 view = XBUtils.ObjectToByteArray(instance.KeyboardOrMouse, -1);
             }
-            System.Buffer.BlockCopy(view, 0, array, 0, view.Length);
-            return array;
+            System.Buffer.BlockCopy(view, 0, bytes, 0, view.Length);
+            return bytes;
         }
 
         public static void FillWithBytes(this ref JALRALIA_KERNEL_REMAP instance, byte[] bytes)
