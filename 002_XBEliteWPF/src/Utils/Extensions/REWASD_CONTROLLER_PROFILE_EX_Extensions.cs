@@ -11,17 +11,17 @@ namespace XBEliteWPF.Utils.Extensions
         /// </summary>
         public static ushort[] GetAllProfileIds(this REWASD_CONTROLLER_PROFILE_EX instance)
         {
-            List<ushort> list = new List<ushort>();
+            List<ushort> profileIds = new List<ushort>();
             for (int i = 0; i < 4; i++)
             {
                 if (instance.ServiceProfileIds[i] != 0)
-                    list.Add(instance.ServiceProfileIds[i]);
+                    profileIds.Add(instance.ServiceProfileIds[i]);
             }
 
             if (instance.SlotManagerProfileId != 0)
-                list.Add(instance.SlotManagerProfileId);
+                profileIds.Add(instance.SlotManagerProfileId);
 
-            return list.ToArray();
+            return profileIds.ToArray();
         }
     }
 }
