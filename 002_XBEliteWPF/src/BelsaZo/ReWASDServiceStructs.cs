@@ -386,7 +386,7 @@ namespace BelsaZo
 
         public static REWASD_CONTROLLER_PROFILE CreateBlankInstance()
         {
-            REWASD_CONTROLLER_PROFILE profile = new REWASD_CONTROLLER_PROFILE()
+            return new REWASD_CONTROLLER_PROFILE()
             {
                 Type = new UInt32[15],
                 Id = new UInt64[15],
@@ -432,7 +432,6 @@ namespace BelsaZo
                     Items = Enumerable.Range(0, JALRALIA_KERNEL_REMAP_TABLE.Controllers * JALRALIA_KERNEL_REMAP_TABLE.Modes).Select(i => JALRALIA_KERNEL_REMAP.CreateBlankInstance()).ToArray()
                 }
             };
-            return profile;
         }
     }
 
