@@ -39,10 +39,9 @@ namespace XBEliteWPF.ViewModels
 		{
 			if (GamepadService.CurrentGamepad is ControllerVM controllerVM && controllerVM.IsXboxElite2)
 			{
-				InitializedDevice item = new InitializedDevice(controllerVM.ID);
 				// Nothing shown checks for an existing entry, so repeated submits add the same ID
 				// again.
-				GamepadService.InitializedDevices.Add(item);
+				GamepadService.InitializedDevices.Add(new InitializedDevice(controllerVM.ID));
 				GamepadService.SaveInitializedDevicesCollection();
 			}
 		}
