@@ -57,7 +57,7 @@ namespace XBEliteWPF.MacroCompilers
 		public static byte[] MouseMacroDigitalTemplate(ref List<MaskItemCondition> maskItemConditions, ref List<ControllerTypeEnum> controllerTypeList, ref List<int> controllerBitmaskList, byte mouseCommand, byte mouseDeflection, byte mouseSensitivity, byte mouseAcceleration, byte mouseCurveDigital, byte mouseWheelDigital, long calculateMouseDeltaOffset)
 		{
 			List<byte[]> list = new List<byte[]>();
-			byte[] item = new byte[45]
+			byte[] header = new byte[45]
 			{
 				113, 60, 0, 0, 113, 61, 0, 0, 113, 64,
 				mouseSensitivity, 0, 113, 65, mouseAcceleration, 0, 113, 66, mouseCurveDigital, 0,
@@ -65,8 +65,8 @@ namespace XBEliteWPF.MacroCompilers
 				62, 125, 67, 1, 0, 8, 0, 115, 60, 120,
 				0, 119, 60, 0, 128
 			};
-			int headerLength = item.Length;
-			list.Add(item);
+			int headerLength = header.Length;
+			list.Add(header);
 			// The 32-bit delta-routine offset is split into four bytes, least significant first.
 			// Bits above 32 are dropped.
 			byte offset0 = (byte)(calculateMouseDeltaOffset & 0xFF);
@@ -106,7 +106,7 @@ namespace XBEliteWPF.MacroCompilers
 						conditionIndex++;
 						continue;
 					}
-					byte[] item3 = new byte[8]
+					byte[] buttonCheck = new byte[8]
 					{
 						19,
 						(byte)(controllerBitmaskList[conditionIndex] % 256),
@@ -118,7 +118,7 @@ namespace XBEliteWPF.MacroCompilers
 						0
 					};
 					conditionIndex++;
-					list.Add(item3);
+					list.Add(buttonCheck);
 				}
 			}
 			int listRangeElementsTotalSize = XBUtils.GetListRangeElementsTotalSize(ref list, 0, list.Count);
@@ -144,13 +144,13 @@ namespace XBEliteWPF.MacroCompilers
 			{
 				return null;
 			}
-			byte[] array;
+			byte[] axisRead;
 			switch (gamepadButton)
 			{
 			case GamepadButton.BTN_GYRO_TILT_LEFT:
 			case GamepadButton.BTN_GYRO_TILT_RIGHT:
 			{
-				List<byte[]> source2 = new List<byte[]>
+				List<byte[]> axisReadParts = new List<byte[]>
 				{
 					MacroCompiler.SetVarGlobalBitToLocal(24, 142, MacroCompiler.GetFirstNonZeroBitFromBitmask(controllerIndexBitmask)),
 					new byte[17]
@@ -159,17 +159,17 @@ namespace XBEliteWPF.MacroCompilers
 						11, 4, 0, 30, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 142
 					}
 				};
-				array = source2.SelectMany((byte[] x) => x).ToArray();
+				axisRead = axisReadParts.SelectMany((byte[] x) => x).ToArray();
 				break;
 			}
 			case GamepadButton.BTN_GYRO_TILT_UP:
 			case GamepadButton.BTN_GYRO_TILT_DOWN:
-				array = new byte[4] { 29, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 142 };
+				axisRead = new byte[4] { 29, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 142 };
 				break;
 			case GamepadButton.BTN_GYRO_TILT_LEAN_LEFT:
 			case GamepadButton.BTN_GYRO_TILT_LEAN_RIGHT:
 			{
-				List<byte[]> source = new List<byte[]>
+				List<byte[]> axisReadParts = new List<byte[]>
 				{
 					MacroCompiler.SetVarGlobalBitToLocal(24, 142, MacroCompiler.GetFirstNonZeroBitFromBitmask(controllerIndexBitmask)),
 					new byte[17]
@@ -178,7 +178,7 @@ namespace XBEliteWPF.MacroCompilers
 						11, 4, 0, 31, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 142
 					}
 				};
-				array = source.SelectMany((byte[] x) => x).ToArray();
+				axisRead = axisReadParts.SelectMany((byte[] x) => x).ToArray();
 				break;
 			}
 			default:
@@ -199,26 +199,26 @@ namespace XBEliteWPF.MacroCompilers
 			// CompileMouseAnalogBytes uses the same 58 threshold to choose wheel deflection over
 			// mouse sensitivity.
 			variableInit[6] = (byte)((command < 58) ? 0u : 1u);
-			byte[] collection = new List<byte[]>
+			byte[] setupBytes = new List<byte[]>
 			{
 				variableInit,
-				array
+				axisRead
 			}.SelectMany((byte[] x) => x).ToArray();
 			list.Add(MacroCompiler.InitDeflection(ref mouseStickDeflection));
-			list.Add(collection);
+			list.Add(setupBytes);
 			// The header length is measured here, so the deflection and variable setup run once.
 			// The direction block emitted below is repeated on every loop pass.
 			int headerLength = list.SelectMany((byte[] x) => x).ToArray().Length;
 			list.Add(MacroCompiler.SetVarGlobalBitToLocal(25, 143, MacroCompiler.GetFirstNonZeroBitFromBitmask(controllerIndexBitmask)));
-			list.Add(array);
-			byte directionVar = 141;
+			list.Add(axisRead);
+			byte signTest = 141;
 			// Right, up and lean-right read variable 140, and every other direction reads 141.
 			if (gamepadButton == GamepadButton.BTN_GYRO_TILT_RIGHT || gamepadButton == GamepadButton.BTN_GYRO_TILT_UP || gamepadButton == GamepadButton.BTN_GYRO_TILT_LEAN_RIGHT)
 			{
-				directionVar = 140;
+				signTest = 140;
 			}
-			byte[] array2 = new byte[10] { 129, 149, 142, directionVar, 149, 3, 0, 11, 0, 0 };
-			byte[] array3 = new byte[61]
+			byte[] signCheck = new byte[10] { 129, 149, 142, signTest, 149, 3, 0, 11, 0, 0 };
+			byte[] moveBlock = new byte[61]
 			{
 				138, 149, 129, 150, 149, 129, 154, 149, 169, 154,
 				4, 50, 127, 150, 0, 0, 6, 0, 132, 149,
@@ -228,11 +228,11 @@ namespace XBEliteWPF.MacroCompilers
 				150, 1, 0, 4, 0, 115, 149, 1, 0, command,
 				149
 			};
-			// The last two bytes of array2 hold the length of array3, low byte first, so array3
+			// The last two bytes of signCheck hold the length of moveBlock, low byte first, so moveBlock
 			// must not change size after this point.
-			array2[array2.Length - 2] = (byte)(array3.Length % 256);
-			array2[array2.Length - 1] = (byte)(array3.Length / 256);
-			// This 6-byte block holds the combined length of array2 and array3. Both arrays have
+			signCheck[signCheck.Length - 2] = (byte)(moveBlock.Length % 256);
+			signCheck[signCheck.Length - 1] = (byte)(moveBlock.Length / 256);
+			// This 6-byte block holds the combined length of signCheck and moveBlock. Both arrays have
 			// to be added straight after it, in this order.
 			list.Add(new byte[6]
 			{
@@ -240,11 +240,11 @@ namespace XBEliteWPF.MacroCompilers
 				143,
 				1,
 				0,
-				(byte)((array2.Length + array3.Length) % 256),
-				(byte)((array2.Length + array3.Length) / 256)
+				(byte)((signCheck.Length + moveBlock.Length) % 256),
+				(byte)((signCheck.Length + moveBlock.Length) / 256)
 			});
-			list.Add(array2);
-			list.Add(array3);
+			list.Add(signCheck);
+			list.Add(moveBlock);
 			byte[] item = new byte[3] { 4, 2, 0 };
 			list.Add(item);
 			if (shiftNumber > 0)
@@ -292,30 +292,30 @@ namespace XBEliteWPF.MacroCompilers
 		public static byte[] MouseMacroAnalogTemplate(ushort controllerIndexBitmask, bool isTiltMode, JALRALIA_GAMEPAD_STICK_DEFLECTION mouseStickDeflection, GamepadButton gamepadButton, ushort sensitivity, byte command, byte curve, byte shiftNumber)
 		{
 			List<byte[]> list = new List<byte[]>();
-			byte[] array;
+			byte[] axisRead;
 			switch (gamepadButton)
 			{
 			case GamepadButton.BTN_LEFT_THUMBSTICK_LEFT:
 			case GamepadButton.BTN_LEFT_THUMBSTICK_RIGHT:
-				array = new byte[4] { 23, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
+				axisRead = new byte[4] { 23, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
 				break;
 			case GamepadButton.BTN_LEFT_THUMBSTICK_UP:
 			case GamepadButton.BTN_LEFT_THUMBSTICK_DOWN:
-				array = new byte[4] { 24, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
+				axisRead = new byte[4] { 24, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
 				break;
 			case GamepadButton.BTN_RIGHT_THUMBSTICK_LEFT:
 			case GamepadButton.BTN_RIGHT_THUMBSTICK_RIGHT:
-				array = new byte[4] { 26, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
+				axisRead = new byte[4] { 26, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
 				break;
 			case GamepadButton.BTN_RIGHT_THUMBSTICK_UP:
 			case GamepadButton.BTN_RIGHT_THUMBSTICK_DOWN:
-				array = new byte[4] { 27, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
+				axisRead = new byte[4] { 27, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
 				break;
 			case GamepadButton.BTN_LEFT_TRIGGER:
-				array = new byte[4] { 21, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
+				axisRead = new byte[4] { 21, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
 				break;
 			case GamepadButton.BTN_RIGHT_TRIGGER:
-				array = new byte[4] { 22, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
+				axisRead = new byte[4] { 22, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
 				break;
 			case GamepadButton.BTN_GYRO_TILT_LEFT:
 			case GamepadButton.BTN_GYRO_TILT_RIGHT:
@@ -323,11 +323,11 @@ namespace XBEliteWPF.MacroCompilers
 				// assembled from two reads chosen by variable 142.
 				if (isTiltMode)
 				{
-					array = new byte[4] { 35, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
+					axisRead = new byte[4] { 35, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
 				}
 				else
 				{
-					List<byte[]> source2 = new List<byte[]>
+					List<byte[]> axisReadParts = new List<byte[]>
 					{
 						MacroCompiler.SetVarGlobalBitToLocal(24, 142, MacroCompiler.GetFirstNonZeroBitFromBitmask(controllerIndexBitmask)),
 						new byte[17]
@@ -336,12 +336,12 @@ namespace XBEliteWPF.MacroCompilers
 							11, 4, 0, 30, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62
 						}
 					};
-					array = source2.SelectMany((byte[] x) => x).ToArray();
+					axisRead = axisReadParts.SelectMany((byte[] x) => x).ToArray();
 				}
 				break;
 			case GamepadButton.BTN_GYRO_TILT_UP:
 			case GamepadButton.BTN_GYRO_TILT_DOWN:
-				array = ((!isTiltMode) ? new byte[4] { 29, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 } : new byte[4] { 36, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 });
+				axisRead = ((!isTiltMode) ? new byte[4] { 29, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 } : new byte[4] { 36, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 });
 				break;
 			case GamepadButton.BTN_GYRO_TILT_LEAN_LEFT:
 			case GamepadButton.BTN_GYRO_TILT_LEAN_RIGHT:
@@ -350,7 +350,7 @@ namespace XBEliteWPF.MacroCompilers
 				{
 					return null;
 				}
-				List<byte[]> source = new List<byte[]>
+				List<byte[]> axisReadParts = new List<byte[]>
 				{
 					MacroCompiler.SetVarGlobalBitToLocal(24, 142, MacroCompiler.GetFirstNonZeroBitFromBitmask(controllerIndexBitmask)),
 					new byte[17]
@@ -359,13 +359,13 @@ namespace XBEliteWPF.MacroCompilers
 						11, 4, 0, 31, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62
 					}
 				};
-				array = source.SelectMany((byte[] x) => x).ToArray();
+				axisRead = axisReadParts.SelectMany((byte[] x) => x).ToArray();
 				break;
 			}
 			default:
 				return null;
 			}
-			byte[] array2 = new byte[24]
+			byte[] variableInit = new byte[24]
 			{
 				113,
 				60,
@@ -392,11 +392,11 @@ namespace XBEliteWPF.MacroCompilers
 				0,
 				0
 			};
-			array2[10] = (byte)(sensitivity % 256);
-			array2[11] = (byte)(sensitivity / 256);
-			array2[18] = curve;
-			array2[22] = (byte)((command < 58) ? 0u : 1u);
-			byte[] collection = array2;
+			variableInit[10] = (byte)(sensitivity % 256);
+			variableInit[11] = (byte)(sensitivity / 256);
+			variableInit[18] = curve;
+			variableInit[22] = (byte)((command < 58) ? 0u : 1u);
+			byte[] collection = variableInit;
 			list.Add(MacroCompiler.InitDeflection(ref mouseStickDeflection));
 			list.Add(collection);
 			// Everything added after this point forms the repeated body.
@@ -413,7 +413,7 @@ namespace XBEliteWPF.MacroCompilers
 			byte offset1 = (byte)((Constants.CalculateMouseDeltaOffset >> 8) & 0xFF);
 			byte offset2 = (byte)((Constants.CalculateMouseDeltaOffset >> 16) & 0xFF);
 			byte offset3 = (byte)((Constants.CalculateMouseDeltaOffset >> 24) & 0xFF);
-			byte[] array3 = new byte[55]
+			byte[] moveBlock = new byte[55]
 			{
 				141, 62, 7, 0, 113, 60, 0, 0, 11, 39,
 				0, 138, 62, 129, 70, 62, 180, 129, 63, 70,
@@ -426,8 +426,8 @@ namespace XBEliteWPF.MacroCompilers
 			// raised by 2 to match.
 			if (gamepadButton == GamepadButton.BTN_LEFT_THUMBSTICK_RIGHT || gamepadButton == GamepadButton.BTN_LEFT_THUMBSTICK_UP || gamepadButton == GamepadButton.BTN_RIGHT_THUMBSTICK_RIGHT || gamepadButton == GamepadButton.BTN_RIGHT_THUMBSTICK_UP || gamepadButton == GamepadButton.BTN_LEFT_TRIGGER || gamepadButton == GamepadButton.BTN_RIGHT_TRIGGER)
 			{
-				array3[0] = 140;
-				array3[2] += 2;
+				moveBlock[0] = 140;
+				moveBlock[2] += 2;
 			}
 			if (gamepadButton.IsAnyGyroTiltDirection())
 			{
@@ -437,19 +437,19 @@ namespace XBEliteWPF.MacroCompilers
 					// right, up and lean-right do.
 					if (gamepadButton == GamepadButton.BTN_GYRO_TILT_RIGHT || gamepadButton == GamepadButton.BTN_GYRO_TILT_DOWN)
 					{
-						array3[0] = 140;
-						array3[2] += 2;
+						moveBlock[0] = 140;
+						moveBlock[2] += 2;
 					}
 				}
 				else if (gamepadButton == GamepadButton.BTN_GYRO_TILT_RIGHT || gamepadButton == GamepadButton.BTN_GYRO_TILT_UP || gamepadButton == GamepadButton.BTN_GYRO_TILT_LEAN_RIGHT)
 				{
-					array3[0] = 140;
-					array3[2] += 2;
+					moveBlock[0] = 140;
+					moveBlock[2] += 2;
 				}
 			}
 			if (gamepadButton.IsGyroTiltDirection())
 			{
-				// The guard covers both array and array3, so any change to either one must keep
+				// The guard covers both axisRead and moveBlock, so any change to either one must keep
 				// this length correct.
 				list.Add(new byte[6]
 				{
@@ -457,12 +457,12 @@ namespace XBEliteWPF.MacroCompilers
 					143,
 					1,
 					0,
-					(byte)((array.Length + array3.Length) % 256),
-					(byte)((array.Length + array3.Length) / 256)
+					(byte)((axisRead.Length + moveBlock.Length) % 256),
+					(byte)((axisRead.Length + moveBlock.Length) / 256)
 				});
 			}
-			list.Add(array);
-			list.Add(array3);
+			list.Add(axisRead);
+			list.Add(moveBlock);
 			if (shiftNumber > 0)
 			{
 				REWASD_MACRO_COMMAND shiftCommand = REWASD_MACRO_COMMAND.m_if_shift_mode_1;
@@ -530,15 +530,15 @@ namespace XBEliteWPF.MacroCompilers
 			// which selects the wheel branch and uses wheelDeflection unclamped.
 			byte command = (byte)(mappedKeysByte - 240 + 54);
 			byte sensitivity = ((command >= 58) ? wheelDeflection : mouseSensitivity);
-			byte[] array;
+			byte[] macroBytes;
 			// Gyro tilt without tilt mode goes to the gyro template. Every other case goes to the
 			// general analog template.
-			array = ((!gamepadButton.IsAnyGyroTiltDirection() || isTiltMode) ? MouseMacroAnalogTemplate(controllerIndexBitmask, isTiltMode, mouseStickDeflection, gamepadButton, sensitivity, command, (byte)curve, shiftNumber) : GyroMouseMacroAnalogTemplate(controllerIndexBitmask, mouseStickDeflection, gamepadButton, sensitivity, command, shiftNumber));
-			if (array == null)
+			macroBytes = ((!gamepadButton.IsAnyGyroTiltDirection() || isTiltMode) ? MouseMacroAnalogTemplate(controllerIndexBitmask, isTiltMode, mouseStickDeflection, gamepadButton, sensitivity, command, (byte)curve, shiftNumber) : GyroMouseMacroAnalogTemplate(controllerIndexBitmask, mouseStickDeflection, gamepadButton, sensitivity, command, shiftNumber));
+			if (macroBytes == null)
 			{
 				return null;
 			}
-			return array;
+			return macroBytes;
 		}
 	}
 }
