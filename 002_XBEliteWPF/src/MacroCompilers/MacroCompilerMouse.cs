@@ -73,12 +73,11 @@ namespace XBEliteWPF.MacroCompilers
 			byte offset1 = (byte)((calculateMouseDeltaOffset >> 8) & 0xFF);
 			byte offset2 = (byte)((calculateMouseDeltaOffset >> 16) & 0xFF);
 			byte offset3 = (byte)((calculateMouseDeltaOffset >> 24) & 0xFF);
-			byte[] item2 = new byte[13]
+			list.Add(new byte[13]
 			{
 				166, 68, offset0, offset1, offset2, offset3, mouseCommand, 69, 17, 61,
 				4, 2, 0
-			};
-			list.Add(item2);
+			});
 			// The condition entries are added only when the condition list is non-empty and passes
 			// validation against both parallel lists.
 			if (maskItemConditions.Count > 0 && XBUtils.IsMaskItemConditionsValid(maskItemConditions, controllerTypeList, controllerBitmaskList))
@@ -128,8 +127,7 @@ namespace XBEliteWPF.MacroCompilers
 			int jumpOffset = headerLength - (listRangeElementsTotalSize + 3);
 			byte jumpLow = (byte)(jumpOffset & 0xFF);
 			byte jumpHigh = (byte)((jumpOffset >> 8) & 0xFF);
-			byte[] item4 = new byte[3] { 11, jumpLow, jumpHigh };
-			list.Add(item4);
+			list.Add(new byte[3] { 11, jumpLow, jumpHigh });
 			return list.SelectMany((byte[] x) => x).ToArray();
 		}
 
@@ -245,8 +243,7 @@ namespace XBEliteWPF.MacroCompilers
 			});
 			list.Add(signCheck);
 			list.Add(moveBlock);
-			byte[] item = new byte[3] { 4, 2, 0 };
-			list.Add(item);
+			list.Add(new byte[3] { 4, 2, 0 });
 			if (shiftNumber > 0)
 			{
 				// mode_1 is the fallback, so shift numbers outside 1 to 4 still produce a mode_1
@@ -267,21 +264,19 @@ namespace XBEliteWPF.MacroCompilers
 					shiftCommand = REWASD_MACRO_COMMAND.m_if_shift_mode_4;
 					break;
 				}
-				byte[] item2 = new byte[4]
+				list.Add(new byte[4]
 				{
 					(byte)shiftCommand,
 					1,
 					0,
 					0
-				};
-				list.Add(item2);
+				});
 			}
 			int listRangeElementsTotalSize = XBUtils.GetListRangeElementsTotalSize(ref list, 0, list.Count);
 			int jumpOffset = headerLength - (listRangeElementsTotalSize + 3);
 			byte jumpLow = (byte)(jumpOffset & 0xFF);
 			byte jumpHigh = (byte)((jumpOffset >> 8) & 0xFF);
-			byte[] item3 = new byte[3] { 11, jumpLow, jumpHigh };
-			list.Add(item3);
+			list.Add(new byte[3] { 11, jumpLow, jumpHigh });
 			return list.SelectMany((byte[] x) => x).ToArray();
 		}
 
@@ -396,9 +391,8 @@ namespace XBEliteWPF.MacroCompilers
 			variableInit[11] = (byte)(sensitivity / 256);
 			variableInit[18] = curve;
 			variableInit[22] = (byte)((command < 58) ? 0u : 1u);
-			byte[] collection = variableInit;
 			list.Add(MacroCompiler.InitDeflection(ref mouseStickDeflection));
-			list.Add(collection);
+			list.Add(variableInit);
 			// Everything added after this point forms the repeated body.
 			int headerLength = list.SelectMany((byte[] x) => x).ToArray().Length;
 			// The extra setup and the guard block are emitted only for gyro tilt directions, never
@@ -481,21 +475,19 @@ namespace XBEliteWPF.MacroCompilers
 					shiftCommand = REWASD_MACRO_COMMAND.m_if_shift_mode_4;
 					break;
 				}
-				byte[] item = new byte[4]
+				list.Add(new byte[4]
 				{
 					(byte)shiftCommand,
 					1,
 					0,
 					0
-				};
-				list.Add(item);
+				});
 			}
 			int listRangeElementsTotalSize = XBUtils.GetListRangeElementsTotalSize(ref list, 0, list.Count);
 			int jumpOffset = headerLength - (listRangeElementsTotalSize + 3);
 			byte jumpLow = (byte)(jumpOffset & 0xFF);
 			byte jumpHigh = (byte)((jumpOffset >> 8) & 0xFF);
-			byte[] item2 = new byte[3] { 11, jumpLow, jumpHigh };
-			list.Add(item2);
+			list.Add(new byte[3] { 11, jumpLow, jumpHigh });
 			return list.SelectMany((byte[] x) => x).ToArray();
 		}
 
