@@ -107,7 +107,7 @@ namespace XBEliteWPF.MacroCompilers
 					}
 					byte[] buttonCheck = new byte[8]
 					{
-						19,
+						(byte)REWASD_MACRO_COMMAND.m_if_button_pressed,
 						(byte)(controllerBitmaskList[conditionIndex] % 256),
 						(byte)(controllerBitmaskList[conditionIndex] / 256),
 						(byte)buttonIndex,
@@ -127,7 +127,7 @@ namespace XBEliteWPF.MacroCompilers
 			int jumpOffset = headerLength - (listRangeElementsTotalSize + 3);
 			byte jumpLow = (byte)(jumpOffset & 0xFF);
 			byte jumpHigh = (byte)((jumpOffset >> 8) & 0xFF);
-			list.Add(new byte[3] { 11, jumpLow, jumpHigh });
+			list.Add(new byte[3] { (byte)REWASD_MACRO_COMMAND.m_jmp, jumpLow, jumpHigh });
 			return list.SelectMany((byte[] x) => x).ToArray();
 		}
 
@@ -162,7 +162,7 @@ namespace XBEliteWPF.MacroCompilers
 			}
 			case GamepadButton.BTN_GYRO_TILT_UP:
 			case GamepadButton.BTN_GYRO_TILT_DOWN:
-				axisRead = new byte[4] { 29, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 142 };
+				axisRead = new byte[4] { (byte)REWASD_MACRO_COMMAND.m_get_gyro_x, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 142 };
 				break;
 			case GamepadButton.BTN_GYRO_TILT_LEAN_LEFT:
 			case GamepadButton.BTN_GYRO_TILT_LEAN_RIGHT:
@@ -234,7 +234,7 @@ namespace XBEliteWPF.MacroCompilers
 			// to be added straight after it, in this order.
 			list.Add(new byte[6]
 			{
-				127,
+				(byte)REWASD_MACRO_COMMAND.m_if_var_equal_ushort,
 				143,
 				1,
 				0,
@@ -243,7 +243,7 @@ namespace XBEliteWPF.MacroCompilers
 			});
 			list.Add(signCheck);
 			list.Add(moveBlock);
-			list.Add(new byte[3] { 4, 2, 0 });
+			list.Add(new byte[3] { (byte)REWASD_MACRO_COMMAND.m_pause_ushort, 2, 0 });
 			if (shiftNumber > 0)
 			{
 				// mode_1 is the fallback, so shift numbers outside 1 to 4 still produce a mode_1
@@ -276,7 +276,7 @@ namespace XBEliteWPF.MacroCompilers
 			int jumpOffset = headerLength - (listRangeElementsTotalSize + 3);
 			byte jumpLow = (byte)(jumpOffset & 0xFF);
 			byte jumpHigh = (byte)((jumpOffset >> 8) & 0xFF);
-			list.Add(new byte[3] { 11, jumpLow, jumpHigh });
+			list.Add(new byte[3] { (byte)REWASD_MACRO_COMMAND.m_jmp, jumpLow, jumpHigh });
 			return list.SelectMany((byte[] x) => x).ToArray();
 		}
 
@@ -292,25 +292,25 @@ namespace XBEliteWPF.MacroCompilers
 			{
 			case GamepadButton.BTN_LEFT_THUMBSTICK_LEFT:
 			case GamepadButton.BTN_LEFT_THUMBSTICK_RIGHT:
-				axisRead = new byte[4] { 23, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
+				axisRead = new byte[4] { (byte)REWASD_MACRO_COMMAND.m_get_left_stick_x, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
 				break;
 			case GamepadButton.BTN_LEFT_THUMBSTICK_UP:
 			case GamepadButton.BTN_LEFT_THUMBSTICK_DOWN:
-				axisRead = new byte[4] { 24, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
+				axisRead = new byte[4] { (byte)REWASD_MACRO_COMMAND.m_get_left_stick_y, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
 				break;
 			case GamepadButton.BTN_RIGHT_THUMBSTICK_LEFT:
 			case GamepadButton.BTN_RIGHT_THUMBSTICK_RIGHT:
-				axisRead = new byte[4] { 26, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
+				axisRead = new byte[4] { (byte)REWASD_MACRO_COMMAND.m_get_right_stick_x, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
 				break;
 			case GamepadButton.BTN_RIGHT_THUMBSTICK_UP:
 			case GamepadButton.BTN_RIGHT_THUMBSTICK_DOWN:
-				axisRead = new byte[4] { 27, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
+				axisRead = new byte[4] { (byte)REWASD_MACRO_COMMAND.m_get_right_stick_y, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
 				break;
 			case GamepadButton.BTN_LEFT_TRIGGER:
-				axisRead = new byte[4] { 21, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
+				axisRead = new byte[4] { (byte)REWASD_MACRO_COMMAND.m_get_left_trigger, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
 				break;
 			case GamepadButton.BTN_RIGHT_TRIGGER:
-				axisRead = new byte[4] { 22, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
+				axisRead = new byte[4] { (byte)REWASD_MACRO_COMMAND.m_get_right_trigger, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
 				break;
 			case GamepadButton.BTN_GYRO_TILT_LEFT:
 			case GamepadButton.BTN_GYRO_TILT_RIGHT:
@@ -318,7 +318,7 @@ namespace XBEliteWPF.MacroCompilers
 				// assembled from two reads chosen by variable 142.
 				if (isTiltMode)
 				{
-					axisRead = new byte[4] { 35, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
+					axisRead = new byte[4] { (byte)REWASD_MACRO_COMMAND.m_get_tilt_x, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 };
 				}
 				else
 				{
@@ -336,7 +336,7 @@ namespace XBEliteWPF.MacroCompilers
 				break;
 			case GamepadButton.BTN_GYRO_TILT_UP:
 			case GamepadButton.BTN_GYRO_TILT_DOWN:
-				axisRead = ((!isTiltMode) ? new byte[4] { 29, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 } : new byte[4] { 36, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 });
+				axisRead = ((!isTiltMode) ? new byte[4] { (byte)REWASD_MACRO_COMMAND.m_get_gyro_x, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 } : new byte[4] { (byte)REWASD_MACRO_COMMAND.m_get_tilt_y, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), 62 });
 				break;
 			case GamepadButton.BTN_GYRO_TILT_LEAN_LEFT:
 			case GamepadButton.BTN_GYRO_TILT_LEAN_RIGHT:
@@ -447,7 +447,7 @@ namespace XBEliteWPF.MacroCompilers
 				// this length correct.
 				list.Add(new byte[6]
 				{
-					127,
+					(byte)REWASD_MACRO_COMMAND.m_if_var_equal_ushort,
 					143,
 					1,
 					0,
@@ -487,7 +487,7 @@ namespace XBEliteWPF.MacroCompilers
 			int jumpOffset = headerLength - (listRangeElementsTotalSize + 3);
 			byte jumpLow = (byte)(jumpOffset & 0xFF);
 			byte jumpHigh = (byte)((jumpOffset >> 8) & 0xFF);
-			list.Add(new byte[3] { 11, jumpLow, jumpHigh });
+			list.Add(new byte[3] { (byte)REWASD_MACRO_COMMAND.m_jmp, jumpLow, jumpHigh });
 			return list.SelectMany((byte[] x) => x).ToArray();
 		}
 
