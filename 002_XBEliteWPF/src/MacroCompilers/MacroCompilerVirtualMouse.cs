@@ -172,7 +172,7 @@ namespace XBEliteWPF.MacroCompilers
 		public static byte[] MouseMacroDigitalTemplate(ref List<MaskItemCondition> maskItemConditions, ref List<ControllerTypeEnum> controllerTypeList, ref List<int> controllerBitmaskList, byte mouseCommand, byte mouseDeflection, byte mouseSensitivity, byte mouseAcceleration, byte mouseCurveDigital, byte mouseWheelDigital, long calculateMouseDeltaOffset)
 		{
 			List<byte[]> list = new List<byte[]>();
-			byte[] item = new byte[]
+			byte[] header = new byte[]
 			{
 				113,
 				60,
@@ -222,22 +222,22 @@ namespace XBEliteWPF.MacroCompilers
 			};
 			// The header length is captured before anything else is added. The closing offset is
 			// measured back to the end of this header, so the header bytes run only once.
-			int num = item.Length;
-			list.Add(item);
+			int headerLength = header.Length;
+			list.Add(header);
 			// The offset is split into four little-endian bytes. Only the low 32 bits of the long
 			// are kept.
-			byte b = (byte)(calculateMouseDeltaOffset & 255L);
-			byte b2 = (byte)(calculateMouseDeltaOffset >> 8 & 255L);
-			byte b3 = (byte)(calculateMouseDeltaOffset >> 16 & 255L);
-			byte b4 = (byte)(calculateMouseDeltaOffset >> 24 & 255L);
+			byte offset0 = (byte)(calculateMouseDeltaOffset & 255L);
+			byte offset1 = (byte)(calculateMouseDeltaOffset >> 8 & 255L);
+			byte offset2 = (byte)(calculateMouseDeltaOffset >> 16 & 255L);
+			byte offset3 = (byte)(calculateMouseDeltaOffset >> 24 & 255L);
 			byte[] item2 = new byte[]
 			{
 				167,
 				68,
-				b,
-				b2,
-				b3,
-				b4,
+				offset0,
+				offset1,
+				offset2,
+				offset3,
 				mouseCommand,
 				69,
 				17,
@@ -251,31 +251,31 @@ namespace XBEliteWPF.MacroCompilers
 			// all, rather than only the valid ones.
 			if (maskItemConditions.Count > 0 && XBUtils.IsMaskItemConditionsValid(maskItemConditions, controllerTypeList, controllerBitmaskList))
 			{
-				int num2 = 0;
-				foreach (MaskItemCondition temp in maskItemConditions)
+				int conditionIndex = 0;
+				foreach (MaskItemCondition maskItemCondition in maskItemConditions)
 				{
-					int num3 = -1;
+					int buttonIndex = -1;
 					// A condition that matches neither branch keeps -1 and emits no bytes. It
 					// still consumes its slot in the parallel lists.
-					if (temp.ControllerFamily.IsGamepad() && XBUtils.IsGamepadButtonIndexValid(temp.GamepadButton, controllerTypeList[num2], temp.IsTiltMode, false))
+					if (maskItemCondition.ControllerFamily.IsGamepad() && XBUtils.IsGamepadButtonIndexValid(maskItemCondition.GamepadButton, controllerTypeList[conditionIndex], maskItemCondition.IsTiltMode, false))
 					{
-						num3 = (byte)XBUtils.GetGamepadButtonIndex(temp.GamepadButton, controllerTypeList[num2], temp.IsTiltMode, false);
+						buttonIndex = (byte)XBUtils.GetGamepadButtonIndex(maskItemCondition.GamepadButton, controllerTypeList[conditionIndex], maskItemCondition.IsTiltMode, false);
 					}
-					else if (temp.ControllerFamily.IsKeyboardOrMouse() && KeyScanCodeV2.IsPeripheralValid(temp.KeyScanCode))
+					else if (maskItemCondition.ControllerFamily.IsKeyboardOrMouse() && KeyScanCodeV2.IsPeripheralValid(maskItemCondition.KeyScanCode))
 					{
 						// The peripheral index is stored one lower than GetIndex returns.
-						num3 = (byte)(KeyScanCodeV2.GetIndex(temp.KeyScanCode) - 1);
+						buttonIndex = (byte)(KeyScanCodeV2.GetIndex(maskItemCondition.KeyScanCode) - 1);
 					}
-					if (num3 != -1)
+					if (buttonIndex != -1)
 					{
 						// The controller bitmask is split little-endian into two bytes. Values of
 						// 65536 or more would not fit.
-						byte[] item3 = new byte[]
+						byte[] buttonCheck = new byte[]
 						{
 							19,
-							(byte)(controllerBitmaskList[num2] % 256),
-							(byte)(controllerBitmaskList[num2] / 256),
-							(byte)num3,
+							(byte)(controllerBitmaskList[conditionIndex] % 256),
+							(byte)(controllerBitmaskList[conditionIndex] / 256),
+							(byte)buttonIndex,
 							0,
 							1,
 							0,
@@ -285,12 +285,12 @@ namespace XBEliteWPF.MacroCompilers
 						// therefore stays aligned with controllerTypeList and
 						// controllerBitmaskList by position, so those lists must be parallel to
 						// maskItemConditions.
-						num2++;
-						list.Add(item3);
+						conditionIndex++;
+						list.Add(buttonCheck);
 					}
 					else
 					{
-						num2++;
+						conditionIndex++;
 					}
 				}
 			}
@@ -298,14 +298,14 @@ namespace XBEliteWPF.MacroCompilers
 			// The value is negative: the length of the header minus everything emitted so far,
 			// minus the three bytes of this closing record. With no conditions that is 45 - (45 +
 			// 13 + 3) = -16, written little-endian as 0xF0, 0xFF.
-			int num4 = num - (listRangeElementsTotalSize + 3);
-			byte b5 = (byte)(num4 & 255);
-			byte b6 = (byte)(num4 >> 8 & 255);
+			int jumpOffset = headerLength - (listRangeElementsTotalSize + 3);
+			byte jumpLow = (byte)(jumpOffset & 255);
+			byte jumpHigh = (byte)(jumpOffset >> 8 & 255);
 			byte[] item4 = new byte[]
 			{
 				11,
-				b5,
-				b6
+				jumpLow,
+				jumpHigh
 			};
 			list.Add(item4);
 			return (from x in list.SelectMany((byte[] x) => x)
@@ -325,15 +325,15 @@ namespace XBEliteWPF.MacroCompilers
 			{
 				return null;
 			}
-			byte[] array;
+			byte[] axisRead;
 			switch (gamepadButton)
 			{
 			case GamepadButton.BTN_GYRO_TILT_LEFT:
 			case GamepadButton.BTN_GYRO_TILT_RIGHT:
 			{
-				List<byte[]> list2 = new List<byte[]>();
-				list2.Add(MacroCompiler.SetVarGlobalBitToLocal(22, 142, MacroCompiler.GetFirstNonZeroBitFromBitmask(controllerIndexBitmask)));
-				list2.Add(new byte[]
+				List<byte[]> axisReadParts = new List<byte[]>();
+				axisReadParts.Add(MacroCompiler.SetVarGlobalBitToLocal(22, 142, MacroCompiler.GetFirstNonZeroBitFromBitmask(controllerIndexBitmask)));
+				axisReadParts.Add(new byte[]
 				{
 					127,
 					142,
@@ -353,13 +353,13 @@ namespace XBEliteWPF.MacroCompilers
 					(byte)(controllerIndexBitmask / 256),
 					142
 				});
-				array = (from x in list2.SelectMany((byte[] x) => x)
+				axisRead = (from x in axisReadParts.SelectMany((byte[] x) => x)
 				select x).ToArray<byte>();
 				break;
 			}
 			case GamepadButton.BTN_GYRO_TILT_UP:
 			case GamepadButton.BTN_GYRO_TILT_DOWN:
-				array = new byte[]
+				axisRead = new byte[]
 				{
 					29,
 					(byte)(controllerIndexBitmask % 256),
@@ -370,9 +370,9 @@ namespace XBEliteWPF.MacroCompilers
 			case GamepadButton.BTN_GYRO_TILT_LEAN_LEFT:
 			case GamepadButton.BTN_GYRO_TILT_LEAN_RIGHT:
 			{
-				List<byte[]> list2 = new List<byte[]>();
-				list2.Add(MacroCompiler.SetVarGlobalBitToLocal(22, 142, MacroCompiler.GetFirstNonZeroBitFromBitmask(controllerIndexBitmask)));
-				list2.Add(new byte[]
+				List<byte[]> axisReadParts = new List<byte[]>();
+				axisReadParts.Add(MacroCompiler.SetVarGlobalBitToLocal(22, 142, MacroCompiler.GetFirstNonZeroBitFromBitmask(controllerIndexBitmask)));
+				axisReadParts.Add(new byte[]
 				{
 					127,
 					142,
@@ -392,15 +392,15 @@ namespace XBEliteWPF.MacroCompilers
 					(byte)(controllerIndexBitmask / 256),
 					142
 				});
-				array = (from x in list2.SelectMany((byte[] x) => x)
+				axisRead = (from x in axisReadParts.SelectMany((byte[] x) => x)
 				select x).ToArray<byte>();
 				break;
 			}
 			default:
 				return null;
 			}
-			List<byte[]> list3 = new List<byte[]>();
-			byte[] item = new byte[]
+			List<byte[]> setupParts = new List<byte[]>();
+			byte[] variableInit = new byte[]
 			{
 				113,
 				64,
@@ -411,36 +411,36 @@ namespace XBEliteWPF.MacroCompilers
 				0,
 				0
 			};
-			item[2] = (byte)(sensitivity % 256);
-			item[3] = (byte)(sensitivity / 256);
+			variableInit[2] = (byte)(sensitivity % 256);
+			variableInit[3] = (byte)(sensitivity / 256);
 			// The flag is 1 exactly when the command is 58 or above, matching the wheel split in
 			// CompileMouseAnalogBytes.
-			item[6] = (byte)((command >= 58) ? 1 : 0);
-			list3.Add(item);
-			list3.Add(array);
-			byte[] array2 = (from x in list3.SelectMany((byte[] x) => x)
+			variableInit[6] = (byte)((command >= 58) ? 1 : 0);
+			setupParts.Add(variableInit);
+			setupParts.Add(axisRead);
+			byte[] setupBytes = (from x in setupParts.SelectMany((byte[] x) => x)
 			select x).ToArray<byte>();
 			list.Add(MacroCompiler.InitDeflection(ref mouseStickDeflection));
-			list.Add(array2);
+			list.Add(setupBytes);
 			// Only the deflection and header are measured here. The bytes added below fall inside
 			// the repeating part.
-			int num = (from x in list.SelectMany((byte[] x) => x)
+			int headerLength = (from x in list.SelectMany((byte[] x) => x)
 			select x).ToArray<byte>().Length;
 			list.Add(MacroCompiler.SetVarGlobalBitToLocal(23, 143, MacroCompiler.GetFirstNonZeroBitFromBitmask(controllerIndexBitmask)));
-			list.Add(array);
+			list.Add(axisRead);
 			// The right, up and lean-right directions use 140 instead of 141. The left, down and
 			// lean-left directions keep 141.
-			byte b = 141;
+			byte signTest = 141;
 			if (gamepadButton == GamepadButton.BTN_GYRO_TILT_RIGHT || gamepadButton == GamepadButton.BTN_GYRO_TILT_UP || gamepadButton == GamepadButton.BTN_GYRO_TILT_LEAN_RIGHT)
 			{
-				b = 140;
+				signTest = 140;
 			}
-			byte[] array3 = new byte[]
+			byte[] signCheck = new byte[]
 			{
 				129,
 				149,
 				142,
-				b,
+				signTest,
 				149,
 				3,
 				0,
@@ -448,7 +448,7 @@ namespace XBEliteWPF.MacroCompilers
 				0,
 				0
 			};
-			byte[] array4 = new byte[]
+			byte[] moveBlock = new byte[]
 			{
 				138,
 				149,
@@ -512,11 +512,11 @@ namespace XBEliteWPF.MacroCompilers
 				command,
 				149
 			};
-			// The last two bytes of array3 carry array4's length, little-endian, so the two blocks
+			// The last two bytes of signCheck carry moveBlock's length, little-endian, so the two blocks
 			// must stay adjacent and in this order.
-			array3[array3.Length - 2] = (byte)(array4.Length % 256);
-			array3[array3.Length - 1] = (byte)(array4.Length / 256);
-			// This length covers array3 plus array4 together. Changing either block changes this
+			signCheck[signCheck.Length - 2] = (byte)(moveBlock.Length % 256);
+			signCheck[signCheck.Length - 1] = (byte)(moveBlock.Length / 256);
+			// This length covers signCheck plus moveBlock together. Changing either block changes this
 			// value automatically.
 			list.Add(new byte[]
 			{
@@ -524,11 +524,11 @@ namespace XBEliteWPF.MacroCompilers
 				143,
 				1,
 				0,
-				(byte)((array3.Length + array4.Length) % 256),
-				(byte)((array3.Length + array4.Length) / 256)
+				(byte)((signCheck.Length + moveBlock.Length) % 256),
+				(byte)((signCheck.Length + moveBlock.Length) / 256)
 			});
-			list.Add(array3);
-			list.Add(array4);
+			list.Add(signCheck);
+			list.Add(moveBlock);
 			byte[] item2 = new byte[]
 			{
 				4,
@@ -538,25 +538,25 @@ namespace XBEliteWPF.MacroCompilers
 			list.Add(item2);
 			if (modeIndex >= 1 && modeIndex <= 4)
 			{
-				byte[] array5 = MacroCompiler.CompileModeCheck(modeIndex);
-				byte[] array6 = new byte[1];
+				byte[] modeCheck = MacroCompiler.CompileModeCheck(modeIndex);
+				byte[] modeBlock = new byte[1];
 				// The mode check's last two bytes are overwritten with the length of the one-byte
 				// block that follows it (1, 0). Only mode indexes 1 through 4 emit this check; any
 				// other value, including 0, emits none.
-				array5[array5.Length - 2] = (byte)(array6.Length % 256);
-				array5[array5.Length - 1] = (byte)(array6.Length / 256);
-				list.Add(array5);
-				list.Add(array6);
+				modeCheck[modeCheck.Length - 2] = (byte)(modeBlock.Length % 256);
+				modeCheck[modeCheck.Length - 1] = (byte)(modeBlock.Length / 256);
+				list.Add(modeCheck);
+				list.Add(modeBlock);
 			}
 			int listRangeElementsTotalSize = XBUtils.GetListRangeElementsTotalSize(ref list, 0, list.Count);
-			int num2 = num - (listRangeElementsTotalSize + 3);
-			byte b2 = (byte)(num2 & 255);
-			byte b3 = (byte)(num2 >> 8 & 255);
+			int jumpOffset = headerLength - (listRangeElementsTotalSize + 3);
+			byte jumpLow = (byte)(jumpOffset & 255);
+			byte jumpHigh = (byte)(jumpOffset >> 8 & 255);
 			byte[] item3 = new byte[]
 			{
 				11,
-				b2,
-				b3
+				jumpLow,
+				jumpHigh
 			};
 			list.Add(item3);
 			return (from x in list.SelectMany((byte[] x) => x)
@@ -570,13 +570,13 @@ namespace XBEliteWPF.MacroCompilers
 		public static byte[] MouseMacroAnalogTemplate(ushort controllerIndexBitmask, bool isTiltMode, JALRALIA_GAMEPAD_STICK_DEFLECTION mouseStickDeflection, GamepadButton gamepadButton, ushort sensitivity, byte command, byte curve, byte modeIndex)
 		{
 			List<byte[]> list = new List<byte[]>();
-			byte[] array;
-			List<byte[]> list2;
+			byte[] axisRead;
+			List<byte[]> axisReadParts;
 			switch (gamepadButton)
 			{
 			case GamepadButton.BTN_LEFT_THUMBSTICK_LEFT:
 			case GamepadButton.BTN_LEFT_THUMBSTICK_RIGHT:
-				array = new byte[]
+				axisRead = new byte[]
 				{
 					23,
 					(byte)(controllerIndexBitmask % 256),
@@ -586,7 +586,7 @@ namespace XBEliteWPF.MacroCompilers
 				break;
 			case GamepadButton.BTN_LEFT_THUMBSTICK_UP:
 			case GamepadButton.BTN_LEFT_THUMBSTICK_DOWN:
-				array = new byte[]
+				axisRead = new byte[]
 				{
 					24,
 					(byte)(controllerIndexBitmask % 256),
@@ -596,7 +596,7 @@ namespace XBEliteWPF.MacroCompilers
 				break;
 			case GamepadButton.BTN_RIGHT_THUMBSTICK_LEFT:
 			case GamepadButton.BTN_RIGHT_THUMBSTICK_RIGHT:
-				array = new byte[]
+				axisRead = new byte[]
 				{
 					26,
 					(byte)(controllerIndexBitmask % 256),
@@ -606,7 +606,7 @@ namespace XBEliteWPF.MacroCompilers
 				break;
 			case GamepadButton.BTN_RIGHT_THUMBSTICK_UP:
 			case GamepadButton.BTN_RIGHT_THUMBSTICK_DOWN:
-				array = new byte[]
+				axisRead = new byte[]
 				{
 					27,
 					(byte)(controllerIndexBitmask % 256),
@@ -615,7 +615,7 @@ namespace XBEliteWPF.MacroCompilers
 				};
 				break;
 			case GamepadButton.BTN_LEFT_TRIGGER:
-				array = new byte[]
+				axisRead = new byte[]
 				{
 					21,
 					(byte)(controllerIndexBitmask % 256),
@@ -624,7 +624,7 @@ namespace XBEliteWPF.MacroCompilers
 				};
 				break;
 			case GamepadButton.BTN_RIGHT_TRIGGER:
-				array = new byte[]
+				axisRead = new byte[]
 				{
 					22,
 					(byte)(controllerIndexBitmask % 256),
@@ -636,7 +636,7 @@ namespace XBEliteWPF.MacroCompilers
 			case GamepadButton.BTN_GYRO_TILT_RIGHT:
 				if (isTiltMode)
 				{
-					array = new byte[]
+					axisRead = new byte[]
 					{
 						35,
 						(byte)(controllerIndexBitmask % 256),
@@ -646,9 +646,9 @@ namespace XBEliteWPF.MacroCompilers
 				}
 				else
 				{
-					list2 = new List<byte[]>();
-					list2.Add(MacroCompiler.SetVarGlobalBitToLocal(22, 142, MacroCompiler.GetFirstNonZeroBitFromBitmask(controllerIndexBitmask)));
-					list2.Add(new byte[]
+					axisReadParts = new List<byte[]>();
+					axisReadParts.Add(MacroCompiler.SetVarGlobalBitToLocal(22, 142, MacroCompiler.GetFirstNonZeroBitFromBitmask(controllerIndexBitmask)));
+					axisReadParts.Add(new byte[]
 					{
 						127,
 						142,
@@ -668,7 +668,7 @@ namespace XBEliteWPF.MacroCompilers
 						(byte)(controllerIndexBitmask / 256),
 						62
 					});
-					array = (from x in list2.SelectMany((byte[] x) => x)
+					axisRead = (from x in axisReadParts.SelectMany((byte[] x) => x)
 					select x).ToArray<byte>();
 				}
 				break;
@@ -676,7 +676,7 @@ namespace XBEliteWPF.MacroCompilers
 			case GamepadButton.BTN_GYRO_TILT_DOWN:
 				if (isTiltMode)
 				{
-					array = new byte[]
+					axisRead = new byte[]
 					{
 						36,
 						(byte)(controllerIndexBitmask % 256),
@@ -686,7 +686,7 @@ namespace XBEliteWPF.MacroCompilers
 				}
 				else
 				{
-					array = new byte[]
+					axisRead = new byte[]
 					{
 						29,
 						(byte)(controllerIndexBitmask % 256),
@@ -702,9 +702,9 @@ namespace XBEliteWPF.MacroCompilers
 				{
 					return null;
 				}
-				list2 = new List<byte[]>();
-				list2.Add(MacroCompiler.SetVarGlobalBitToLocal(22, 142, MacroCompiler.GetFirstNonZeroBitFromBitmask(controllerIndexBitmask)));
-				list2.Add(new byte[]
+				axisReadParts = new List<byte[]>();
+				axisReadParts.Add(MacroCompiler.SetVarGlobalBitToLocal(22, 142, MacroCompiler.GetFirstNonZeroBitFromBitmask(controllerIndexBitmask)));
+				axisReadParts.Add(new byte[]
 				{
 					127,
 					142,
@@ -724,13 +724,13 @@ namespace XBEliteWPF.MacroCompilers
 					(byte)(controllerIndexBitmask / 256),
 					62
 				});
-				array = (from x in list2.SelectMany((byte[] x) => x)
+				axisRead = (from x in axisReadParts.SelectMany((byte[] x) => x)
 				select x).ToArray<byte>();
 				break;
 			default:
 				return null;
 			}
-			byte[] array2 = new byte[]
+			byte[] variableInit = new byte[]
 			{
 				113,
 				60,
@@ -759,14 +759,14 @@ namespace XBEliteWPF.MacroCompilers
 			};
 			// Indexes 10, 11, 18 and 22 are the value slots of the sensitivity, curve and
 			// wheel-flag records. They must track any change to this layout.
-			array2[10] = (byte)(sensitivity % 256);
-			array2[11] = (byte)(sensitivity / 256);
-			array2[18] = curve;
-			array2[22] = (byte)((command >= 58) ? 1 : 0);
-			byte[] array3 = array2;
+			variableInit[10] = (byte)(sensitivity % 256);
+			variableInit[11] = (byte)(sensitivity / 256);
+			variableInit[18] = curve;
+			variableInit[22] = (byte)((command >= 58) ? 1 : 0);
+			byte[] array3 = variableInit;
 			list.Add(MacroCompiler.InitDeflection(ref mouseStickDeflection));
 			list.Add(array3);
-			int num = (from x in list.SelectMany((byte[] x) => x)
+			int headerLength = (from x in list.SelectMany((byte[] x) => x)
 			select x).ToArray<byte>().Length;
 			// Gyro directions need the extra setup bit and the length record below; sticks and
 			// triggers skip both.
@@ -774,11 +774,11 @@ namespace XBEliteWPF.MacroCompilers
 			{
 				list.Add(MacroCompiler.SetVarGlobalBitToLocal(23, 143, MacroCompiler.GetFirstNonZeroBitFromBitmask(controllerIndexBitmask)));
 			}
-			byte b = (byte)(Constants.CalculateMouseDeltaOffset & 255L);
-			byte b2 = (byte)(Constants.CalculateMouseDeltaOffset >> 8 & 255L);
-			byte b3 = (byte)(Constants.CalculateMouseDeltaOffset >> 16 & 255L);
-			byte b4 = (byte)(Constants.CalculateMouseDeltaOffset >> 24 & 255L);
-			byte[] array4 = new byte[]
+			byte offset0 = (byte)(Constants.CalculateMouseDeltaOffset & 255L);
+			byte offset1 = (byte)(Constants.CalculateMouseDeltaOffset >> 8 & 255L);
+			byte offset2 = (byte)(Constants.CalculateMouseDeltaOffset >> 16 & 255L);
+			byte offset3 = (byte)(Constants.CalculateMouseDeltaOffset >> 24 & 255L);
+			byte[] moveBlock = new byte[]
 			{
 				141,
 				62,
@@ -824,10 +824,10 @@ namespace XBEliteWPF.MacroCompilers
 				byte.MaxValue,
 				167,
 				68,
-				b,
-				b2,
-				b3,
-				b4,
+				offset0,
+				offset1,
+				offset2,
+				offset3,
 				command,
 				69,
 				17,
@@ -840,8 +840,8 @@ namespace XBEliteWPF.MacroCompilers
 			// to the byte at index 2. These two edits always go together.
 			if (gamepadButton == GamepadButton.BTN_LEFT_THUMBSTICK_RIGHT || gamepadButton == GamepadButton.BTN_LEFT_THUMBSTICK_UP || gamepadButton == GamepadButton.BTN_RIGHT_THUMBSTICK_RIGHT || gamepadButton == GamepadButton.BTN_RIGHT_THUMBSTICK_UP || gamepadButton == GamepadButton.BTN_LEFT_TRIGGER || gamepadButton == GamepadButton.BTN_RIGHT_TRIGGER)
 			{
-				array4[0] = 140;
-				array4[2] += 2;
+				moveBlock[0] = 140;
+				moveBlock[2] += 2;
 			}
 			if (gamepadButton.IsAnyGyroTiltDirection())
 			{
@@ -851,19 +851,19 @@ namespace XBEliteWPF.MacroCompilers
 				{
 					if (gamepadButton == GamepadButton.BTN_GYRO_TILT_RIGHT || gamepadButton == GamepadButton.BTN_GYRO_TILT_DOWN)
 					{
-						array4[0] = 140;
-						array4[2] += 2;
+						moveBlock[0] = 140;
+						moveBlock[2] += 2;
 					}
 				}
 				else if (gamepadButton == GamepadButton.BTN_GYRO_TILT_RIGHT || gamepadButton == GamepadButton.BTN_GYRO_TILT_UP || gamepadButton == GamepadButton.BTN_GYRO_TILT_LEAN_RIGHT)
 				{
-					array4[0] = 140;
-					array4[2] += 2;
+					moveBlock[0] = 140;
+					moveBlock[2] += 2;
 				}
 			}
 			if (gamepadButton.IsGyroTiltDirection())
 			{
-				// This length spans the input block and array4, which are appended right after it
+				// This length spans the input block and moveBlock, which are appended right after it
 				// and must stay in that order.
 				list.Add(new byte[]
 				{
@@ -871,33 +871,33 @@ namespace XBEliteWPF.MacroCompilers
 					143,
 					1,
 					0,
-					(byte)((array.Length + array4.Length) % 256),
-					(byte)((array.Length + array4.Length) / 256)
+					(byte)((axisRead.Length + moveBlock.Length) % 256),
+					(byte)((axisRead.Length + moveBlock.Length) / 256)
 				});
 			}
-			list.Add(array);
-			list.Add(array4);
+			list.Add(axisRead);
+			list.Add(moveBlock);
 			if (modeIndex >= 1 && modeIndex <= 4)
 			{
-				byte[] array5 = MacroCompiler.CompileModeCheck(modeIndex);
-				byte[] array6 = new byte[1];
-				array5[array5.Length - 2] = (byte)(array6.Length % 256);
-				array5[array5.Length - 1] = (byte)(array6.Length / 256);
-				list.Add(array5);
-				list.Add(array6);
+				byte[] modeCheck = MacroCompiler.CompileModeCheck(modeIndex);
+				byte[] modeBlock = new byte[1];
+				modeCheck[modeCheck.Length - 2] = (byte)(modeBlock.Length % 256);
+				modeCheck[modeCheck.Length - 1] = (byte)(modeBlock.Length / 256);
+				list.Add(modeCheck);
+				list.Add(modeBlock);
 			}
 			int listRangeElementsTotalSize = XBUtils.GetListRangeElementsTotalSize(ref list, 0, list.Count);
 			// This is the same backward offset as in the digital template. It is measured from the
 			// end of the deflection and variable setup, so that setup runs once and the rest
 			// repeats. Any block added between those two points changes the offset automatically.
-			int num2 = num - (listRangeElementsTotalSize + 3);
-			byte b5 = (byte)(num2 & 255);
-			byte b6 = (byte)(num2 >> 8 & 255);
+			int jumpOffset = headerLength - (listRangeElementsTotalSize + 3);
+			byte jumpLow = (byte)(jumpOffset & 255);
+			byte jumpHigh = (byte)(jumpOffset >> 8 & 255);
 			byte[] item = new byte[]
 			{
 				11,
-				b5,
-				b6
+				jumpLow,
+				jumpHigh
 			};
 			list.Add(item);
 			return (from x in list.SelectMany((byte[] x) => x)
@@ -930,31 +930,31 @@ namespace XBEliteWPF.MacroCompilers
 			// Byte arithmetic wraps around, so this is meaningful only for the mapped key bytes
 			// accepted by the check above. For example, 244 gives 58, which selects the wheel
 			// branch and sets the flag that the templates derive from command >= 58.
-			byte b = (byte)(mappedKeysByte - 240 + 54);
-			byte b2;
+			byte command = (byte)(mappedKeysByte - 240 + 54);
+			byte sensitivity;
 			// Below 58 the clamped sensitivity is used. From 58 upward, wheelDeflection is passed
 			// as the sensitivity value instead.
-			if (b < 58)
+			if (command < 58)
 			{
-				b2 = mouseSensitivity;
+				sensitivity = mouseSensitivity;
 			}
 			else
 			{
-				b2 = wheelDeflection;
+				sensitivity = wheelDeflection;
 			}
-			byte[] array;
+			byte[] macroBytes;
 			// Gyro directions outside tilt mode take the dedicated gyro template. Tilt mode and
 			// all sticks and triggers take the general analog template, which also handles gyro
 			// input in tilt mode.
 			if (gamepadButton.IsAnyGyroTiltDirection() && !isTiltMode)
 			{
-				array = MacroCompilerVirtualMouse.GyroMouseMacroAnalogTemplate(controllerIndexBitmask, mouseStickDeflection, gamepadButton, (ushort)b2, b, modeIndex);
+				macroBytes = MacroCompilerVirtualMouse.GyroMouseMacroAnalogTemplate(controllerIndexBitmask, mouseStickDeflection, gamepadButton, (ushort)sensitivity, command, modeIndex);
 			}
 			else
 			{
-				array = MacroCompilerVirtualMouse.MouseMacroAnalogTemplate(controllerIndexBitmask, isTiltMode, mouseStickDeflection, gamepadButton, b2, b, (byte)curve, modeIndex);
+				macroBytes = MacroCompilerVirtualMouse.MouseMacroAnalogTemplate(controllerIndexBitmask, isTiltMode, mouseStickDeflection, gamepadButton, sensitivity, command, (byte)curve, modeIndex);
 			}
-			return array;
+			return macroBytes;
 		}
 
 		private const byte MOUSE_TIMER_PERIOD = 2;
