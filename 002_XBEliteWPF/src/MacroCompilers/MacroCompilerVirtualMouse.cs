@@ -230,7 +230,7 @@ namespace XBEliteWPF.MacroCompilers
 			byte offset1 = (byte)(calculateMouseDeltaOffset >> 8 & 255L);
 			byte offset2 = (byte)(calculateMouseDeltaOffset >> 16 & 255L);
 			byte offset3 = (byte)(calculateMouseDeltaOffset >> 24 & 255L);
-			byte[] item2 = new byte[]
+			list.Add(new byte[]
 			{
 				167,
 				68,
@@ -245,8 +245,7 @@ namespace XBEliteWPF.MacroCompilers
 				4,
 				2,
 				0
-			};
-			list.Add(item2);
+			});
 			// When the whole condition set fails validation, no condition records are emitted at
 			// all, rather than only the valid ones.
 			if (maskItemConditions.Count > 0 && XBUtils.IsMaskItemConditionsValid(maskItemConditions, controllerTypeList, controllerBitmaskList))
@@ -301,13 +300,12 @@ namespace XBEliteWPF.MacroCompilers
 			int jumpOffset = headerLength - (listRangeElementsTotalSize + 3);
 			byte jumpLow = (byte)(jumpOffset & 255);
 			byte jumpHigh = (byte)(jumpOffset >> 8 & 255);
-			byte[] item4 = new byte[]
+			list.Add(new byte[]
 			{
 				11,
 				jumpLow,
 				jumpHigh
-			};
-			list.Add(item4);
+			});
 			return (from x in list.SelectMany((byte[] x) => x)
 			select x).ToArray<byte>();
 		}
@@ -529,13 +527,12 @@ namespace XBEliteWPF.MacroCompilers
 			});
 			list.Add(signCheck);
 			list.Add(moveBlock);
-			byte[] item2 = new byte[]
+			list.Add(new byte[]
 			{
 				4,
 				2,
 				0
-			};
-			list.Add(item2);
+			});
 			if (modeIndex >= 1 && modeIndex <= 4)
 			{
 				byte[] modeCheck = MacroCompiler.CompileModeCheck(modeIndex);
@@ -552,13 +549,12 @@ namespace XBEliteWPF.MacroCompilers
 			int jumpOffset = headerLength - (listRangeElementsTotalSize + 3);
 			byte jumpLow = (byte)(jumpOffset & 255);
 			byte jumpHigh = (byte)(jumpOffset >> 8 & 255);
-			byte[] item3 = new byte[]
+			list.Add(new byte[]
 			{
 				11,
 				jumpLow,
 				jumpHigh
-			};
-			list.Add(item3);
+			});
 			return (from x in list.SelectMany((byte[] x) => x)
 			select x).ToArray<byte>();
 		}
@@ -763,9 +759,8 @@ namespace XBEliteWPF.MacroCompilers
 			variableInit[11] = (byte)(sensitivity / 256);
 			variableInit[18] = curve;
 			variableInit[22] = (byte)((command >= 58) ? 1 : 0);
-			byte[] array3 = variableInit;
 			list.Add(MacroCompiler.InitDeflection(ref mouseStickDeflection));
-			list.Add(array3);
+			list.Add(variableInit);
 			int headerLength = (from x in list.SelectMany((byte[] x) => x)
 			select x).ToArray<byte>().Length;
 			// Gyro directions need the extra setup bit and the length record below; sticks and
@@ -893,13 +888,12 @@ namespace XBEliteWPF.MacroCompilers
 			int jumpOffset = headerLength - (listRangeElementsTotalSize + 3);
 			byte jumpLow = (byte)(jumpOffset & 255);
 			byte jumpHigh = (byte)(jumpOffset >> 8 & 255);
-			byte[] item = new byte[]
+			list.Add(new byte[]
 			{
 				11,
 				jumpLow,
 				jumpHigh
-			};
-			list.Add(item);
+			});
 			return (from x in list.SelectMany((byte[] x) => x)
 			select x).ToArray<byte>();
 		}
@@ -948,7 +942,7 @@ namespace XBEliteWPF.MacroCompilers
 			// input in tilt mode.
 			if (gamepadButton.IsAnyGyroTiltDirection() && !isTiltMode)
 			{
-				macroBytes = MacroCompilerVirtualMouse.GyroMouseMacroAnalogTemplate(controllerIndexBitmask, mouseStickDeflection, gamepadButton, (ushort)sensitivity, command, modeIndex);
+				macroBytes = MacroCompilerVirtualMouse.GyroMouseMacroAnalogTemplate(controllerIndexBitmask, mouseStickDeflection, gamepadButton, sensitivity, command, modeIndex);
 			}
 			else
 			{
