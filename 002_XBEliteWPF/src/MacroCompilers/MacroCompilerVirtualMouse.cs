@@ -271,7 +271,7 @@ namespace XBEliteWPF.MacroCompilers
 						// 65536 or more would not fit.
 						byte[] buttonCheck = new byte[]
 						{
-							19,
+							(byte)REWASD_MACRO_COMMAND.m_if_button_pressed,
 							(byte)(controllerBitmaskList[conditionIndex] % 256),
 							(byte)(controllerBitmaskList[conditionIndex] / 256),
 							(byte)buttonIndex,
@@ -302,7 +302,7 @@ namespace XBEliteWPF.MacroCompilers
 			byte jumpHigh = (byte)(jumpOffset >> 8 & 255);
 			list.Add(new byte[]
 			{
-				11,
+				(byte)REWASD_MACRO_COMMAND.m_jmp,
 				jumpLow,
 				jumpHigh
 			});
@@ -359,7 +359,7 @@ namespace XBEliteWPF.MacroCompilers
 			case GamepadButton.BTN_GYRO_TILT_DOWN:
 				axisRead = new byte[]
 				{
-					29,
+					(byte)REWASD_MACRO_COMMAND.m_get_gyro_x,
 					(byte)(controllerIndexBitmask % 256),
 					(byte)(controllerIndexBitmask / 256),
 					142
@@ -518,7 +518,7 @@ namespace XBEliteWPF.MacroCompilers
 			// value automatically.
 			list.Add(new byte[]
 			{
-				127,
+				(byte)REWASD_MACRO_COMMAND.m_if_var_equal_ushort,
 				143,
 				1,
 				0,
@@ -529,7 +529,7 @@ namespace XBEliteWPF.MacroCompilers
 			list.Add(moveBlock);
 			list.Add(new byte[]
 			{
-				4,
+				(byte)REWASD_MACRO_COMMAND.m_pause_ushort,
 				2,
 				0
 			});
@@ -551,7 +551,7 @@ namespace XBEliteWPF.MacroCompilers
 			byte jumpHigh = (byte)(jumpOffset >> 8 & 255);
 			list.Add(new byte[]
 			{
-				11,
+				(byte)REWASD_MACRO_COMMAND.m_jmp,
 				jumpLow,
 				jumpHigh
 			});
@@ -574,7 +574,7 @@ namespace XBEliteWPF.MacroCompilers
 			case GamepadButton.BTN_LEFT_THUMBSTICK_RIGHT:
 				axisRead = new byte[]
 				{
-					23,
+					(byte)REWASD_MACRO_COMMAND.m_get_left_stick_x,
 					(byte)(controllerIndexBitmask % 256),
 					(byte)(controllerIndexBitmask / 256),
 					62
@@ -584,7 +584,7 @@ namespace XBEliteWPF.MacroCompilers
 			case GamepadButton.BTN_LEFT_THUMBSTICK_DOWN:
 				axisRead = new byte[]
 				{
-					24,
+					(byte)REWASD_MACRO_COMMAND.m_get_left_stick_y,
 					(byte)(controllerIndexBitmask % 256),
 					(byte)(controllerIndexBitmask / 256),
 					62
@@ -594,7 +594,7 @@ namespace XBEliteWPF.MacroCompilers
 			case GamepadButton.BTN_RIGHT_THUMBSTICK_RIGHT:
 				axisRead = new byte[]
 				{
-					26,
+					(byte)REWASD_MACRO_COMMAND.m_get_right_stick_x,
 					(byte)(controllerIndexBitmask % 256),
 					(byte)(controllerIndexBitmask / 256),
 					62
@@ -604,7 +604,7 @@ namespace XBEliteWPF.MacroCompilers
 			case GamepadButton.BTN_RIGHT_THUMBSTICK_DOWN:
 				axisRead = new byte[]
 				{
-					27,
+					(byte)REWASD_MACRO_COMMAND.m_get_right_stick_y,
 					(byte)(controllerIndexBitmask % 256),
 					(byte)(controllerIndexBitmask / 256),
 					62
@@ -613,7 +613,7 @@ namespace XBEliteWPF.MacroCompilers
 			case GamepadButton.BTN_LEFT_TRIGGER:
 				axisRead = new byte[]
 				{
-					21,
+					(byte)REWASD_MACRO_COMMAND.m_get_left_trigger,
 					(byte)(controllerIndexBitmask % 256),
 					(byte)(controllerIndexBitmask / 256),
 					62
@@ -622,7 +622,7 @@ namespace XBEliteWPF.MacroCompilers
 			case GamepadButton.BTN_RIGHT_TRIGGER:
 				axisRead = new byte[]
 				{
-					22,
+					(byte)REWASD_MACRO_COMMAND.m_get_right_trigger,
 					(byte)(controllerIndexBitmask % 256),
 					(byte)(controllerIndexBitmask / 256),
 					62
@@ -634,7 +634,7 @@ namespace XBEliteWPF.MacroCompilers
 				{
 					axisRead = new byte[]
 					{
-						35,
+						(byte)REWASD_MACRO_COMMAND.m_get_tilt_x,
 						(byte)(controllerIndexBitmask % 256),
 						(byte)(controllerIndexBitmask / 256),
 						62
@@ -674,7 +674,7 @@ namespace XBEliteWPF.MacroCompilers
 				{
 					axisRead = new byte[]
 					{
-						36,
+						(byte)REWASD_MACRO_COMMAND.m_get_tilt_y,
 						(byte)(controllerIndexBitmask % 256),
 						(byte)(controllerIndexBitmask / 256),
 						62
@@ -684,7 +684,7 @@ namespace XBEliteWPF.MacroCompilers
 				{
 					axisRead = new byte[]
 					{
-						29,
+						(byte)REWASD_MACRO_COMMAND.m_get_gyro_x,
 						(byte)(controllerIndexBitmask % 256),
 						(byte)(controllerIndexBitmask / 256),
 						62
@@ -862,7 +862,7 @@ namespace XBEliteWPF.MacroCompilers
 				// and must stay in that order.
 				list.Add(new byte[]
 				{
-					127,
+					(byte)REWASD_MACRO_COMMAND.m_if_var_equal_ushort,
 					143,
 					1,
 					0,
@@ -890,7 +890,7 @@ namespace XBEliteWPF.MacroCompilers
 			byte jumpHigh = (byte)(jumpOffset >> 8 & 255);
 			list.Add(new byte[]
 			{
-				11,
+				(byte)REWASD_MACRO_COMMAND.m_jmp,
 				jumpLow,
 				jumpHigh
 			});
