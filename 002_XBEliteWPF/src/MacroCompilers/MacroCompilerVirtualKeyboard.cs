@@ -261,7 +261,7 @@ namespace XBEliteWPF.MacroCompilers
             byte newS1DecrementHighByte = (byte)((newS1Decrement >> 8) & 0x00FF);
 
             // Must be added last. Its own 3 bytes are already included in the offset above.
-            byte[] decrementS1Bytes = new byte[] { 11, newS1DecrementLowByte , newS1DecrementHighByte };
+            byte[] decrementS1Bytes = new byte[] { (byte)REWASD_MACRO_COMMAND.m_jmp, newS1DecrementLowByte , newS1DecrementHighByte };
             list.Add(decrementS1Bytes);
 
             return list.SelectMany(x => x).ToArray();
@@ -516,7 +516,7 @@ namespace XBEliteWPF.MacroCompilers
             byte newS1DecrementLowByte = (byte)(newS1Decrement & 0x00FF);
             byte newS1DecrementHighByte = (byte)((newS1Decrement >> 8) & 0x00FF);
 
-            byte[] decrementS1Bytes = new byte[] { 11, newS1DecrementLowByte , newS1DecrementHighByte };
+            byte[] decrementS1Bytes = new byte[] { (byte)REWASD_MACRO_COMMAND.m_jmp, newS1DecrementLowByte , newS1DecrementHighByte };
             list.Add(decrementS1Bytes);
 
             return list.SelectMany(x => x).ToArray();
