@@ -416,8 +416,8 @@ namespace XBEliteWPF.MacroCompilers
         /// </summary>
         public static byte[] ResetVirtualStickAxis(bool resetRelative = true)
         {
-            var x = new System.Collections.Generic.List<byte[]>();
-            var b = new byte[] { 0x7f, 0x2a, 0x00, 0x00,
+            var macroBytes = new System.Collections.Generic.List<byte[]>();
+            var axisTable = new byte[] { 0x7f, 0x2a, 0x00, 0x00,
                 0x0f, 0x00,
                 0x71, 0x2a, 0x00, 0x00,
                 0x9b, 0x0b, 0x60, 0x09, 0x82, 0x2a, 0x60, 0x64, 0x00, 0x80, 0x2a,
@@ -435,12 +435,12 @@ namespace XBEliteWPF.MacroCompilers
                 0x9b, 0x0c, 0x65, 0x09, 0x82, 0x2d, 0x65, 0x65, 0x00, 0x80, 0x2d,
                 0x04, 0x01, 0x00 };
 
-            x.Add(b);
+            macroBytes.Add(axisTable);
             // The relative reset is appended after the fixed axis table, so the axis variables are
             // cleared first. 0xff is passed as the argument for all axes.
             if (resetRelative)
-                x.Add(ResetVirtualGamepadStickRelativeDirection(0xff));
-            return x.SelectMany(item => item).ToArray();
+                macroBytes.Add(ResetVirtualGamepadStickRelativeDirection(0xff));
+            return macroBytes.SelectMany(item => item).ToArray();
         }
 
         /// <summary>
@@ -458,31 +458,31 @@ namespace XBEliteWPF.MacroCompilers
         /// </summary>
         public static byte[] CompileResetVirtualStick(byte variable)
         {
-            var x = new System.Collections.Generic.List<byte[]>();
+            var macroBytes = new System.Collections.Generic.List<byte[]>();
             var head = new byte[]
             {
                 0x7f, variable, 0x00, 0x00,
                 0x00, 0x00
             };
 
-            var inner1 = ResetVirtualStickToggle();
-            var inner2 = ResetVirtualStickAxis();
+            var toggleReset = ResetVirtualStickToggle();
+            var axisReset = ResetVirtualStickAxis();
             // The tail reuses the same variable as the head, with an extra trailing zero after the
             // four-byte 0x71 form.
             var tail = new byte[] { 0x71, variable, 0x00, 0x00, 0x00 };
             // The length is stored in two bytes, so a body longer than 65535 bytes would be
             // truncated in the header. The axis reset and the relative reset both feed this count.
-            int c = inner1.Length + inner2.Length + tail.Length;
-            byte b1 = (byte)(c & 0xFF);
-            byte b2 = (byte)((c >> 8) & 0xFF);
+            int bodyLength = toggleReset.Length + axisReset.Length + tail.Length;
+            byte b1 = (byte)(bodyLength & 0xFF);
+            byte b2 = (byte)((bodyLength >> 8) & 0xFF);
             head[4] = b1;
             head[5] = b2;
 
-            x.Add(head);
-            x.Add(inner1);
-            x.Add(inner2);
-            x.Add(tail);
-            return x.SelectMany(item => item).ToArray();
+            macroBytes.Add(head);
+            macroBytes.Add(toggleReset);
+            macroBytes.Add(axisReset);
+            macroBytes.Add(tail);
+            return macroBytes.SelectMany(item => item).ToArray();
         }
 
         public static byte[] CompileVirtualGamepadStickAbsoluteDirection(byte virtualStickCommand, int stickDirectionValue, bool skipValidation = false)
@@ -519,18 +519,18 @@ namespace XBEliteWPF.MacroCompilers
 
             // The sign must be taken before Math.Abs below, because only the magnitude is encoded.
             // A value of 0 counts as non-negative, so it gets the 0xb8 patch too.
-            bool st = stickDirectionValue >= 0;
-            byte x = 0;
-            // x becomes the value written to the axis variable by the final 0x71 step. It is 1
-            // when the axis is deflected and 0 when it is released.
+            bool isNonNegative = stickDirectionValue >= 0;
+            byte axisDeflected = 0;
+            // axisDeflected becomes the value written to the axis variable by the final 0x71 step.
+            // It is 1 when the axis is deflected and 0 when it is released.
             if(stickDirectionValue != 0)//если дельта = 0 - значит аксис отпущен
             {
-                x = 1;
+                axisDeflected = 1;
             }
 
             // After clamping, -32768 gives 32768, which is within int range, so Math.Abs cannot
-            // overflow here. 32768 still fits in the low two bytes (0x00, 0x80), so x3 and x4 are
-            // always zero.
+            // overflow here. 32768 still fits in the low two bytes (0x00, 0x80), so magnitude2 and
+            // magnitude3 are always zero.
             stickDirectionValue = Math.Abs(stickDirectionValue);
 
             byte stickVar = GetVirtualStickVar(command);
@@ -543,29 +543,29 @@ namespace XBEliteWPF.MacroCompilers
 
             
             // The magnitude is emitted little-endian across four bytes after opcode 0x72. For
-            // example, 300 gives x1=0x2c, x2=0x01, x3=0, x4=0.
-            var x1 = (byte)(stickDirectionValue & 0xFF);
-            var x2 = (byte)((stickDirectionValue >> 8) & 0xFF);
-            var x3 = (byte)((stickDirectionValue >> 16) & 0xFF);
-            var x4 = (byte)((stickDirectionValue >> 24) & 0xFF);
+            // example, 300 gives magnitude0=0x2c, magnitude1=0x01, magnitude2=0, magnitude3=0.
+            var magnitude0 = (byte)(stickDirectionValue & 0xFF);
+            var magnitude1 = (byte)((stickDirectionValue >> 8) & 0xFF);
+            var magnitude2 = (byte)((stickDirectionValue >> 16) & 0xFF);
+            var magnitude3 = (byte)((stickDirectionValue >> 24) & 0xFF);
 
 
             // Layout: load the magnitude into stickVar, then a two-byte step (0x8b, or 0xb8 0xb8
             // when non-negative). Next comes 0x9b with the global and local axis slots, and 0x82
             // combining stickVar with the local slot and the absolute command. The last step,
-            // 0x71, writes x into the axis variable.
+            // 0x71, writes axisDeflected into the axis variable.
             var compiled = new byte[]
             {
-                0x72, stickVar, x1, x2, x3, x4,
+                0x72, stickVar, magnitude0, magnitude1, magnitude2, magnitude3,
                 0x8b, stickVar,
                 0x9b, global, local, 0x09,
                 0x82, stickVar, local, stickDirectionCommand, 0x00, 0x80, stickVar,
-                0x71, stickVarAxis, x, 0x00
+                0x71, stickVarAxis, axisDeflected, 0x00
             };
             // For non-negative values, bytes 6 and 7 (0x8b and stickVar) are both overwritten with
             // 0xb8. The array length and every later offset stay the same, so only negative values
             // keep the 0x8b step.
-            if (st)
+            if (isNonNegative)
             {
                 compiled[6] = 0xb8;
                 compiled[7] = 0xb8;
