@@ -473,10 +473,8 @@ namespace XBEliteWPF.MacroCompilers
             // The length is stored in two bytes, so a body longer than 65535 bytes would be
             // truncated in the header. The axis reset and the relative reset both feed this count.
             int bodyLength = toggleReset.Length + axisReset.Length + tail.Length;
-            byte b1 = (byte)(bodyLength & 0xFF);
-            byte b2 = (byte)((bodyLength >> 8) & 0xFF);
-            head[4] = b1;
-            head[5] = b2;
+            head[4] = (byte)(bodyLength & 0xFF);
+            head[5] = (byte)((bodyLength >> 8) & 0xFF);
 
             macroBytes.Add(head);
             macroBytes.Add(toggleReset);
