@@ -308,22 +308,22 @@ namespace XBEliteWPF.MacroCompilers
 
             if (bindingCollection.ControllerBindings != null)
             {
-                var list = bindingCollection.ControllerBindings
+                var unmappedLeftClicks = bindingCollection.ControllerBindings
                     .Where(x => x.XBBinding != null && 
                                 object.Equals(x.XBBinding.KeyScanCode, KeyScanCodeV2.MouseButtonLeft) &&
                                 x.XBBinding.IsUnmapped).ToList();
-                if (list.Count > 0)
+                if (unmappedLeftClicks.Count > 0)
                 {
                     // A left click whose activator maps to a key described as starting with
                     // "MOUSE_BTN_1" comes from a preset hotkey and is not reported as unmapped.
                     bool isMouseLeftClickInheritedFromPresetHotkey = false;
-                    if (list[0].XBBinding.SingleActivator != null)
+                    if (unmappedLeftClicks[0].XBBinding.SingleActivator != null)
                     {
-                        isMouseLeftClickInheritedFromPresetHotkey = list[0].XBBinding.SingleActivator.MappedKey != null && 
-                                                                    list[0].XBBinding.SingleActivator.MappedKey.Description.StartsWith("MOUSE_BTN_1");
+                        isMouseLeftClickInheritedFromPresetHotkey = unmappedLeftClicks[0].XBBinding.SingleActivator.MappedKey != null && 
+                                                                    unmappedLeftClicks[0].XBBinding.SingleActivator.MappedKey.Description.StartsWith("MOUSE_BTN_1");
                     }
 
-                    isMouseSimpleButtonsUnmapped = list[0].XBBinding.IsUnmapped && !isMouseLeftClickInheritedFromPresetHotkey;
+                    isMouseSimpleButtonsUnmapped = unmappedLeftClicks[0].XBBinding.IsUnmapped && !isMouseLeftClickInheritedFromPresetHotkey;
                 }
             }
             
