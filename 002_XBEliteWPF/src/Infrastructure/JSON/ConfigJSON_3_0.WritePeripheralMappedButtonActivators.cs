@@ -279,8 +279,7 @@ namespace XBEliteWPF.Infrastructure.JSON {
 									mapping.Condition.Mask.Activator.Params = new ActivatorParams();
 								}
 
-								var num3 = keyValuePair.Value.MacroSequence.KeyDelay / 10;
-								mapping.Condition.Mask.Activator.Params.delay = num3;
+								mapping.Condition.Mask.Activator.Params.delay = keyValuePair.Value.MacroSequence.KeyDelay / 10;
 							}
 						}
 					}
@@ -306,25 +305,25 @@ namespace XBEliteWPF.Infrastructure.JSON {
 							shiftShift.UnheritableMasks.Add(maskId);
 						}
 						else if (keyValuePair.Value.MappedKey is KeyScanCodeV2 && KeyScanCodeV2.IsValid((KeyScanCodeV2)keyValuePair.Value.MappedKey)) {
-							var nr2 = KeyScanCodeV2.GetIndex((KeyScanCodeV2)keyValuePair.Value.MappedKey);
+							var scanCodeIndex = KeyScanCodeV2.GetIndex((KeyScanCodeV2)keyValuePair.Value.MappedKey);
 							if (keyValuePair.Value.MappedKey.IsGamepad) {
 								var gamepadButtonByKeyScanCode = KeyScanCodeV2.FindGamepadButtonByKeyScanCode((KeyScanCodeV2)keyValuePair.Value.MappedKey);
 								if (gamepadButtonByKeyScanCode != GamepadButton.BTN_EMPTY && GamepadButtonDescription.FindGamepadButtonDescriptionByGamepadButton(gamepadButtonByKeyScanCode) != null) {
-									var rewasdJso12 = new RewasdJso();
-									rewasdJso12.Gamepad ??= new Gamepad();
+									var macroGamepad = new RewasdJso();
+									macroGamepad.Gamepad ??= new Gamepad();
 									// A one-time press leaves Action unset, while a held mapping
 									// writes an explicit down now and an up after it.
 									if (macroSequenceType != MacroSequenceType.Onetime) {
-										rewasdJso12.Gamepad.Action = reWASDConfigJSON_3_0.Action.Down;
+										macroGamepad.Gamepad.Action = reWASDConfigJSON_3_0.Action.Down;
 									}
 
-									rewasdJso12.Gamepad.Id = 1L;
-									rewasdJso12.Gamepad.ButtonId = (int)gamepadButtonByKeyScanCode;
+									macroGamepad.Gamepad.Id = 1L;
+									macroGamepad.Gamepad.ButtonId = (int)gamepadButtonByKeyScanCode;
                                     if (gamepadButtonByKeyScanCode.IsAnyStickDirection()) {
                                         // Stick directions are written at full deflection, 32767,
                                         // as an absolute value.
-                                        rewasdJso12.Gamepad.Value = 32767;
-                                        rewasdJso12.Gamepad.Absolute = true;
+                                        macroGamepad.Gamepad.Value = 32767;
+                                        macroGamepad.Gamepad.Absolute = true;
                                     }
 
                                     if (gamepadButtonByKeyScanCode.IsTouchpadSwipeOrZoom()) {
@@ -334,90 +333,90 @@ namespace XBEliteWPF.Infrastructure.JSON {
                                             continue;
                                         }
 
-                                        rewasdJso12.Gamepad.Value = 25;
+                                        macroGamepad.Gamepad.Value = 25;
                                     }
 
                                     var gamepadButtonDescription11 = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButtonByKeyScanCode);
 									if (!string.IsNullOrEmpty(gamepadButtonDescription11)) {
-										rewasdJso12.Gamepad.Description = gamepadButtonDescription11;
+										macroGamepad.Gamepad.Description = gamepadButtonDescription11;
 									}
 
-									mapping.Macros.Add(rewasdJso12);
+									mapping.Macros.Add(macroGamepad);
 									if (macroSequenceType != MacroSequenceType.Onetime) {
-										var rewasdJso13 = new RewasdJso();
-										rewasdJso13.Gamepad ??= new Gamepad();
-										rewasdJso13.Gamepad.Id = 1L;
-										rewasdJso13.Gamepad.ButtonId = (int)gamepadButtonByKeyScanCode;
-										rewasdJso13.Gamepad.Action = reWASDConfigJSON_3_0.Action.Up;
+										var macroGamepadUp = new RewasdJso();
+										macroGamepadUp.Gamepad ??= new Gamepad();
+										macroGamepadUp.Gamepad.Id = 1L;
+										macroGamepadUp.Gamepad.ButtonId = (int)gamepadButtonByKeyScanCode;
+										macroGamepadUp.Gamepad.Action = reWASDConfigJSON_3_0.Action.Up;
 										if (!string.IsNullOrEmpty(gamepadButtonDescription11)) {
-											rewasdJso13.Gamepad.Description = gamepadButtonDescription11;
+											macroGamepadUp.Gamepad.Description = gamepadButtonDescription11;
 										}
 
-										mapping.Macros.Add(rewasdJso13);
+										mapping.Macros.Add(macroGamepadUp);
 									}
 								}
 							}
 
 							if (keyValuePair.Value.MappedKey.IsKeyboard || keyValuePair.Value.MappedKey.IsMouse) {
-								var rewasdJso14 = new RewasdJso();
+								var macroKeyboardOrMouse = new RewasdJso();
 								if (keyValuePair.Value.MappedKey.IsKeyboard) {
-									rewasdJso14.Keyboard ??= new MacroKeyboard();
+									macroKeyboardOrMouse.Keyboard ??= new MacroKeyboard();
 									if (macroSequenceType != MacroSequenceType.Onetime) {
-										rewasdJso14.Keyboard.Action = reWASDConfigJSON_3_0.Action.Down;
+										macroKeyboardOrMouse.Keyboard.Action = reWASDConfigJSON_3_0.Action.Down;
 									}
 
-									rewasdJso14.Keyboard.ButtonId = nr2;
-									rewasdJso14.Keyboard.Description = KeyScanCodeV2.SCAN_CODE_TABLE[nr2].Description;
+									macroKeyboardOrMouse.Keyboard.ButtonId = scanCodeIndex;
+									macroKeyboardOrMouse.Keyboard.Description = KeyScanCodeV2.SCAN_CODE_TABLE[scanCodeIndex].Description;
 								}
 
 								if (keyValuePair.Value.MappedKey.IsMouse) {
-									rewasdJso14.Mouse ??= new MacroMouse();
+									macroKeyboardOrMouse.Mouse ??= new MacroMouse();
 									if (keyValuePair.Value.MappedKey.IsMouseDigital) {
 										if (macroSequenceType != MacroSequenceType.Onetime) {
-											rewasdJso14.Mouse.Action = reWASDConfigJSON_3_0.Action.Down;
+											macroKeyboardOrMouse.Mouse.Action = reWASDConfigJSON_3_0.Action.Down;
 										}
 
 										// Mouse buttons are numbered from one, counting from
 										// scan-code index 248, so index 248 becomes button 1.
-										rewasdJso14.Mouse.ButtonId = nr2 - 248 + 1;
+										macroKeyboardOrMouse.Mouse.ButtonId = scanCodeIndex - 248 + 1;
 									}
 
 									if (keyValuePair.Value.MappedKey.IsMouseDirection && GetMouseDirection(keyValuePair.Value.MappedKey.Description, out var direction)) {
-										rewasdJso14.Mouse.Direction = direction;
+										macroKeyboardOrMouse.Mouse.Direction = direction;
 									}
 
 									if (keyValuePair.Value.MappedKey.IsMouseWheel && GetMouseWheelDirection(keyValuePair.Value.MappedKey.Description, out var direction2)) {
-										rewasdJso14.Mouse.Wheel = direction2;
+										macroKeyboardOrMouse.Mouse.Wheel = direction2;
 									}
 								}
 
-								mapping.Macros.Add(rewasdJso14);
+								mapping.Macros.Add(macroKeyboardOrMouse);
 								if (macroSequenceType != MacroSequenceType.Onetime) {
-									var rewasdJso15 = new RewasdJso();
+									var macroKeyboardOrMouseUp = new RewasdJso();
 									if (keyValuePair.Value.MappedKey.IsKeyboard) {
-										rewasdJso15.Keyboard ??= new MacroKeyboard();
-										rewasdJso15.Keyboard.Action = reWASDConfigJSON_3_0.Action.Up;
-										rewasdJso15.Keyboard.ButtonId = nr2;
-										rewasdJso15.Keyboard.Description = KeyScanCodeV2.SCAN_CODE_TABLE[nr2].Description;
+										macroKeyboardOrMouseUp.Keyboard ??= new MacroKeyboard();
+										macroKeyboardOrMouseUp.Keyboard.Action = reWASDConfigJSON_3_0.Action.Up;
+										macroKeyboardOrMouseUp.Keyboard.ButtonId = scanCodeIndex;
+										macroKeyboardOrMouseUp.Keyboard.Description = KeyScanCodeV2.SCAN_CODE_TABLE[scanCodeIndex].Description;
 									}
 
 									if (keyValuePair.Value.MappedKey.IsMouse) {
-										rewasdJso15.Mouse ??= new MacroMouse();
+										macroKeyboardOrMouseUp.Mouse ??= new MacroMouse();
 										if (keyValuePair.Value.MappedKey.IsMouseDigital) {
-											rewasdJso15.Mouse.Action = reWASDConfigJSON_3_0.Action.Up;
-											rewasdJso15.Mouse.ButtonId = nr2 - 248 + 1;
+											macroKeyboardOrMouseUp.Mouse.Action = reWASDConfigJSON_3_0.Action.Up;
+											macroKeyboardOrMouseUp.Mouse.ButtonId = scanCodeIndex - 248 + 1;
 										}
 
 										if (keyValuePair.Value.MappedKey.IsMouseDirection && GetMouseDirection(keyValuePair.Value.MappedKey.Description, out var direction3)) {
-											rewasdJso15.Mouse.Direction = direction3;
+											macroKeyboardOrMouseUp.Mouse.Direction = direction3;
 										}
 
 										if (keyValuePair.Value.MappedKey.IsMouseWheel && GetMouseWheelDirection(keyValuePair.Value.MappedKey.Description, out var direction4)) {
-											rewasdJso15.Mouse.Wheel = direction4;
+											macroKeyboardOrMouseUp.Mouse.Wheel = direction4;
 										}
 									}
 
-									mapping.Macros.Add(rewasdJso15);
+									mapping.Macros.Add(macroKeyboardOrMouseUp);
 								}
 							}
 						}
@@ -426,63 +425,61 @@ namespace XBEliteWPF.Infrastructure.JSON {
 							// added.
 							var userCommandId = GetUserCommandId(ref rewasdJson, (BaseRewasdUserCommand)keyValuePair.Value.MappedKey, true);
 							if (userCommandId != 0L) {
-								var rewasdJso16 = new RewasdJso();
-								rewasdJso16.UserCommand ??= new UserCommand();
-								rewasdJso16.UserCommand.Id = userCommandId;
-								mapping.Macros.Add(rewasdJso16);
+								var macroUserCommand = new RewasdJso();
+								macroUserCommand.UserCommand ??= new UserCommand();
+								macroUserCommand.UserCommand.Id = userCommandId;
+								mapping.Macros.Add(macroUserCommand);
 							}
 						}
 					}
 
-					var flag18 = false;
+					var stickCompensationWritten = false;
 					for (var index = 0; index < keyValuePair.Value.MacroSequence.Count; index++) {
 						if (keyValuePair.Value.MacroSequence[index].IsTouchSwipe) {
 							var macroTouchSwipe = (MacroTouchSwipe)keyValuePair.Value.MacroSequence[index];
 							if (macroTouchSwipe.GamepadButton.IsTouchpadSwipe() && macroTouchSwipe.Duration > 0U) {
-								var rewasdJso17 = new RewasdJso();
-								rewasdJso17.Gamepad ??= new Gamepad();
+								var macroGamepad = new RewasdJso();
+								macroGamepad.Gamepad ??= new Gamepad();
 								var gamepadButton2 = macroTouchSwipe.GamepadButton;
 								// Gamepad ids in macro steps are one-based, while the step's
 								// GamepadIndex is zero-based.
-								rewasdJso17.Gamepad.Id = macroTouchSwipe.GamepadIndex + 1;
-								rewasdJso17.Gamepad.ButtonId = (int)gamepadButton2;
+								macroGamepad.Gamepad.Id = macroTouchSwipe.GamepadIndex + 1;
+								macroGamepad.Gamepad.ButtonId = (int)gamepadButton2;
 								// Swipe and zoom durations are stored in tens of milliseconds, and
 								// steps with zero duration are dropped.
-								var num5 = macroTouchSwipe.Duration / 10U;
-								rewasdJso17.Gamepad.Value = num5;
+								macroGamepad.Gamepad.Value = macroTouchSwipe.Duration / 10U;
 								var gamepadButtonDescription12 = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButton2);
 								if (gamepadButtonDescription12 != "") {
-									rewasdJso17.Gamepad.Description = gamepadButtonDescription12;
+									macroGamepad.Gamepad.Description = gamepadButtonDescription12;
 								}
 
-								mapping.Macros.Add(rewasdJso17);
+								mapping.Macros.Add(macroGamepad);
 							}
 						}
 
 						if (keyValuePair.Value.MacroSequence[index].IsTouchZoom) {
 							var macroTouchZoom = (MacroTouchZoom)keyValuePair.Value.MacroSequence[index];
 							if (macroTouchZoom.GamepadButton.IsTouchpadZoom() && macroTouchZoom.Duration > 0U) {
-								var rewasdJso18 = new RewasdJso();
-								rewasdJso18.Gamepad ??= new Gamepad();
+								var macroGamepad = new RewasdJso();
+								macroGamepad.Gamepad ??= new Gamepad();
 								var gamepadButton3 = macroTouchZoom.GamepadButton;
-								rewasdJso18.Gamepad.Id = macroTouchZoom.GamepadIndex + 1;
-								rewasdJso18.Gamepad.ButtonId = (int)gamepadButton3;
-								var num7 = macroTouchZoom.Duration / 10U;
-								rewasdJso18.Gamepad.Value = num7;
+								macroGamepad.Gamepad.Id = macroTouchZoom.GamepadIndex + 1;
+								macroGamepad.Gamepad.ButtonId = (int)gamepadButton3;
+								macroGamepad.Gamepad.Value = macroTouchZoom.Duration / 10U;
 								var gamepadButtonDescription13 = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButton3);
 								if (gamepadButtonDescription13 != "") {
-									rewasdJso18.Gamepad.Description = gamepadButtonDescription13;
+									macroGamepad.Gamepad.Description = gamepadButtonDescription13;
 								}
 
-								mapping.Macros.Add(rewasdJso18);
+								mapping.Macros.Add(macroGamepad);
 							}
 						}
 
 						if (keyValuePair.Value.MacroSequence[index].IsGamepadStick) {
 							var macroGamepadStick = (MacroGamepadStick)keyValuePair.Value.MacroSequence[index];
                             if (macroGamepadStick.GamepadButtonDescription.Button.IsAnyStickDirection()) {
-                                var rewasdJso21 = new RewasdJso();
-                                rewasdJso21.Gamepad ??= new Gamepad();
+                                var macroGamepad = new RewasdJso();
+                                macroGamepad.Gamepad ??= new Gamepad();
                                 var deflectionPercentage = macroGamepadStick.DeflectionPercentage;
                                 var gamepadButton4 = macroGamepadStick.GamepadButtonDescription.Button;
                                 // A negative deflection flips to the opposite stick direction at
@@ -493,28 +490,28 @@ namespace XBEliteWPF.Infrastructure.JSON {
                                     gamepadButton4 = gamepadButton4.RevertStickAxis();
                                 }
 
-                                rewasdJso21.Gamepad.Id = macroGamepadStick.GamepadIndex + 1;
-                                rewasdJso21.Gamepad.ButtonId = (int)gamepadButton4;
-                                rewasdJso21.Gamepad.Value = 32767 * deflectionPercentage / 100;
-                                rewasdJso21.Gamepad.Absolute = true;
+                                macroGamepad.Gamepad.Id = macroGamepadStick.GamepadIndex + 1;
+                                macroGamepad.Gamepad.ButtonId = (int)gamepadButton4;
+                                macroGamepad.Gamepad.Value = 32767 * deflectionPercentage / 100;
+                                macroGamepad.Gamepad.Absolute = true;
                                 if (macroGamepadStick.Relative) {
-                                    rewasdJso21.Gamepad.Absolute = false;
+                                    macroGamepad.Gamepad.Absolute = false;
                                 }
 
                                 var gamepadButtonDescription14 = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButton4);
                                 if (gamepadButtonDescription14 != "") {
-                                    rewasdJso21.Gamepad.Description = gamepadButtonDescription14;
+                                    macroGamepad.Gamepad.Description = gamepadButtonDescription14;
                                 }
 
-                                mapping.Macros.Add(rewasdJso21);
+                                mapping.Macros.Add(macroGamepad);
                             }
 						}
 
-						// flag18 allows only the first stick-compensation step, and only in
+						// stickCompensationWritten allows only the first stick-compensation step, and only in
 						// one-time sequences, so any later compensation steps are ignored.
 						if (keyValuePair.Value.MacroSequence[index].IsGamepadStickCompensation &&
                             keyValuePair.Value.MacroSequence.MacroSequenceType == MacroSequenceType.Onetime &&
-                            !flag18) {
+                            !stickCompensationWritten) {
 							var macroGamepadStickCompensation = (MacroGamepadStickCompensation)keyValuePair.Value.MacroSequence[index];
 							if (macroGamepadStickCompensation.LeftStickX != 0) {
 								mapping.Macros.Add(CreateVirtualStickCompensation(macroGamepadStickCompensation.GamepadIndex, GamepadButton.BTN_LEFT_THUMBSTICK_RIGHT, macroGamepadStickCompensation.LeftStickX));
@@ -532,137 +529,137 @@ namespace XBEliteWPF.Infrastructure.JSON {
 								mapping.Macros.Add(CreateVirtualStickCompensation(macroGamepadStickCompensation.GamepadIndex, GamepadButton.BTN_RIGHT_THUMBSTICK_UP, macroGamepadStickCompensation.RightStickY));
 							}
 
-							flag18 = true;
+							stickCompensationWritten = true;
 						}
 
 						if (keyValuePair.Value.MacroSequence[index].IsGamepadBinding) {
 							var macroGamepadBinding = (MacroGamepadBinding)keyValuePair.Value.MacroSequence[index];
-							var rewasdJso22 = new RewasdJso();
-							rewasdJso22.Gamepad ??= new Gamepad();
-							rewasdJso22.Gamepad.Id = macroGamepadBinding.GamepadIndex + 1;
-							rewasdJso22.Gamepad.ButtonId = (int)macroGamepadBinding.GamepadButtonDescription.Button;
+							var macroGamepad = new RewasdJso();
+							macroGamepad.Gamepad ??= new Gamepad();
+							macroGamepad.Gamepad.Id = macroGamepadBinding.GamepadIndex + 1;
+							macroGamepad.Gamepad.ButtonId = (int)macroGamepadBinding.GamepadButtonDescription.Button;
 							var gamepadButtonDescription15 = XBUtil.XBUtils.GetGamepadButtonDescription(macroGamepadBinding.GamepadButtonDescription.Button);
 							if (gamepadButtonDescription15 != "") {
-								rewasdJso22.Gamepad.Description = gamepadButtonDescription15;
+								macroGamepad.Gamepad.Description = gamepadButtonDescription15;
 							}
 
 							// Down, single-down and up are written only for non-one-time
 							// sequences; one-time steps leave Action unset.
 							if (macroSequenceType != MacroSequenceType.Onetime) {
 								if (macroGamepadBinding.MacroKeyType == MacroKeyType.AllDown) {
-									rewasdJso22.Gamepad.Action = reWASDConfigJSON_3_0.Action.Down;
+									macroGamepad.Gamepad.Action = reWASDConfigJSON_3_0.Action.Down;
 								}
 								else if (macroGamepadBinding.MacroKeyType == MacroKeyType.SingleDown) {
-									rewasdJso22.Gamepad.Action = reWASDConfigJSON_3_0.Action.SingleDown;
+									macroGamepad.Gamepad.Action = reWASDConfigJSON_3_0.Action.SingleDown;
 								}
 								else if (macroGamepadBinding.MacroKeyType == MacroKeyType.Up) {
-									rewasdJso22.Gamepad.Action = reWASDConfigJSON_3_0.Action.Up;
+									macroGamepad.Gamepad.Action = reWASDConfigJSON_3_0.Action.Up;
 								}
 							}
 
-							mapping.Macros.Add(rewasdJso22);
+							mapping.Macros.Add(macroGamepad);
 						}
 
 						if (keyValuePair.Value.MacroSequence[index].IsKeyBinding) {
 							var macroKeyBinding = (MacroKeyBinding)keyValuePair.Value.MacroSequence[index];
 							if (KeyScanCodeV2.IsValid(macroKeyBinding.KeyScanCode)) {
-								var nr3 = KeyScanCodeV2.GetIndex(macroKeyBinding.KeyScanCode);
+								var scanCodeIndex = KeyScanCodeV2.GetIndex(macroKeyBinding.KeyScanCode);
 								if (macroKeyBinding.KeyScanCode != KeyScanCodeV2.NoInheritance) {
 									if (macroKeyBinding.KeyScanCode.IsGamepad) {
 										var gamepadButtonByKeyScanCode2 = KeyScanCodeV2.FindGamepadButtonByKeyScanCode(macroKeyBinding.KeyScanCode);
 										if (gamepadButtonByKeyScanCode2 != GamepadButton.BTN_EMPTY && GamepadButtonDescription.FindGamepadButtonDescriptionByGamepadButton(gamepadButtonByKeyScanCode2) != null) {
-											var rewasdJso24 = new RewasdJso();
-											rewasdJso24.Gamepad ??= new Gamepad();
-											rewasdJso24.Gamepad.Id = 1L;
-											rewasdJso24.Gamepad.ButtonId = (int)gamepadButtonByKeyScanCode2;
+											var macroGamepad = new RewasdJso();
+											macroGamepad.Gamepad ??= new Gamepad();
+											macroGamepad.Gamepad.Id = 1L;
+											macroGamepad.Gamepad.ButtonId = (int)gamepadButtonByKeyScanCode2;
                                             if (gamepadButtonByKeyScanCode2.IsAnyStickDirection()) {
-                                                rewasdJso24.Gamepad.Value = 32767;
-                                                rewasdJso24.Gamepad.Absolute = true;
+                                                macroGamepad.Gamepad.Value = 32767;
+                                                macroGamepad.Gamepad.Absolute = true;
                                             }
 
                                             if (gamepadButtonByKeyScanCode2.IsTouchpadSwipeOrZoom()) {
-                                                rewasdJso24.Gamepad.Value = 25;
+                                                macroGamepad.Gamepad.Value = 25;
                                             }
 
                                             var gamepadButtonDescription16 = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButtonByKeyScanCode2);
 											if (!string.IsNullOrEmpty(gamepadButtonDescription16)) {
-												rewasdJso24.Gamepad.Description = gamepadButtonDescription16;
+												macroGamepad.Gamepad.Description = gamepadButtonDescription16;
 											}
 
 											if (macroSequenceType != MacroSequenceType.Onetime) {
 												if (macroKeyBinding.MacroKeyType == MacroKeyType.AllDown) {
-													rewasdJso24.Gamepad.Action = reWASDConfigJSON_3_0.Action.Down;
+													macroGamepad.Gamepad.Action = reWASDConfigJSON_3_0.Action.Down;
 												}
 												else if (macroKeyBinding.MacroKeyType == MacroKeyType.SingleDown) {
-													rewasdJso24.Gamepad.Action = reWASDConfigJSON_3_0.Action.SingleDown;
+													macroGamepad.Gamepad.Action = reWASDConfigJSON_3_0.Action.SingleDown;
 												}
 												else if (macroKeyBinding.MacroKeyType == MacroKeyType.Up) {
-													rewasdJso24.Gamepad.Action = reWASDConfigJSON_3_0.Action.Up;
+													macroGamepad.Gamepad.Action = reWASDConfigJSON_3_0.Action.Up;
 												}
 											}
 
-											mapping.Macros.Add(rewasdJso24);
+											mapping.Macros.Add(macroGamepad);
 										}
 									}
 
 									if (macroKeyBinding.KeyScanCode.IsKeyboard || macroKeyBinding.KeyScanCode.IsMouse) {
-										var rewasdJso25 = new RewasdJso();
+										var macroKeyboardOrMouse = new RewasdJso();
 										if (macroKeyBinding.KeyScanCode.IsKeyboard) {
-											rewasdJso25.Keyboard ??= new MacroKeyboard();
-											rewasdJso25.Keyboard.ButtonId = nr3;
-											rewasdJso25.Keyboard.Description = KeyScanCodeV2.SCAN_CODE_TABLE[nr3].Description;
+											macroKeyboardOrMouse.Keyboard ??= new MacroKeyboard();
+											macroKeyboardOrMouse.Keyboard.ButtonId = scanCodeIndex;
+											macroKeyboardOrMouse.Keyboard.Description = KeyScanCodeV2.SCAN_CODE_TABLE[scanCodeIndex].Description;
 											if (macroSequenceType != MacroSequenceType.Onetime) {
 												if (macroKeyBinding.MacroKeyType == MacroKeyType.AllDown) {
-													rewasdJso25.Keyboard.Action = reWASDConfigJSON_3_0.Action.Down;
+													macroKeyboardOrMouse.Keyboard.Action = reWASDConfigJSON_3_0.Action.Down;
 												}
 												else if (macroKeyBinding.MacroKeyType == MacroKeyType.SingleDown) {
-													rewasdJso25.Keyboard.Action = reWASDConfigJSON_3_0.Action.SingleDown;
+													macroKeyboardOrMouse.Keyboard.Action = reWASDConfigJSON_3_0.Action.SingleDown;
 												}
 												else if (macroKeyBinding.MacroKeyType == MacroKeyType.Up) {
-													rewasdJso25.Keyboard.Action = reWASDConfigJSON_3_0.Action.Up;
+													macroKeyboardOrMouse.Keyboard.Action = reWASDConfigJSON_3_0.Action.Up;
 												}
 											}
 										}
 
 										if (macroKeyBinding.KeyScanCode.IsMouse) {
-											rewasdJso25.Mouse ??= new MacroMouse();
+											macroKeyboardOrMouse.Mouse ??= new MacroMouse();
 											if (macroKeyBinding.KeyScanCode.IsMouseDigital) {
-												rewasdJso25.Mouse.ButtonId = nr3 - 248 + 1;
+												macroKeyboardOrMouse.Mouse.ButtonId = scanCodeIndex - 248 + 1;
 												if (macroSequenceType != MacroSequenceType.Onetime) {
 													if (macroKeyBinding.MacroKeyType == MacroKeyType.AllDown) {
-														rewasdJso25.Mouse.Action = reWASDConfigJSON_3_0.Action.Down;
+														macroKeyboardOrMouse.Mouse.Action = reWASDConfigJSON_3_0.Action.Down;
 													}
 													else if (macroKeyBinding.MacroKeyType == MacroKeyType.SingleDown) {
-														rewasdJso25.Mouse.Action = reWASDConfigJSON_3_0.Action.SingleDown;
+														macroKeyboardOrMouse.Mouse.Action = reWASDConfigJSON_3_0.Action.SingleDown;
 													}
 													else if (macroKeyBinding.MacroKeyType == MacroKeyType.Up) {
-														rewasdJso25.Mouse.Action = reWASDConfigJSON_3_0.Action.Up;
+														macroKeyboardOrMouse.Mouse.Action = reWASDConfigJSON_3_0.Action.Up;
 													}
 												}
 											}
 
 											if (macroKeyBinding.KeyScanCode.IsMouseDirection && GetMouseDirection(macroKeyBinding.KeyScanCode.Description, out var direction5)) {
-												rewasdJso25.Mouse.Direction = direction5;
+												macroKeyboardOrMouse.Mouse.Direction = direction5;
 											}
 
 											if (macroKeyBinding.KeyScanCode.IsMouseWheel && GetMouseWheelDirection(macroKeyBinding.KeyScanCode.Description, out var direction6)) {
-												rewasdJso25.Mouse.Wheel = direction6;
+												macroKeyboardOrMouse.Mouse.Wheel = direction6;
 											}
 										}
 
-										mapping.Macros.Add(rewasdJso25);
+										mapping.Macros.Add(macroKeyboardOrMouse);
 									}
 								}
 							}
 						}
 
 						if (keyValuePair.Value.MacroSequence[index].IsPause) {
-							var rewasdJso26 = new RewasdJso();
-							rewasdJso26.Pause ??= new Pause();
+							var pauseStep = new RewasdJso();
+							pauseStep.Pause ??= new Pause();
 							var macroPause = (MacroPause)keyValuePair.Value.MacroSequence[index];
 							if (macroPause.Duration > 0U) {
-								var num12 = macroPause.Duration / 10U;
-								rewasdJso26.Pause.Value = num12;
+								var pauseValue = macroPause.Duration / 10U;
+								pauseStep.Pause.Value = pauseValue;
 								// Back-to-back pauses merge into the last step, so 100 ms then 200
 								// ms become one pause of 30. If the earlier pause was skipped for
 								// zero duration, the last step may not be a pause, and this one is
@@ -670,13 +667,13 @@ namespace XBEliteWPF.Infrastructure.JSON {
 								if (index > 0 && keyValuePair.Value.MacroSequence[index - 1].IsPause && mapping.Macros.Count > 0 && mapping.Macros[mapping.Macros.Count - 1].Pause != null) {
 									var pause = mapping.Macros[mapping.Macros.Count - 1].Pause;
 									if (pause != null) {
-										var num13 = Convert.ToUInt32(pause.Value);
-										num13 += num12;
-										pause.Value = num13;
+										var mergedValue = Convert.ToUInt32(pause.Value);
+										mergedValue += pauseValue;
+										pause.Value = mergedValue;
 									}
 								}
 								else {
-									mapping.Macros.Add(rewasdJso26);
+									mapping.Macros.Add(pauseStep);
 								}
 							}
 						}
@@ -688,59 +685,59 @@ namespace XBEliteWPF.Infrastructure.JSON {
 								break;
 							}
 
-							var rewasdJso27 = new RewasdJso();
-							rewasdJso27.Break ??= new Break();
+							var macroBreak = new RewasdJso();
+							macroBreak.Break ??= new Break();
 
-							mapping.Macros.Add(rewasdJso27);
+							mapping.Macros.Add(macroBreak);
 						}
 
 						// A rumble in the first step is skipped when the entry itself is flagged
 						// as a rumble, while rumbles in later steps are always written.
 						if ((index == 0 && !keyValuePair.Value.IsRumble && keyValuePair.Value.MacroSequence[0].IsRumble) || (index > 0 && keyValuePair.Value.MacroSequence[index].IsRumble)) {
-							var rewasdJso28 = new RewasdJso();
-							var rewasdJso29 = new Rumble();
+							var macroRumble = new RewasdJso();
+							var jsonRumble = new Rumble();
 							// Dynamic is used here so one path can read Duration and the amplitude
 							// fields whatever the concrete rumble type.
 							dynamic rumble = keyValuePair.Value.MacroSequence[index];
 							if (rumble.Duration > 0U) {
-								var num14 = rumble.Duration / 10U;
+								var duration = rumble.Duration / 10U;
 								// Duration is stored in tens of milliseconds and capped at 255, so
 								// 4000 ms is stored as 255. Amplitudes are written only in the
 								// range 1 to 100.
-								if (num14 > 255U) {
-									num14 = 255U;
+								if (duration > 255U) {
+									duration = 255U;
 								}
 
-								if (num14 > 0U) {
-									rewasdJso29.Duration = num14;
+								if (duration > 0U) {
+									jsonRumble.Duration = duration;
 								}
 
 								if (rumble.TriggerLeft > 0 && rumble.TriggerLeft <= 100) {
-									rewasdJso29.Amplitude ??= new Amplitude();
-									rewasdJso29.Amplitude.Trigger ??= new Trigger();
-									rewasdJso29.Amplitude.Trigger.Left = rumble.TriggerLeft;
+									jsonRumble.Amplitude ??= new Amplitude();
+									jsonRumble.Amplitude.Trigger ??= new Trigger();
+									jsonRumble.Amplitude.Trigger.Left = rumble.TriggerLeft;
 								}
 
 								if (rumble.TriggerRight > 0 && rumble.TriggerRight <= 100) {
-									rewasdJso29.Amplitude ??= new Amplitude();
-									rewasdJso29.Amplitude.Trigger ??= new Trigger();
-									rewasdJso29.Amplitude.Trigger.Right = rumble.TriggerRight;
+									jsonRumble.Amplitude ??= new Amplitude();
+									jsonRumble.Amplitude.Trigger ??= new Trigger();
+									jsonRumble.Amplitude.Trigger.Right = rumble.TriggerRight;
 								}
 
 								if (rumble.MotorLeft > 0 && rumble.MotorLeft <= 100) {
-									rewasdJso29.Amplitude ??= new Amplitude();
-									rewasdJso29.Amplitude.Motor ??= new Motor();
-									rewasdJso29.Amplitude.Motor.Left = rumble.MotorLeft;
+									jsonRumble.Amplitude ??= new Amplitude();
+									jsonRumble.Amplitude.Motor ??= new Motor();
+									jsonRumble.Amplitude.Motor.Left = rumble.MotorLeft;
 								}
 
 								if (rumble.MotorRight > 0 && rumble.MotorRight <= 100) {
-									rewasdJso29.Amplitude ??= new Amplitude();
-									rewasdJso29.Amplitude.Motor ??= new Motor();
-									rewasdJso29.Amplitude.Motor.Right = rumble.MotorRight;
+									jsonRumble.Amplitude ??= new Amplitude();
+									jsonRumble.Amplitude.Motor ??= new Motor();
+									jsonRumble.Amplitude.Motor.Right = rumble.MotorRight;
 								}
 
-								rewasdJso28.Rumble = rewasdJso29;
-								mapping.Macros.Add(rewasdJso28);
+								macroRumble.Rumble = jsonRumble;
+								mapping.Macros.Add(macroRumble);
 							}
 						}
 					}
