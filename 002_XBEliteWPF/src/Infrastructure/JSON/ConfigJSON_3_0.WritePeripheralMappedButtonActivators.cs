@@ -336,9 +336,9 @@ namespace XBEliteWPF.Infrastructure.JSON {
                                         macroGamepad.Gamepad.Value = 25;
                                     }
 
-                                    var gamepadButtonDescription11 = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButtonByKeyScanCode);
-									if (!string.IsNullOrEmpty(gamepadButtonDescription11)) {
-										macroGamepad.Gamepad.Description = gamepadButtonDescription11;
+                                    var gamepadButtonDescription = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButtonByKeyScanCode);
+									if (!string.IsNullOrEmpty(gamepadButtonDescription)) {
+										macroGamepad.Gamepad.Description = gamepadButtonDescription;
 									}
 
 									mapping.Macros.Add(macroGamepad);
@@ -348,8 +348,8 @@ namespace XBEliteWPF.Infrastructure.JSON {
 										macroGamepadUp.Gamepad.Id = 1L;
 										macroGamepadUp.Gamepad.ButtonId = (int)gamepadButtonByKeyScanCode;
 										macroGamepadUp.Gamepad.Action = reWASDConfigJSON_3_0.Action.Up;
-										if (!string.IsNullOrEmpty(gamepadButtonDescription11)) {
-											macroGamepadUp.Gamepad.Description = gamepadButtonDescription11;
+										if (!string.IsNullOrEmpty(gamepadButtonDescription)) {
+											macroGamepadUp.Gamepad.Description = gamepadButtonDescription;
 										}
 
 										mapping.Macros.Add(macroGamepadUp);
@@ -385,8 +385,8 @@ namespace XBEliteWPF.Infrastructure.JSON {
 										macroKeyboardOrMouse.Mouse.Direction = direction;
 									}
 
-									if (keyValuePair.Value.MappedKey.IsMouseWheel && GetMouseWheelDirection(keyValuePair.Value.MappedKey.Description, out var direction2)) {
-										macroKeyboardOrMouse.Mouse.Wheel = direction2;
+									if (keyValuePair.Value.MappedKey.IsMouseWheel && GetMouseWheelDirection(keyValuePair.Value.MappedKey.Description, out var wheelDirection)) {
+										macroKeyboardOrMouse.Mouse.Wheel = wheelDirection;
 									}
 								}
 
@@ -407,12 +407,12 @@ namespace XBEliteWPF.Infrastructure.JSON {
 											macroKeyboardOrMouseUp.Mouse.ButtonId = scanCodeIndex - 248 + 1;
 										}
 
-										if (keyValuePair.Value.MappedKey.IsMouseDirection && GetMouseDirection(keyValuePair.Value.MappedKey.Description, out var direction3)) {
-											macroKeyboardOrMouseUp.Mouse.Direction = direction3;
+										if (keyValuePair.Value.MappedKey.IsMouseDirection && GetMouseDirection(keyValuePair.Value.MappedKey.Description, out var direction)) {
+											macroKeyboardOrMouseUp.Mouse.Direction = direction;
 										}
 
-										if (keyValuePair.Value.MappedKey.IsMouseWheel && GetMouseWheelDirection(keyValuePair.Value.MappedKey.Description, out var direction4)) {
-											macroKeyboardOrMouseUp.Mouse.Wheel = direction4;
+										if (keyValuePair.Value.MappedKey.IsMouseWheel && GetMouseWheelDirection(keyValuePair.Value.MappedKey.Description, out var wheelDirection)) {
+											macroKeyboardOrMouseUp.Mouse.Wheel = wheelDirection;
 										}
 									}
 
@@ -440,17 +440,17 @@ namespace XBEliteWPF.Infrastructure.JSON {
 							if (macroTouchSwipe.GamepadButton.IsTouchpadSwipe() && macroTouchSwipe.Duration > 0U) {
 								var macroGamepad = new RewasdJso();
 								macroGamepad.Gamepad ??= new Gamepad();
-								var gamepadButton2 = macroTouchSwipe.GamepadButton;
+								var gamepadButton = macroTouchSwipe.GamepadButton;
 								// Gamepad ids in macro steps are one-based, while the step's
 								// GamepadIndex is zero-based.
 								macroGamepad.Gamepad.Id = macroTouchSwipe.GamepadIndex + 1;
-								macroGamepad.Gamepad.ButtonId = (int)gamepadButton2;
+								macroGamepad.Gamepad.ButtonId = (int)gamepadButton;
 								// Swipe and zoom durations are stored in tens of milliseconds, and
 								// steps with zero duration are dropped.
 								macroGamepad.Gamepad.Value = macroTouchSwipe.Duration / 10U;
-								var gamepadButtonDescription12 = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButton2);
-								if (gamepadButtonDescription12 != "") {
-									macroGamepad.Gamepad.Description = gamepadButtonDescription12;
+								var gamepadButtonDescription = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButton);
+								if (gamepadButtonDescription != "") {
+									macroGamepad.Gamepad.Description = gamepadButtonDescription;
 								}
 
 								mapping.Macros.Add(macroGamepad);
@@ -462,13 +462,13 @@ namespace XBEliteWPF.Infrastructure.JSON {
 							if (macroTouchZoom.GamepadButton.IsTouchpadZoom() && macroTouchZoom.Duration > 0U) {
 								var macroGamepad = new RewasdJso();
 								macroGamepad.Gamepad ??= new Gamepad();
-								var gamepadButton3 = macroTouchZoom.GamepadButton;
+								var gamepadButton = macroTouchZoom.GamepadButton;
 								macroGamepad.Gamepad.Id = macroTouchZoom.GamepadIndex + 1;
-								macroGamepad.Gamepad.ButtonId = (int)gamepadButton3;
+								macroGamepad.Gamepad.ButtonId = (int)gamepadButton;
 								macroGamepad.Gamepad.Value = macroTouchZoom.Duration / 10U;
-								var gamepadButtonDescription13 = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButton3);
-								if (gamepadButtonDescription13 != "") {
-									macroGamepad.Gamepad.Description = gamepadButtonDescription13;
+								var gamepadButtonDescription = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButton);
+								if (gamepadButtonDescription != "") {
+									macroGamepad.Gamepad.Description = gamepadButtonDescription;
 								}
 
 								mapping.Macros.Add(macroGamepad);
@@ -481,26 +481,26 @@ namespace XBEliteWPF.Infrastructure.JSON {
                                 var macroGamepad = new RewasdJso();
                                 macroGamepad.Gamepad ??= new Gamepad();
                                 var deflectionPercentage = macroGamepadStick.DeflectionPercentage;
-                                var gamepadButton4 = macroGamepadStick.GamepadButtonDescription.Button;
+                                var gamepadButton = macroGamepadStick.GamepadButtonDescription.Button;
                                 // A negative deflection flips to the opposite stick direction at
                                 // the same magnitude, so -50 % right becomes 50 % left. 50 % then
                                 // scales to 32767 * 50 / 100 = 16383.
                                 if (deflectionPercentage < 0) {
                                     deflectionPercentage = Math.Abs(deflectionPercentage);
-                                    gamepadButton4 = gamepadButton4.RevertStickAxis();
+                                    gamepadButton = gamepadButton.RevertStickAxis();
                                 }
 
                                 macroGamepad.Gamepad.Id = macroGamepadStick.GamepadIndex + 1;
-                                macroGamepad.Gamepad.ButtonId = (int)gamepadButton4;
+                                macroGamepad.Gamepad.ButtonId = (int)gamepadButton;
                                 macroGamepad.Gamepad.Value = 32767 * deflectionPercentage / 100;
                                 macroGamepad.Gamepad.Absolute = true;
                                 if (macroGamepadStick.Relative) {
                                     macroGamepad.Gamepad.Absolute = false;
                                 }
 
-                                var gamepadButtonDescription14 = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButton4);
-                                if (gamepadButtonDescription14 != "") {
-                                    macroGamepad.Gamepad.Description = gamepadButtonDescription14;
+                                var gamepadButtonDescription = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButton);
+                                if (gamepadButtonDescription != "") {
+                                    macroGamepad.Gamepad.Description = gamepadButtonDescription;
                                 }
 
                                 mapping.Macros.Add(macroGamepad);
@@ -538,9 +538,9 @@ namespace XBEliteWPF.Infrastructure.JSON {
 							macroGamepad.Gamepad ??= new Gamepad();
 							macroGamepad.Gamepad.Id = macroGamepadBinding.GamepadIndex + 1;
 							macroGamepad.Gamepad.ButtonId = (int)macroGamepadBinding.GamepadButtonDescription.Button;
-							var gamepadButtonDescription15 = XBUtil.XBUtils.GetGamepadButtonDescription(macroGamepadBinding.GamepadButtonDescription.Button);
-							if (gamepadButtonDescription15 != "") {
-								macroGamepad.Gamepad.Description = gamepadButtonDescription15;
+							var gamepadButtonDescription = XBUtil.XBUtils.GetGamepadButtonDescription(macroGamepadBinding.GamepadButtonDescription.Button);
+							if (gamepadButtonDescription != "") {
+								macroGamepad.Gamepad.Description = gamepadButtonDescription;
 							}
 
 							// Down, single-down and up are written only for non-one-time
@@ -566,24 +566,24 @@ namespace XBEliteWPF.Infrastructure.JSON {
 								var scanCodeIndex = KeyScanCodeV2.GetIndex(macroKeyBinding.KeyScanCode);
 								if (macroKeyBinding.KeyScanCode != KeyScanCodeV2.NoInheritance) {
 									if (macroKeyBinding.KeyScanCode.IsGamepad) {
-										var gamepadButtonByKeyScanCode2 = KeyScanCodeV2.FindGamepadButtonByKeyScanCode(macroKeyBinding.KeyScanCode);
-										if (gamepadButtonByKeyScanCode2 != GamepadButton.BTN_EMPTY && GamepadButtonDescription.FindGamepadButtonDescriptionByGamepadButton(gamepadButtonByKeyScanCode2) != null) {
+										var gamepadButtonByKeyScanCode = KeyScanCodeV2.FindGamepadButtonByKeyScanCode(macroKeyBinding.KeyScanCode);
+										if (gamepadButtonByKeyScanCode != GamepadButton.BTN_EMPTY && GamepadButtonDescription.FindGamepadButtonDescriptionByGamepadButton(gamepadButtonByKeyScanCode) != null) {
 											var macroGamepad = new RewasdJso();
 											macroGamepad.Gamepad ??= new Gamepad();
 											macroGamepad.Gamepad.Id = 1L;
-											macroGamepad.Gamepad.ButtonId = (int)gamepadButtonByKeyScanCode2;
-                                            if (gamepadButtonByKeyScanCode2.IsAnyStickDirection()) {
+											macroGamepad.Gamepad.ButtonId = (int)gamepadButtonByKeyScanCode;
+                                            if (gamepadButtonByKeyScanCode.IsAnyStickDirection()) {
                                                 macroGamepad.Gamepad.Value = 32767;
                                                 macroGamepad.Gamepad.Absolute = true;
                                             }
 
-                                            if (gamepadButtonByKeyScanCode2.IsTouchpadSwipeOrZoom()) {
+                                            if (gamepadButtonByKeyScanCode.IsTouchpadSwipeOrZoom()) {
                                                 macroGamepad.Gamepad.Value = 25;
                                             }
 
-                                            var gamepadButtonDescription16 = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButtonByKeyScanCode2);
-											if (!string.IsNullOrEmpty(gamepadButtonDescription16)) {
-												macroGamepad.Gamepad.Description = gamepadButtonDescription16;
+                                            var gamepadButtonDescription = XBUtil.XBUtils.GetGamepadButtonDescription(gamepadButtonByKeyScanCode);
+											if (!string.IsNullOrEmpty(gamepadButtonDescription)) {
+												macroGamepad.Gamepad.Description = gamepadButtonDescription;
 											}
 
 											if (macroSequenceType != MacroSequenceType.Onetime) {
@@ -638,12 +638,12 @@ namespace XBEliteWPF.Infrastructure.JSON {
 												}
 											}
 
-											if (macroKeyBinding.KeyScanCode.IsMouseDirection && GetMouseDirection(macroKeyBinding.KeyScanCode.Description, out var direction5)) {
-												macroKeyboardOrMouse.Mouse.Direction = direction5;
+											if (macroKeyBinding.KeyScanCode.IsMouseDirection && GetMouseDirection(macroKeyBinding.KeyScanCode.Description, out var direction)) {
+												macroKeyboardOrMouse.Mouse.Direction = direction;
 											}
 
-											if (macroKeyBinding.KeyScanCode.IsMouseWheel && GetMouseWheelDirection(macroKeyBinding.KeyScanCode.Description, out var direction6)) {
-												macroKeyboardOrMouse.Mouse.Wheel = direction6;
+											if (macroKeyBinding.KeyScanCode.IsMouseWheel && GetMouseWheelDirection(macroKeyBinding.KeyScanCode.Description, out var wheelDirection)) {
+												macroKeyboardOrMouse.Mouse.Wheel = wheelDirection;
 											}
 										}
 
