@@ -367,15 +367,15 @@ namespace XBEliteWPF.Infrastructure.JSON
         /// Returns false with a null exception for an empty or null file name, and false with the
         /// caught exception for read or parse errors.
         /// </summary>
-        private bool LoadFromFile(string fileName, out RewasdJson obj, out Exception exception)
+        private bool LoadFromFile(string fileName, out RewasdJson rewasdJson, out Exception exception)
         {
             exception = null;
-            obj = null;
+            rewasdJson = null;
             if (!string.IsNullOrEmpty(fileName))
             {
                 try
                 {
-                    obj = LoadFromFile(fileName);
+                    rewasdJson = LoadFromFile(fileName);
                 }
                 catch (Exception ex)
                 {
@@ -404,8 +404,7 @@ namespace XBEliteWPF.Infrastructure.JSON
                 var input = reader.ReadToEnd();
                 reader.Close();
                 fs.Close();
-                var res = RewasdJson.FromJson(input);
-                return res;
+                return RewasdJson.FromJson(input);
             }
             finally
             {
