@@ -790,12 +790,12 @@ namespace XBEliteWPF.Infrastructure.XML
                 // fetched during loading.
                 xml.XmlResolver = null;
                 xml.Load(fileName);
-                XmlNodeList list = xml.GetElementsByTagName(nodeName);
-                if (list.Count > 0)
+                XmlNodeList nodes = xml.GetElementsByTagName(nodeName);
+                if (nodes.Count > 0)
                 {
                     // InnerText joins the text of all descendants, so an element with child
                     // elements returns their text run together.
-                    value = list[0].InnerText;
+                    value = nodes[0].InnerText;
                     return true;
                 }
             }
