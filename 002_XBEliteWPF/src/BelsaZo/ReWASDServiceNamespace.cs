@@ -752,12 +752,12 @@ namespace BelsaZo
         REWASD_MACRO_VIRT_RIGHT_STICK_Y = 102,
 
         // Hardware triggers and motors relayed to the virtual gamepad, as the trigger and motor
-        // builders (MacroCompiler.12.cs) read their arguments: the hardware trigger reads, the
-        // virtual trigger writes (absolute-axis commands), the virtual motor reads, the hardware
-        // motor writes (the _var form, and the fixed form for off). The LOW/HIGH_THRESHOLD names
-        // are the two variables the motor relay keeps the previous and current value in. The
-        // choice of commands and variables is this program's own; light is the right motor, heavy
-        // the left.
+        // builders (MacroCompiler.VirtualButtonsAndRelativeStick.cs) read their arguments: the
+        // hardware trigger reads, the virtual trigger writes (absolute-axis commands), the virtual
+        // motor reads, the hardware motor writes (the _var form, and the fixed form for off). The
+        // LOW/HIGH_THRESHOLD names are the two variables the motor relay keeps the previous and
+        // current value in. The choice of commands and variables is this program's own; light is
+        // the right motor, heavy the left.
         REWASD_MACRO_HW_PRESS_TRIGGER_LEFT = m_get_left_trigger,
         REWASD_MACRO_HW_PRESS_TRIGGER_RIGHT = m_get_right_trigger,
         REWASD_MACRO_VIRT_LEFT_TRIGGER_SET_DIGITAL = m_virtual_left_trigger_abs,

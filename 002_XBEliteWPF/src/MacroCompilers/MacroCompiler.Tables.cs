@@ -446,7 +446,8 @@ namespace XBEliteWPF.MacroCompilers
 
         /// <summary>
         /// The whole virtual stick driven by the gyro group (tilt or motion): the relative
-        /// tilt-stick program of MacroCompiler.8.cs, which reads the controller's gyro state itself.
+        /// tilt-stick program of MacroCompiler.TiltAndGyroRelative.cs, which reads the
+        /// controller's gyro state itself.
         /// </summary>
         private static byte[] GyroTiltVirtualStickPress(bool isTiltMode, ushort controllerIndexBitmask, GyroTiltDirectionalGroup group, byte dstStickX, byte dstStickY,
             byte varGlobalX, byte varLocalX, byte varGlobalY, byte varLocalY, JALRALIA_GAMEPAD_STICK_DEFLECTION dstStickCurve, bool invertX, bool invertY, byte modeIndex)
