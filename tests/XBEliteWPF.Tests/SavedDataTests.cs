@@ -165,6 +165,31 @@ namespace XBEliteWPF.Tests
             Assert.Empty(damaged);
             Assert.Empty(InitializedDevices.Load());
             Assert.False(GamepadsSlotHotkeyDictionary.Load(Path.Combine(_folder, "none.bin")).IsLoadSucess);
+
+            // A file holding a type that saved data never holds builds nothing.
+            string foreign = Path.Combine(_folder, "foreign.bin");
+            foreach (string path in new[] { GamepadService.USER_IMPERSONATED_INITIALIZED_DEVICES_COLLECTION_FULL_SAVE_FILE_PATH, foreign })
+            {
+                using (var stream = File.Create(path))
+                {
+                    new BinaryFormatter().Serialize(stream, new NotSavedData());
+                }
+            }
+            Assert.Empty(InitializedDevices.Load());
+            Assert.False(GamepadsSlotHotkeyDictionary.Load(foreign).IsLoadSucess);
+            Assert.Equal(0, NotSavedData.Built);
+        }
+
+        [Serializable]
+        private class NotSavedData
+        {
+            public static int Built;
+
+            [OnDeserialized]
+            private void OnBuilt(StreamingContext context)
+            {
+                Built++;
+            }
         }
 
         private static GamepadButton[] Buttons(ObservableCollection<AssociatedControllerButton> collection)

@@ -437,7 +437,7 @@ namespace XBEliteWPF.DataModels.GamepadSlotHotkeyCollection
                 {
                     using (System.IO.FileStream stream = new System.IO.FileStream(binFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None))
                     {
-                        BinaryFormatter formatter = new BinaryFormatter();
+                        BinaryFormatter formatter = new BinaryFormatter { Binder = new SavedDataBinder() };
                         profileSettings = (GamepadsSlotHotkeyDictionary)formatter.Deserialize(stream);
                         profileSettings.IsLoadSucess = true;
                     }

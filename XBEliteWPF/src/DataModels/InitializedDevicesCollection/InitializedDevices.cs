@@ -74,7 +74,7 @@ namespace XBEliteWPF.DataModels.InitializedDevicesCollection
                 {
                     using (var file = new FileStream(saveFilePath, FileMode.Open, FileAccess.Read, FileShare.None))
                     {
-                        compositeDevices = (InitializedDevices)new BinaryFormatter().Deserialize(file);
+                        compositeDevices = (InitializedDevices)new BinaryFormatter { Binder = new SavedDataBinder() }.Deserialize(file);
                         compositeDevices.IsLoadSucess = true;
                     }
                 }

@@ -74,7 +74,7 @@ namespace XBEliteWPF.DataModels.PeripheralDevicesCollection
                 {
                     using (var file = new FileStream(saveFilePath, FileMode.Open, FileAccess.Read, FileShare.None))
                     {
-                        compositeDevices = (PeripheralDevices)new BinaryFormatter().Deserialize(file);
+                        compositeDevices = (PeripheralDevices)new BinaryFormatter { Binder = new SavedDataBinder() }.Deserialize(file);
                         compositeDevices.IsLoadSucess = true;
                     }
                 }
