@@ -161,6 +161,27 @@ namespace XBEliteWPF.Tests
         }
 
         [Fact]
+        public void ARumbleLongerThanTheLimitReadsAsTheLimit()
+        {
+            var wrappers = XBUtils.CreateDefaultCollectionXBBindingWrappers();
+            var shifts = XBUtils.CreateDefaultShiftModificatorsCollection();
+            var rumble = wrappers.FindGamepadCollection(0).MainXBBindingCollection[GamepadButton.BUTTON_1].SingleActivator;
+            rumble.SetIsRumbleLocal(true, false, false, false);
+            rumble.RumbleLeftMotorSpeed = 50;
+            rumble.RumbleDuration = 2000;
+            Write(wrappers, shifts);
+            string written = File.ReadAllText(_file);
+            Assert.Contains("\"duration\": 200", written);
+            File.WriteAllText(_file, written.Replace("\"duration\": 200", "\"duration\": 300"));
+
+            var read = new MainXBBindingCollectionWrapperCollection();
+            var readShifts = new ShiftModificatorDictionary();
+            Assert.True(new ConfigJSON_3_0().ReadBindingsFromFile(_file, ref read, ref readShifts, false));
+
+            Assert.Equal(2550u, read.FindGamepadCollection(0).MainXBBindingCollection[GamepadButton.BUTTON_1].SingleActivator.RumbleDuration);
+        }
+
+        [Fact]
         public void ABrokenConfigIsInvalid()
         {
             File.WriteAllText(_file, "{ \"schemaVersion\": \"3.0\", \"mappings\": [ { \"macros\": [] } ] }");

@@ -546,9 +546,8 @@ namespace XBEliteWPF.Infrastructure.JSON
             {
                 if (rumble.Duration != null)
                 {
-                    // Convert.ToByte throws OverflowException for durations above 255 or below 0,
-                    // so the clamp below never changes the value.
-                    rumbleDuration = Convert.ToByte(rumble.Duration);
+                    // Durations above 255 are clamped to 255 below.
+                    rumbleDuration = Convert.ToUInt32(rumble.Duration);
                     // A zero duration marks the rumble as empty even if amplitudes follow.
                     if (rumbleDuration == 0) isZeroRumble = false;
                     if (rumbleDuration > 255) rumbleDuration = 255;
