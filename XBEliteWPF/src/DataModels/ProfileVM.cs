@@ -420,11 +420,14 @@ namespace XBEliteWPF.DataModels
                             Name = XBUtils.NormalizeToMaxPathTrimFilename(dir, Name, ending);
 
                             // Each companion file is moved only if it exists, and its attributes
-                            // are reset to Normal. Only the .rewasd move updates ProfilePath.
+                            // are reset to Normal. The .ini move updates an .ini ProfilePath, and the
+                            // .rewasd move updates ProfilePath whatever it was.
                             if (File.Exists(path_ini))
                             {
                                 File.Move(path_ini, dir + "\\" + Name + ".ini");
                                 File.SetAttributes(dir + "\\" + Name + ".ini", FileAttributes.Normal);
+                                if (ProfilePath.EndsWith(".ini"))
+                                    ProfilePath = dir + "\\" + Name + ".ini";
                             }
                             if (File.Exists(path_ini_bak))
                             {
